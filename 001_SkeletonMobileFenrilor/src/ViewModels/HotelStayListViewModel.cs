@@ -1,0 +1,110 @@
+using Skeleton.Mobile.Fenrilor.Backend;
+using Skeleton.Mobile.Fenrilor.Backend.Managers;
+using Skeleton.Mobile.Fenrilor.Backend.Models;
+using Skeleton.Mobile.Fenrilor.Tools;
+using Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel;
+using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Skeleton.Mobile.Fenrilor.ViewModels
+{
+    /// <summary>
+    /// ViewModel a szállások tablon megjelenő listájához
+    /// </summary>
+    public class HotelStayListViewModel : CancellationViewModel
+    {
+        /// <summary>
+        /// Listaelemek
+        /// </summary>
+        private List<HotelStayItemViewModel> items;
+
+        /// <summary>
+        /// This loads every hotel stay from the manager and reports success only when a list was
+        /// produced.
+        /// </summary>
+        protected override async Task<bool> LoadDataInternal()
+        {
+            await base.LoadDataInternal();
+
+            HotelStayManager manager = new HotelStayManager();
+            // The assistant hides the error view and navigation indicator for this load and allows
+            // retries and forking.
+            using (new ManagerAssistant(this, manager, String.Empty, showErrorView: false, showNavigationIndicator: false,
+                checkForTryCount: true, allowFork: true))
+            {
+                // A null filter is passed, so the list holds all of the guest's stays.
+                List<HotelStay> transfers = await manager.GetHotelStays(null);
+                Items = LoadItems(transfers);
+            }
+
+            // Background work is switched off only after the using block ends and the assistant is
+            // disposed.
+            this.SetBackgroundWorking(false);
+
+            // LoadItems always returns a list, so this is false only if Items was never set.
+            return Items != null;
+        }
+
+        /// <summary>
+        /// Lista elemek betöltése
+        /// </summary>
+        /// <param name="transfers">Szállás lista</param>
+        /// <returns>Lista elem viewmodel listája</returns>
+        private List<HotelStayItemViewModel> LoadItems(List<HotelStay> transfers)
+        {
+            List<HotelStayItemViewModel> items = new List<HotelStayItemViewModel>();
+            
+            // A null result from the manager gives an empty list, which still counts as a
+            // successful load.
+            if (transfers != null)
+            {
+                foreach (HotelStay transfer in transfers)
+                {
+                    // Every item gets a share button in this list.
+                    HotelStayItemViewModel itemModel = new HotelStayItemViewModel(transfer, showShareButton: true);
+                    items.Add(itemModel);
+                }
+            }
+
+            return items;
+        }
+
+        /// <summary>
+        /// Szálláshely jegyzetek frissítése
+        /// </summary>
+        public void RefreshNotes()
+        {
+            // Notes can be asked to refresh before the first load has finished, so there may be
+            // nothing to refresh yet.
+            if (Items == null)
+            {
+                return;
+            }
+            
+            foreach (HotelStayItemViewModel hotelItemViewModel in Items)
+            {
+                hotelItemViewModel.StartLoadNote();
+            }
+        }
+
+        /// <summary>
+        /// Adatforrás a listához
+        /// </summary>
+        public List<HotelStayItemViewModel> Items
+        {
+            get
+            {
+                return items;
+            }
+            set
+            {
+                items = value;
+                // Setting Items replaces the whole list and raises one change, with no per-item
+                // notification.
+                base.OnPropertyChanged("Items");
+            }
+        }
+    }
+}

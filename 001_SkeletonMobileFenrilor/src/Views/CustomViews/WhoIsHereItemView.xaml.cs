@@ -1,0 +1,18 @@
+using Skeleton.Mobile.Framework.Controls.Forms.ControlExtensions;
+
+
+using Xamarin.CommunityToolkit.Extensions;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Skeleton.Mobile.Fenrilor.Views.CustomViews
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class WhoIsHereItemView : ContentView
+    {
+        /// <summary>
+        /// Builds the layout from the compiled markup; named child elements exist only afterwards.
+        /// </summary>
+        public WhoIsHereItemView() => InitializeComponent();
+    }
+}

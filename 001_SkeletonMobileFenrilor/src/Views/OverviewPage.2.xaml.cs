@@ -1,0 +1,11 @@
+using Skeleton.Mobile.Fenrilor.Views.Abstract;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Skeleton.Mobile.Fenrilor.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class OverviewPage : FenrilorPage
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Skeleton.Mobile.Fenrilor.Views
+{
+	public partial class TransferDetailPage : Abstract.NotedPage
+    {
+    }
+}

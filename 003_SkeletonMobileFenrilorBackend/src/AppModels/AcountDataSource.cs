@@ -1,0 +1,8 @@
+namespace Skeleton.Mobile.Fenrilor.Backend.AppModels
+{
+    public enum AcountDataSource
+    {
+        CurrentXmlFile,
+        LastXmlFile,
+    }
+}

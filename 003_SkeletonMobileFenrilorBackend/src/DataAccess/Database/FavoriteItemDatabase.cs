@@ -1,0 +1,8 @@
+using Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database.Models;
+
+namespace Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database
+{
+    internal class FavoriteItemDatabase : FenrilorDatabase<FavoriteItem>
+    {
+    }
+}

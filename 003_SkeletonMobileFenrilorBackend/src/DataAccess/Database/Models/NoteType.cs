@@ -1,0 +1,10 @@
+namespace Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database.Models
+{
+    public enum NoteType
+    {
+        Travel,
+        Transfer,
+        HotelStay,
+        Meeting,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Skeleton.Mobile.Framework.Device.Tools
+{
+    public class EntryDialogResult
+    {
+        public string InputText { get; set; }
+        public bool Confirmed { get; set; }
+    }
+}
