@@ -38,6 +38,14 @@ namespace Skeleton.Mobile.Fenrilor
             return false;
         }
 
+        /// <summary>
+        /// Shows a plain dialog from any thread; it is opened on the main thread.
+        /// </summary>
+        public static void SafeDialog(string title, string message)
+        {
+            Device.BeginInvokeOnMainThread(() => Framework.Device.Device.Instance.Dialogs.ShowDialog(title, message));
+        }
+
         public static string GetFontResource(string key)
         {
             if (TryGetResource(key, out var value, typeof(string)))

@@ -1,5 +1,4 @@
 using System;
-using Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database.Models;
 
 namespace Skeleton.Mobile.Fenrilor.Backend.Models
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
-using Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database.Models;
 
 
 namespace Skeleton.Mobile.Fenrilor.Backend.Models

@@ -3,7 +3,6 @@ using Skeleton.Mobile.Framework.Data.Manager;
 using Skeleton.Mobile.Framework.Data.SF.ErrorReport.Models;
 using Skeleton.Mobile.Framework.Device;
 using Skeleton.Mobile.Framework.Error.Log;
-using Skeleton.Mobile.Framework.Error.Log.ErrorScreenErlLog;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -131,7 +130,7 @@ namespace Skeleton.Mobile.Framework.Data.SF.ErrorReport
         /// RequestExpense is a percentage kept back for overhead. For example, with MaxRequestSize
         /// 1000 and RequestExpense 10, the result is (1000 - 100) * 1024 = 921600.
         /// </summary>
-        protected async Task<int?> GetMaxSize(WebRepositories.WebService.WebServiceConfiguration configuration, CancellationToken token)
+        protected async Task<int?> GetMaxSize(Framework.Data.WebRepositories.WebService.WebServiceConfiguration configuration, CancellationToken token)
         {
             SkeletonErrorsWebRepository webService = GetSkeletonErrorsWebRepository(configuration);
 
@@ -154,7 +153,7 @@ namespace Skeleton.Mobile.Framework.Data.SF.ErrorReport
 
         #region Private methods
 
-        private async Task<ReportResult> SendReportInternal(ReportInput error, WebRepositories.WebService.WebServiceConfiguration configuration, CancellationToken token)
+        private async Task<ReportResult> SendReportInternal(ReportInput error, Framework.Data.WebRepositories.WebService.WebServiceConfiguration configuration, CancellationToken token)
         {
             SkeletonErrorsWebRepository webService = GetSkeletonErrorsWebRepository(configuration);
 
@@ -236,7 +235,7 @@ namespace Skeleton.Mobile.Framework.Data.SF.ErrorReport
             return Device.Device.Instance.CurrentDeviceManager.TotalMemory;
         }
 
-        private SkeletonErrorsWebRepository GetSkeletonErrorsWebRepository(WebRepositories.WebService.WebServiceConfiguration configuration)
+        private SkeletonErrorsWebRepository GetSkeletonErrorsWebRepository(Framework.Data.WebRepositories.WebService.WebServiceConfiguration configuration)
         {
             return new SkeletonErrorsWebRepository(configuration.SelectedWebService.URL, configuration.SelectedWebService.XmlNamespace);
         }

@@ -1,7 +1,6 @@
 using Skeleton.Mobile.Framework.Data.SF.ErrorReport.Models;
 using Skeleton.Mobile.Framework.Data.Soap.SoapWebRepository;
 using Skeleton.Mobile.Framework.Data.WebRepositories.SkeletonWebService;
-using Skeleton.Mobile.Framework.Error.Log.ErrorScreenErlLog;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -22,7 +21,7 @@ namespace Skeleton.Mobile.Framework.Data.SF.ErrorReport
 
         public async Task<ReportOutput> SendReport(ReportInput reportInput, CancellationToken token)
         {
-            SoapManager webServiceManager = new SoapManager(WebServiceURL, XmlNamespace, SoapManager.SoapVersion.V1_1, WebServiceInterface);
+            SoapManager webServiceManager = new SoapManager(WebServiceURL, XmlNamespace, SoapManager.SoapVersion.Soap11, WebServiceInterface);
 
             // The timeout is raised to 120 because a report can carry a database backup and logs.
             webServiceManager.SetTimeout(120);
@@ -48,7 +47,7 @@ namespace Skeleton.Mobile.Framework.Data.SF.ErrorReport
         /// </summary>
         public async Task<WSSettings> GetSettings(CancellationToken token)
         {
-            var serviceResult = await new SoapManager(WebServiceURL, XmlNamespace, SoapManager.SoapVersion.V1_1, WebServiceInterface).SendRequest<WSSettings>("GetSettings", null, token);
+            var serviceResult = await new SoapManager(WebServiceURL, XmlNamespace, SoapManager.SoapVersion.Soap11, WebServiceInterface).SendRequest<WSSettings>("GetSettings", null, token);
 
             Exception ex = Validations.CheckWebServiceResult(serviceResult.Exception, false);
 

@@ -49,7 +49,7 @@ namespace Skeleton.Mobile.Framework.Data.SF.Notification
             var soapManager = new SoapManager(
                 this.WebServiceURL,
                 this.XmlNamespace,
-                SoapManager.SoapVersion.V1_1, "IApplicationWebservice");
+                SoapManager.SoapVersion.Soap11, "IApplicationWebservice");
 
             string logMessage = $"ClientID {userId}; DeviceID {tokenId}; DeviceIDOld {oldTokenId}; AppId {applicationId}; PlatformId {platformId}; UserId {userId}";
             // Logged before the request so that a record exists even when the call fails or is
@@ -105,7 +105,7 @@ namespace Skeleton.Mobile.Framework.Data.SF.Notification
             var soapManager = new SoapManager(
                 this.WebServiceURL,
                 this.XmlNamespace,
-                SoapManager.SoapVersion.V1_1, "IApplicationWebservice");
+                SoapManager.SoapVersion.Soap11, "IApplicationWebservice");
 
             string logMessage = $"ClientID {userId}; DeviceID {tokenId}; UserId {userId}";
             await ErrorLog.Instance.AddRecord(ErrorTypes.Debug, logMessage, "DeviceTokenWebRepository - UnsubscribeDevice called");
@@ -143,7 +143,7 @@ namespace Skeleton.Mobile.Framework.Data.SF.Notification
             var soapManager = new SoapManager(
                 this.WebServiceURL,
                 this.XmlNamespace,
-                SoapManager.SoapVersion.V1_1, "IApplicationWebservice");
+                SoapManager.SoapVersion.Soap11, "IApplicationWebservice");
 
             string logMessage = $"AppId {applicationId}; PlatformId {platformId}; ClientId {clientId}, LastNotificationId {lastNotificationId}";
             await ErrorLog.Instance.AddRecord(ErrorTypes.Debug, logMessage, "DeviceTokenWebRepository - DownloadJsonNotifications called");

@@ -398,6 +398,8 @@ namespace Skeleton.Mobile.Framework.Device
 
         public static bool IsDeviceInitialized => instance != null;
 
+        public ServiceContainer ServiceContainer { get; } = new ServiceContainer();
+
         public static Device Instance
         {
             get

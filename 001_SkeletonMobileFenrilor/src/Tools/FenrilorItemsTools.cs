@@ -45,8 +45,8 @@ namespace Skeleton.Mobile.Fenrilor.Tools
             List<IScheduleItemViewModel> all = new List<IScheduleItemViewModel>();
 
             // The positional "false, false" used by the later assistants means the same as the
-            // named showErrorReport: false and showIsBusy: false here.
-            using (var assistant = new ManagerAssistant(viewModel, screeningManager, string.Empty, showErrorReport: false, showIsBusy: false))
+            // named finishAfterError: false and startPageBackgroundWorking: false here.
+            using (var assistant = new ManagerAssistant(viewModel, screeningManager, string.Empty, finishAfterError: false, startPageBackgroundWorking: false))
             {
                 // The nullable "upcoming" flag selects what is fetched. Null fetches both upcoming
                 // and past items, true fetches only upcoming items, and false fetches only past
@@ -144,7 +144,7 @@ namespace Skeleton.Mobile.Fenrilor.Tools
             ScreeningManager screeningManager = new ScreeningManager();
             List<IScheduleItemViewModel> all = new List<IScheduleItemViewModel>();
 
-            using (var assistant = new ManagerAssistant(viewModel, screeningManager, string.Empty, showErrorReport: false, showIsBusy: false))
+            using (var assistant = new ManagerAssistant(viewModel, screeningManager, string.Empty, finishAfterError: false, startPageBackgroundWorking: false))
             {
                 if (upcoming != false)
                 {

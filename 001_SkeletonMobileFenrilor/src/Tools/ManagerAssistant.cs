@@ -19,7 +19,7 @@ namespace Skeleton.Mobile.Fenrilor.Tools
     /// </summary>
     internal class ManagerAssistant : AbsReportManagerAssistant<ErrorReportPage>
     {
-        public ManagerAssistant(IBackgroundPage page, IManager manager, string loadingText, bool startPageBackgroundWorking = true, bool finishAfterError = false, bool showDialogAfterError = true, bool showDialogAfterNetworkError = true)
+        public ManagerAssistant(IBackgroundPage page, IManager manager = null, string loadingText = "", bool startPageBackgroundWorking = true, bool finishAfterError = false, bool showDialogAfterError = true, bool showDialogAfterNetworkError = true)
             : base(page, manager, loadingText, startPageBackgroundWorking, finishAfterError, showDialogAfterError, showDialogAfterNetworkError)
         {
 

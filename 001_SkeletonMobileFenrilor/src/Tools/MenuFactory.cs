@@ -148,7 +148,7 @@ namespace Skeleton.Mobile.Fenrilor.Tools
                 case MenuItemType.HotelRoom:
                     return typeof(HotelStayListPage);
                 case MenuItemType.Users:
-                    return typeof(WhoIsHereListPage);
+                    return typeof(WhoIsHerePage);
                 case MenuItemType.Settings:
                     return typeof(SettingsPage);
                 case MenuItemType.USpace:

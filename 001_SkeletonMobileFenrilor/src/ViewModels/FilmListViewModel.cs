@@ -266,12 +266,12 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             List<Film> films;
             // Each manager call gets its own assistant scope; if a call fails the result stays
             // null and the callers treat the whole load as failed.
-            using (var assistant = new ManagerAssistant(this, favoriteManager, string.Empty, useProgressPopup: false))
+            using (var assistant = new ManagerAssistant(this, favoriteManager, string.Empty, startPageBackgroundWorking: false))
             {
                 films = await favoriteManager.GetFavoriteFilms();
             }
 
-            using (var assistant = new ManagerAssistant(this, favoriteManager, string.Empty, useProgressPopup: false))
+            using (var assistant = new ManagerAssistant(this, favoriteManager, string.Empty, startPageBackgroundWorking: false))
             {
                 packages = await favoriteManager.GetFavoriteFilmPackages();
             }
@@ -289,12 +289,12 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             FilmPackageManager filmPackageManager = new FilmPackageManager();
 
             List<Film> films;
-            using (var assistant = new ManagerAssistant(this, filmManager, string.Empty, useProgressPopup: false))
+            using (var assistant = new ManagerAssistant(this, filmManager, string.Empty, startPageBackgroundWorking: false))
             {
                 films = await filmManager.GetFilms();
             }
 
-            using (var assistant = new ManagerAssistant(this, filmPackageManager, string.Empty, useProgressPopup: false))
+            using (var assistant = new ManagerAssistant(this, filmPackageManager, string.Empty, startPageBackgroundWorking: false))
             {
                 packages = await filmPackageManager.GetFilmPacakges();
             }

@@ -58,7 +58,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
         protected override async Task<bool> LoadDataInternal()
         {
             FilterManager manager = new FilterManager();
-            using (var assistant = new ManagerAssistant(this, manager, string.Empty, useProgressPopup: false))
+            using (var assistant = new ManagerAssistant(this, manager, string.Empty, startPageBackgroundWorking: false))
                 this.Filters = await manager.GetFilters(this.groupType);
 
             // A null or empty filter list still counts as a successful load.

@@ -29,10 +29,8 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             await base.LoadDataInternal();
 
             HotelStayManager manager = new HotelStayManager();
-            // The assistant hides the error view and navigation indicator for this load and allows
-            // retries and forking.
-            using (new ManagerAssistant(this, manager, String.Empty, showErrorView: false, showNavigationIndicator: false,
-                checkForTryCount: true, allowFork: true))
+            // The assistant shows no error dialog and no busy indicator for this load.
+            using (new ManagerAssistant(this, manager, String.Empty, showDialogAfterError: false, startPageBackgroundWorking: false))
             {
                 // A null filter is passed, so the list holds all of the guest's stays.
                 List<HotelStay> transfers = await manager.GetHotelStays(null);

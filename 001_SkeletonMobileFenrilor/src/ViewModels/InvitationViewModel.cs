@@ -38,8 +38,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             await base.LoadDataInternal();
 
             InvitationManager manager = new InvitationManager();
-            using (new ManagerAssistant(this, manager, String.Empty, showErrorView: false, showNavigationIndicator: false,
-                checkForTryCount: true, allowFork: true))
+            using (new ManagerAssistant(this, manager, String.Empty, showDialogAfterError: false, startPageBackgroundWorking: false))
             {
                 model = await manager.GetInvitation();
                 // A missing invitation sets HtmlText to null, which marks the letter as empty.

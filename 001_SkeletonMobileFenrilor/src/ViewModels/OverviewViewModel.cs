@@ -496,7 +496,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
         void LoginCommand_Execute()
         {
             if (IsLoggedIn)
-                (Application.Current.MainPage as RootPage).GoToPage(new ProfilePage());
+                (Application.Current.MainPage as RootPage).GoToPage(new ProfilePage(), null);
             else
             {
                 if (IsLoginEnabled && IsEventiveLoginEnabled)

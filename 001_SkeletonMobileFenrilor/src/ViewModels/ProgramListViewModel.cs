@@ -160,9 +160,9 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             IsFavorites = isFavorites;
         }
 
-        public async Task RefreshData(bool needsToRefreshFavorites)
+        public async Task RefreshData(bool forceRefresh = false)
         {
-            if (IsFavorites && needsToRefreshFavorites)
+            if (IsFavorites && forceRefresh)
             {
                 // Only the favourites list is re-fetched; a full programme list keeps its items
                 // and only has overlaps and icons refreshed.

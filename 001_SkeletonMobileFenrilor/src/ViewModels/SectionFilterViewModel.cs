@@ -74,15 +74,15 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             {
                 if (value != null)
                 {
-                    // Only event and film groups navigate; any other group type does nothing
-                    // beyond the change notice.
+                    // Event groups open the public event list, film groups the film list.
                     switch (this.groupType)
                     {
                         case FilterGroupType.Event:
-                            FenrilorPage.SafeGoToPage(new PublicEventListPage(title: value.DisplayName, sectionIDs: value.Ids, filterName: "Filter - " + container.DisplayName));
+                            FenrilorPage.SafeGoToPage(new PublicEventListPage(value.DisplayName, value.Ids, "Filter - " + container.DisplayName));
                             break;
                         case FilterGroupType.Film:
-                            FenrilorPage.SafeGoToPage(new FilmListPage(title: value.DisplayName, sectionIDs: value.Ids, filterName: "Filter - " + container.DisplayName));
+                        case FilterGroupType.IndependentSectionStreaming:
+                            FenrilorPage.SafeGoToPage(new FilmListPage(value.DisplayName, value.Ids, "Filter - " + container.DisplayName));
                             break;
                         default:
                             break;

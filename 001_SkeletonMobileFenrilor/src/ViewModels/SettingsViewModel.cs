@@ -223,7 +223,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             this.SelectedTime = time != null ? time : this.Times[0];
 
             AllowedListManager manager = new AllowedListManager();
-            using (new ManagerAssistant(this, manager, string.Empty, false, false, autoCancelForDataUpdate: true, autoCancelForLanguageUpdate: true))
+            using (new ManagerAssistant(this, manager, string.Empty, false, false))
             {
                 List<MenuItemData> allowedTypes;
                 if (UserManager.Instance.IsLoggedIn)
@@ -255,7 +255,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
         private void SaveNotificationTimeId(int id)
         {
             SettingsManager settingsManager = SettingsManager.Instance;
-            using (new ManagerAssistant(this, settingsManager, string.Empty, false, false, autoCancelForDataUpdate: true, autoCancelForLanguageUpdate: true))
+            using (new ManagerAssistant(this, settingsManager, string.Empty, false, false))
             {
                 SettingsManager.Instance.SaveNotificationTimeId(id);
             }
@@ -268,7 +268,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
         private async void SavePushNotificationNews(bool value)
         {
             SettingsManager settingsManager = SettingsManager.Instance;
-            using (new ManagerAssistant(this, settingsManager, string.Empty, false, false, autoCancelForDataUpdate: true, autoCancelForLanguageUpdate: true))
+            using (new ManagerAssistant(this, settingsManager, string.Empty, false, false))
             {
                 SettingsManager.Instance.SavePushNotificationsNews(value);
 
@@ -293,7 +293,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             int result;
             // This wrapper passes true where the others pass false and shows the loading text. It
             // runs from the constructor, from LoadDataInternal and from the SelectedTime setter.
-            using (new ManagerAssistant(this, settingsManager, "Settings_Loading".LocalizeResx(), true, false, autoCancelForDataUpdate: true, autoCancelForLanguageUpdate: true))
+            using (new ManagerAssistant(this, settingsManager, "Settings_Loading".LocalizeResx(), true, false))
             {
                 result = settingsManager.LoadNotificationTimeId();
             }
@@ -307,7 +307,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
         private void SaveLanguage(Language language)
         {
             SettingsManager settingsManager = SettingsManager.Instance;
-            using (new ManagerAssistant(this, settingsManager, "Settings_Loading".LocalizeResx(), false, false, autoCancelForDataUpdate: true, autoCancelForLanguageUpdate: true))
+            using (new ManagerAssistant(this, settingsManager, "Settings_Loading".LocalizeResx(), false, false))
             {
                 settingsManager.SaveLanguage(language);
             }

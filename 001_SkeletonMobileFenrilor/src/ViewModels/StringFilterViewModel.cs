@@ -89,13 +89,13 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             {
                 if (value != null)
                 {
-                    // Group types other than these two open no page, but the change is still
-                    // raised.
+                    // Public event groups open the public event list, film groups the film list.
                     switch (groupType)
                     {
                         case FilterGroupType.PublicEvent:
                             FenrilorPage.SafeGoToPage(new PublicEventListPage(value.DisplayName, value.Ids, $"Filter - {container.DisplayName}"));
                             break;
+                        case FilterGroupType.Film:
                         case FilterGroupType.IndependentSectionStreaming:
                             FenrilorPage.SafeGoToPage(new FilmListPage(value.DisplayName, value.Ids, $"Filter - {container.DisplayName}"));
                             break;

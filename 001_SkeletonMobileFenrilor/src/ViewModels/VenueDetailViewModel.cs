@@ -135,7 +135,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
 			if (result)
 			{
 				ScreeningManager screeningManager = new ScreeningManager();
-				using (new ManagerAssistant(this, screeningManager, showBusyIndicator: false, showErrors: false))
+				using (new ManagerAssistant(this, screeningManager, startPageBackgroundWorking: false, showDialogAfterError: false))
 				{
 					await screeningManager.SaveMyProgramScreening(e.Screening, true);
 					e.RefreshIcon();

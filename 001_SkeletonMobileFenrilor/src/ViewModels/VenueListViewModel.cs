@@ -42,7 +42,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             await base.LoadDataInternal();
 
             VenueManager venuesManager = new VenueManager();
-            using (new ManagerAssistant(this, venuesManager, showBusyIndicator: false, showErrors: false))
+            using (new ManagerAssistant(this, venuesManager, startPageBackgroundWorking: false, showDialogAfterError: false))
             {
                 List<Venue> venues = await venuesManager.GetVenues(false);
                 Venues = await GetVenues(venues);

@@ -93,7 +93,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
         private async Task<bool> SendMessage()
         {
             WhoIsHereManager whoIsHereManager = new WhoIsHereManager();
-            using (new ManagerAssistant(this, whoIsHereManager, StringExtensions.LocalizeResx("WhoIsHereMessage_Sending"), showErrors: false))
+            using (new ManagerAssistant(this, whoIsHereManager, StringExtensions.LocalizeResx("WhoIsHereMessage_Sending"), showDialogAfterError: false))
             {
                 return await whoIsHereManager.SendNewMessage(personHere.Id, Subject, MessageText);
             }

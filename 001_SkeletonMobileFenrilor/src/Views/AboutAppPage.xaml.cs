@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Skeleton.Mobile.Fenrilor.Helpers;
 using Skeleton.Mobile.Fenrilor.ViewModels;
 using Skeleton.Mobile.Fenrilor.Views.Abstract;
 using Skeleton.Mobile.Fenrilor.Views.CustomViews;

@@ -17,11 +17,12 @@ namespace Skeleton.Mobile.Fenrilor.Views
         {
             InitializeComponent();
 
-            viewModel = new HotelStayDetailViewModel(model);
+            var hotelStayViewModel = new HotelStayDetailViewModel(model);
+            viewModel = hotelStayViewModel;
 
             BindingContext = viewModel;
 
-            Title = viewModel.HotelName;
+            Title = hotelStayViewModel.HotelName;
 
             // Hands the XAML note editor to the inherited editor field, which the base noted page
             // works with.
@@ -29,7 +30,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
 
             // The navigate button is added only when the view model allows navigation; otherwise
             // the toolbar stays empty.
-            if (viewModel.ShowNavigation)
+            if (hotelStayViewModel.ShowNavigation)
             {
                 ToolbarItem lToolItem = new ToolbarItem
                 {
@@ -38,7 +39,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
                 };
                 lToolItem.Clicked += (sender, e) =>
                 {
-                    viewModel.NavigateClick();
+                    hotelStayViewModel.NavigateClick();
                 };
 
                 ToolbarItems.Add(lToolItem);

@@ -1,3 +1,4 @@
+using Skeleton.Mobile.Fenrilor.ViewModels;
 using Skeleton.Mobile.Fenrilor.Views.Abstract;
 using Skeleton.Mobile.Framework.Controls.Forms.Inputs;
 using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;

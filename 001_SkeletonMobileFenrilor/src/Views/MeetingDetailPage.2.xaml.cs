@@ -1,5 +1,4 @@
 using Skeleton.Mobile.Fenrilor.Extensions;
-using Skeleton.Mobile.Fenrilor.Utilities;
 using Skeleton.Mobile.Fenrilor.Views.Abstract;
 using Skeleton.Mobile.Fenrilor.ViewModels;
 using Xamarin.Essentials;
@@ -8,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Skeleton.Mobile.Fenrilor.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MeetingDetailPage : NotedPage
     {
         public MeetingDetailPage()

@@ -2,6 +2,7 @@ using Skeleton.Mobile.Fenrilor.DataTemplateSelectors;
 using Skeleton.Mobile.Fenrilor.Extensions;
 using Skeleton.Mobile.Fenrilor.Views.Abstract;
 using Skeleton.Mobile.Framework.Controls.Forms.Inputs;
+using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -9,9 +10,10 @@ using Xamarin.Forms.Xaml;
 
 namespace Skeleton.Mobile.Fenrilor.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MyScheduleListPage : FenrilorPage
     {
+        private StackLayout BindableStackLayout;
+
         /// <summary>
         /// Resources is assigned before the selector is added so later lookups see the same
         /// dictionary.
@@ -104,6 +106,59 @@ namespace Skeleton.Mobile.Fenrilor.Views
 
             scrollView.Content = rootLayout;
             Content = scrollView;
+        }
+
+        /// <summary>
+        /// One day of the schedule: a header with the day that opens and closes the day's items,
+        /// drawn each by the template its type gets from the selector.
+        /// </summary>
+        private object LoadDataTemplate()
+        {
+            var nameLabel = new Label
+            {
+                Style = GetStaticResource<Style>("SectionTitleLabelStyle"),
+                Margin = new Thickness(GetStaticResource<double>("DefaultMarginValue"), GetStaticResource<double>("DefaultMarginHalfValue"))
+            };
+            nameLabel.SetBinding(Label.TextProperty, "Name");
+
+            var iconLabel = new IconLabel
+            {
+                Style = GetStaticResource<Style>("IconLabelStyle"),
+                TextColor = GetStaticResource<Color>("PrimaryTextColor"),
+                HorizontalOptions = LayoutOptions.EndAndExpand,
+                HorizontalTextAlignment = TextAlignment.End,
+                VerticalOptions = LayoutOptions.Center,
+                Margin = new Thickness(GetStaticResource<double>("DefaultMarginValue"), GetStaticResource<double>("DefaultMarginHalfValue"))
+            };
+            iconLabel.SetBinding(Label.TextProperty, "IconCode");
+
+            var header = new Grid
+            {
+                BackgroundColor = GetStaticResource<Color>("PrimaryColor"),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                HeightRequest = GetStaticResource<double>("ExpanderHeaderHeight")
+            };
+            header.Children.Add(nameLabel);
+            header.Children.Add(iconLabel);
+
+            var expander = new Expander
+            {
+                Header = header,
+                CollapseAnimationLength = 500,
+                ExpandAnimationLength = 500,
+                // The day's items: the group itself is the items source.
+                ContentTemplate = new DataTemplate(() =>
+                {
+                    var items = new StackLayout { VerticalOptions = LayoutOptions.FillAndExpand, Spacing = 0 };
+                    items.SetBinding(BindableLayout.ItemsSourceProperty, ".");
+                    BindableLayout.SetItemTemplateSelector(items, (DataTemplateSelector)Resources["newScheduleItemDataTemplateSelector"]);
+                    return items;
+                })
+            };
+            expander.SetBinding(Expander.IsExpandedProperty, "Expanded", BindingMode.TwoWay);
+            expander.SetBinding(Expander.CommandProperty, "ExpandCommand");
+
+            return expander;
         }
 
         /// <summary>

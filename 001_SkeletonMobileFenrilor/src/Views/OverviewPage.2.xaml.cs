@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Skeleton.Mobile.Fenrilor.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OverviewPage : FenrilorPage
     {
     }

@@ -7,9 +7,17 @@ using Xamarin.Forms.Xaml;
 
 namespace Skeleton.Mobile.Fenrilor.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class OverviewPage : FenrilorPage
 	{
+		/// <summary>
+		/// The bodies of the My schedule and Festival programme sections are built in code.
+		/// </summary>
+		private void InitExpanderTemplates()
+		{
+			MyProgramExpander.ContentTemplate = new DataTemplate(CreateOverviewTemplateContent);
+			FestivalProgramExpander.ContentTemplate = new DataTemplate(new br(this).LoadDataTemplate);
+		}
+
 		private View CreateOverviewTemplateContent()
 		{
 			var emptyScheduleLayout = new StackLayout

@@ -10,6 +10,16 @@ namespace Skeleton.Mobile.Fenrilor.Views
     {
         private sealed partial class br
         {
+            /// <summary>
+            /// The elements whose resources are searched before the application's: the page.
+            /// </summary>
+            private readonly object[] parentValues;
+
+            public br(OverviewPage page)
+            {
+                parentValues = new object[] { page };
+            }
+
             internal object LoadDataTemplate()
             {
                 var emptyLabel = new Label()

@@ -2,7 +2,6 @@ using System;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Skeleton.Mobile.Fenrilor.CustomControls;
 using Skeleton.Mobile.Fenrilor.ViewModels;
 using Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel;
 using Skeleton.Mobile.Fenrilor.Views.Abstract;
@@ -21,6 +20,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
 		{
 			initApp = true;
 			InitializeComponent();
+			InitExpanderTemplates();
 			viewModel = new OverviewViewModel();
 			BindingContext = viewModel;
 			SetBackgroundWorking(true);
@@ -30,6 +30,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
 		{
 			this.initApp = initApp;
 			InitializeComponent();
+			InitExpanderTemplates();
 			viewModel = new OverviewViewModel();
 			BindingContext = viewModel;
 		}

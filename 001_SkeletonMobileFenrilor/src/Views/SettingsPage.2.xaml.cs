@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Skeleton.Mobile.Fenrilor.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SettingsPage : Abstract.FenrilorPage
 	{
 		private ParallaxView MainParallax;

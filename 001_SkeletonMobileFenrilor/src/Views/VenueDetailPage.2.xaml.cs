@@ -7,9 +7,11 @@ using Xamarin.Forms.Xaml;
 
 namespace Skeleton.Mobile.Fenrilor.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VenueDetailPage : FenrilorPage
     {
+        private StackLayout HeaderLayout;
+        private StackLayout BindableStackLayout;
+
         public VenueDetailPage()
         {
             InitializeComponent();
@@ -71,11 +73,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
             };
             BindableStackLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("ItemsGroups"));
 
-            var itemsGroupTemplateLoader = new ItemsGroupTemplateLoader();
-            var itemsGroupTemplate = new DataTemplate(itemsGroupTemplateLoader.LoadDataTemplate);
-            itemsGroupTemplateLoader.parentValues = new object[] { itemsGroupTemplate, BindableStackLayout, contentLayout, scrollView, this };
-            itemsGroupTemplateLoader.root = this;
-            BindableLayout.SetItemTemplate(BindableStackLayout, itemsGroupTemplate);
+            BindableLayout.SetItemTemplate(BindableStackLayout, CreateSectionExpanderTemplate());
 
             contentLayout.Children.Add(BindableStackLayout);
 

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Skeleton.Mobile.Fenrilor.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VenueDetailPage : FenrilorPage
     {
         private DataTemplate CreateSectionExpanderTemplate()
@@ -71,7 +70,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
                 header.Children.Add(stateLayout);
                 expander.Header = header;
 
-                expander.ContentTemplate = CreateSectionContentTemplate();
+                expander.ContentTemplate = ProgramItemsTemplate;
                 return expander;
             });
         }

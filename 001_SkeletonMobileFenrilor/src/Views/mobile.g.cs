@@ -49,7 +49,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
             };
             favoriteToolbarItem.SetBinding(global::Xamarin.Forms.MenuItem.IconImageSourceProperty, "IsFavoriteActive", converter: (global::Xamarin.Forms.IValueConverter)global::Xamarin.Forms.Application.Current.Resources["FavoriteIconConverter"]);
             ToolbarItems.Add(favoriteToolbarItem);
-            global::System.Collections.Generic.List<global::Skeleton.Mobile.Fenrilor.Backend.Models.Filters.FilterGroup> filterGroups = await new global::Skeleton.Mobile.Fenrilor.Backend.Managers.FilterManager().GetFilters(global::Skeleton.Mobile.Fenrilor.Backend.Models.Filters.FilterGroupType.FilmFilter);
+            global::System.Collections.Generic.List<global::Skeleton.Mobile.Fenrilor.Backend.Models.Filters.IFilterContainer> filterGroups = await new global::Skeleton.Mobile.Fenrilor.Backend.Managers.FilterManager().GetFilters(global::Skeleton.Mobile.Fenrilor.Backend.Models.Filters.FilterGroupType.FilmFilter);
             if (filterGroups?.Count > 0)
             {
                 global::Xamarin.Forms.ToolbarItem settingsToolbarItem = new global::Xamarin.Forms.ToolbarItem

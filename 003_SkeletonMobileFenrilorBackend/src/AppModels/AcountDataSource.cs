@@ -4,5 +4,6 @@ namespace Skeleton.Mobile.Fenrilor.Backend.AppModels
     {
         CurrentXmlFile,
         LastXmlFile,
+        Online = CurrentXmlFile,
     }
 }

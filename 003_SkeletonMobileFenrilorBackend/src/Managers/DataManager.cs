@@ -9,8 +9,6 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
     using Skeleton.Mobile.Fenrilor.Backend.AppModels;
     using Skeleton.Mobile.Fenrilor.Backend.Configuration;
     using Skeleton.Mobile.Fenrilor.Backend.DataAccess.InternalStorage;
-    using Skeleton.Mobile.Fenrilor.Backend.DataAccess.WebService.ResultProcessors;
-    using Skeleton.Mobile.Fenrilor.Backend.DataAccess.WebService.Services;
     using Skeleton.Mobile.Fenrilor.Backend.Models;
     using Skeleton.Mobile.Framework.Data.Http;
     using Skeleton.Mobile.Framework.Device;

@@ -8,7 +8,6 @@ using Skeleton.Mobile.Framework.Device;
 using Skeleton.Mobile.Framework.Device.Files;
 using Skeleton.Mobile.Framework.Device.Picture;
 using Skeleton.Mobile.Framework.Error.Log;
-using Skeleton.Mobile.Framework.Tools.IO;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Framework.Data.Manager;
 
@@ -36,7 +35,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
         public const string SmallSize = "_small";
 
         //download photo
-        public async Task<byte[]> GetDocument(Document requiredDocument, DocumentSize size, CancellationToken cancellationToken)
+        public async Task<byte[]> GetDocument(Document requiredDocument, DocumentSize size, CancellationToken cancellationToken = default(CancellationToken))
         {
             try
             {

@@ -5,6 +5,12 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
         Small,
         Normal,
         Tiny,
-        Big
+        Big,
+        /// <summary>
+        /// As large as the display.
+        /// </summary>
+        HighResolution,
+        Middle = Normal,
+        Large = Big
     }
 }

@@ -47,6 +47,78 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 		}
 
 		/// <summary>
+		/// Gets the events from the current user: upcoming ones if <c>upcoming</c> is <c>true</c>,
+		/// past ones otherwise.
+		/// </summary>
+		public async Task<List<MyEvent>> GetEvents(bool upcoming)
+		{
+			return await GetMyEvents(upcoming);
+		}
+
+		/// <summary>
+		/// Categories of the public events, each with the number of events having it, sorted by name.
+		/// </summary>
+		public async Task<List<PublicEventCategory>> GetPublicEventCategories()
+		{
+			try
+			{
+				var data = (await DataManager.GetData()).PublicEvents;
+				return FilmManager.CountItems(data, x => x.Categories)
+					.Select(x => new PublicEventCategory { DisplayName = x.Key, ItemCount = x.Value }).ToList();
+			}
+			catch (Exception ex)
+			{
+				await HandleException(ex, true);
+				return null;
+			}
+		}
+
+		public async Task<List<PublicEventType>> GetPublicEventTypes()
+		{
+			try
+			{
+				var data = (await DataManager.GetData()).PublicEvents;
+				return FilmManager.CountItems(data, x => x.Types)
+					.Select(x => new PublicEventType { DisplayName = x.Key, ItemCount = x.Value }).ToList();
+			}
+			catch (Exception ex)
+			{
+				await HandleException(ex, true);
+				return null;
+			}
+		}
+
+		public async Task<List<PublicEventTag>> GetPublicEventTags()
+		{
+			try
+			{
+				var data = (await DataManager.GetData()).PublicEvents;
+				return FilmManager.CountItems(data, x => x.Tags)
+					.Select(x => new PublicEventTag { DisplayName = x.Key, ItemCount = x.Value }).ToList();
+			}
+			catch (Exception ex)
+			{
+				await HandleException(ex, true);
+				return null;
+			}
+		}
+
+		public async Task<List<VenueFilterItem>> GetPublicEventVenues()
+		{
+			try
+			{
+				var data = (await DataManager.GetData()).PublicEvents;
+				return FilmManager.CountItems(data, x => new[] { x.VenueModel?.DisplayName })
+					.Select(x => new VenueFilterItem { DisplayName = x.Key, ItemCount = x.Value }).ToList();
+			}
+			catch (Exception ex)
+			{
+				await HandleException(ex, true);
+				return null;
+			}
+		}
+
+		/// <summary>
 		/// Gets the public events.
 		/// </summary>
 		/// <param name="upcoming">If upcoming is <c>null</c> all events will be returned,

@@ -44,6 +44,68 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 				return null;
 			}
 		}
+
+		/// <summary>
+		/// Genres of the films, each with the number of films having it, sorted by name.
+		/// </summary>
+		public async Task<List<Genre>> GetFilmGenres()
+		{
+			try
+			{
+				var data = await DataManager.GetData();
+				return CountItems(data.Films, film => film.Genres)
+					.Select(x => new Genre { DisplayName = x.Key, ItemCount = x.Value }).ToList();
+			}
+			catch (Exception ex)
+			{
+				await this.HandleException(ex, true);
+				return null;
+			}
+		}
+
+		public async Task<List<Country>> GetFilmCountries()
+		{
+			try
+			{
+				var data = await DataManager.GetData();
+				return CountItems(data.Films, film => film.Countries)
+					.Select(x => new Country { DisplayName = x.Key, ItemCount = x.Value }).ToList();
+			}
+			catch (Exception ex)
+			{
+				await this.HandleException(ex, true);
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// Venues of the films' screenings, each with the number of films screened there.
+		/// </summary>
+		public async Task<List<VenueFilterItem>> GetFilmVenues()
+		{
+			try
+			{
+				var data = await DataManager.GetData();
+				return CountItems(data.Films, film => film.Screenings.Select(x => x.VenueModel?.DisplayName))
+					.Select(x => new VenueFilterItem { DisplayName = x.Key, ItemCount = x.Value }).ToList();
+			}
+			catch (Exception ex)
+			{
+				await this.HandleException(ex, true);
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// Counts each value once per item, leaving out empty values; sorted by value.
+		/// </summary>
+		internal static IEnumerable<KeyValuePair<string, int>> CountItems<T>(List<T> items, Func<T, IEnumerable<string>> values)
+		{
+			return items.SelectMany(item => (values(item) ?? Enumerable.Empty<string>()).Where(x => !string.IsNullOrEmpty(x)).Distinct())
+				.GroupBy(x => x)
+				.OrderBy(x => x.Key)
+				.Select(x => new KeyValuePair<string, int>(x.Key, x.Count()));
+		}
 		#endregion
 
 		#region Implementation of IFenrilorItemManager

@@ -20,7 +20,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 
 				var filterGroup = data.Filters.FirstOrDefault(f => f.Type == filterGroupType);
 
-				return filterGroup?.Items.ToList() ?? new List<IFilterContainer>();
+				return filterGroup?.Items.ToList<IFilterContainer>() ?? new List<IFilterContainer>();
 			}
 			catch (Exception ex)
 			{

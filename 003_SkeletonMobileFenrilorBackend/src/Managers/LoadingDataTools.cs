@@ -12,9 +12,9 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 {
 	internal static class LoadingDataTools
 	{
-		public static Configuration LoadConfiguration(XMLConfiguration configuration)
+		public static Models.Configuration LoadConfiguration(XMLConfiguration configuration)
 		{
-			Configuration result = new Configuration();
+			Models.Configuration result = new Models.Configuration();
 			result.AccreditationBarCodeType = configuration.AccreditationBarCodeType;
 			result.FestivalLink = configuration.FestivalLink;
 			result.FestivalName = configuration.FestivalName;
@@ -66,7 +66,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 			return result;
 		}
 
-		internal static List<Section> LoadSectionColors(Configuration configuration, List<Section> sections)
+		internal static List<Section> LoadSectionColors(Models.Configuration configuration, List<Section> sections)
 		{
 			foreach (Section section in sections)
 			{
@@ -87,7 +87,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 			return sections;
 		}
 
-		internal static List<Category> LoadCategoryColors(Configuration configuration, List<Category> filters)
+		internal static List<Category> LoadCategoryColors(Models.Configuration configuration, List<Category> filters)
 		{
 			foreach (Category filter in filters)
 			{

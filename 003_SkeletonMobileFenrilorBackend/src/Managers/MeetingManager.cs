@@ -1,6 +1,4 @@
-using Skeleton.Mobile.Fenrilor.Backend.DataManagers.Contracts;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
-using Skeleton.Mobile.Framework.Data.Data;
 using Skeleton.Mobile.Framework.Data.Manager;
 using System;
 using System.Collections.Generic;
@@ -16,7 +14,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
         {
             try
             {
-                var account = await this.DataManager.GetAccount();
+                var account = await DataManager.GetAccount();
 
                 // A null filter returns every meeting in ascending start order; true and false
                 // split the list at the current local time.

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Skeleton.Mobile.Fenrilor.Backend.Configuration;
-using Skeleton.Mobile.Fenrilor.Backend.Contracts;
 using Skeleton.Mobile.Fenrilor.Backend.DataAccess.WebService;
 using Skeleton.Mobile.Fenrilor.Backend.DataAccess.WebService.Models;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
@@ -15,7 +14,6 @@ using Skeleton.Mobile.Framework.Data.Manager;
 using Skeleton.Mobile.Framework.Device;
 using Skeleton.Mobile.Framework.Device.Files;
 using Skeleton.Mobile.Framework.Error.Log;
-using Skeleton.Mobile.Framework.Tools.Global;
 
 namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 {

@@ -1,8 +1,5 @@
 using Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database;
 using Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database.Models;
-using Skeleton.Mobile.Fenrilor.Backend.DataManagers;
-using Skeleton.Mobile.Fenrilor.Backend.DataManagers.Contracts;
-using Skeleton.Mobile.Fenrilor.Backend.DataManagers.Data;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Framework.Data.Manager;
 using System;

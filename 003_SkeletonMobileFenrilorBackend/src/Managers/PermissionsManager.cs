@@ -1,4 +1,3 @@
-using Skeleton.Mobile.Fenrilor.Backend.DataManagers.Contracts;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Framework.Data.Manager;
 using System;
@@ -13,7 +12,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
         {
             try
             {
-                var account = await this.DataManager.GetAccount();
+                var account = await DataManager.GetAccount();
                 // A missing Permissions object counts as no access, because null compared with
                 // true is false.
                 return account.Permissions?.Travels == true;
@@ -31,7 +30,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
         {
             try
             {
-                var account = await this.DataManager.GetAccount();
+                var account = await DataManager.GetAccount();
                 // Same rule as travels: only an explicit true grants access.
                 return account.Permissions?.Transfers == true;
             }

@@ -4,7 +4,6 @@ using Skeleton.Mobile.Fenrilor.Backend.Configuration;
 using Skeleton.Mobile.Fenrilor.Backend.DataAccess.AccountStorage;
 using Skeleton.Mobile.Fenrilor.Backend.DataAccess.FenrilorWebService;
 using Skeleton.Mobile.Fenrilor.Backend.DataAccess.WebService;
-using Skeleton.Mobile.Fenrilor.Backend.Interfaces;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Framework.Data.Manager;
 using Skeleton.Mobile.Framework.Data.Models.Exceptions;
@@ -165,7 +164,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
             try
             {
                 // Apple tokens are exchanged for a JWT before the password is requested.
-                if (loginData.CurrentServiceType == OAuthLoginResult.ServiceType.APPLE)
+                if (loginData.CurrentServiceType == OAuthLoginResult.ServiceType.Apple)
                 {
                     loginData.Token = await fenrilorRepository.GetJWToken(loginData.Token);
                 }
@@ -241,6 +240,14 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
         }
 
         /// <summary>
+        /// Registers the device again with a token the push service has renewed.
+        /// </summary>
+        public async Task RefreshDeviceRegistration(string token, CancellationToken cancellationToken)
+        {
+            await RegisterDevice(token, cancellationToken);
+        }
+
+        /// <summary>
         /// bez ohledu na předchozí stav se zařízení převaruje k aktuálnímu jazyku
         /// </summary>
         public async Task RegisterDevice(CancellationToken cancellationToken)
@@ -296,7 +303,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
                 language.Code, token, cancellationToken, oldToken);
             // The subscribe result is stored through OldPushTokenUploaded, and later registrations
             // read the old token from it.
-            await SecureStore.OldPushTokenUploaded(result);
+            SecureStore.OldPushTokenUploaded(result);
         }
 
         public async Task Logout()

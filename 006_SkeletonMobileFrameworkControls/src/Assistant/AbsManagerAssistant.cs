@@ -8,6 +8,7 @@ using Skeleton.Mobile.Framework.Data.Localization;
 using Skeleton.Mobile.Framework.Data.Manager;
 using Skeleton.Mobile.Framework.Data.Models;
 using Skeleton.Mobile.Framework.Data.Models.Exceptions;
+using Skeleton.Mobile.Framework.Data.WebRepositories.SkeletonWebService;
 using Skeleton.Mobile.Framework.Device;
 using Skeleton.Mobile.Framework.Tools.Text;
 
@@ -160,7 +161,7 @@ namespace Skeleton.Mobile.Framework.Controls.Assistant
         /// Texts are set before events are registered, so a handler running right away never shows
         /// null titles or messages.
         /// </summary>
-        public AbsManagerAssistant(IBackgroundPage page, IManager manager, string loadingText, bool startPageBackgroundWorking = true,
+        public AbsManagerAssistant(IBackgroundPage page, IManager manager = null, string loadingText = "", bool startPageBackgroundWorking = true,
             bool finishAfterError = false, bool showDialogAfterError = true, bool showDialogAfterNetworkError = true)
         {
             this.manager = manager;

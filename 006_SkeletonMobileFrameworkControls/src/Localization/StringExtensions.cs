@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using Skeleton.Mobile.Framework.Device;
-using Skeleton.Mobile.Framework.Tools.Localization;
 
 namespace Skeleton.Mobile.Framework.Controls.Localization
 {

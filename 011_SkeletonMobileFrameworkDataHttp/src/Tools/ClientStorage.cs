@@ -51,7 +51,7 @@ namespace Skeleton.Mobile.Framework.Data.Http.Tools
         {
             ErrorLog.Instance.StartAddRecord(ErrorTypes.Log, $"Timeout - {timeoutSec}", "New HTTP client instance", false);
 
-            client = new HttpClientNoCacheNoStore();
+            client = HttpClientStorage.MessageHandler == null ? new HttpClientNoCacheNoStore() : new HttpClientNoCacheNoStore(HttpClientStorage.MessageHandler);
             // Seconds only; 90 becomes 1:30. Zero or negative makes the Timeout setter throw, but
             // only after the log and the client swap have already happened.
             client.Timeout = new System.TimeSpan(0, 0, timeoutSec);

@@ -11,6 +11,18 @@ namespace Skeleton.Mobile.Framework.Data.Http.Tools
   /// </summary>
   internal class HttpClientNoCacheNoStore : HttpClient
   {
+    public HttpClientNoCacheNoStore()
+    {
+    }
+
+    /// <summary>
+    /// The handler is shared by the clients that replace each other, so a client leaves it undisposed.
+    /// </summary>
+    public HttpClientNoCacheNoStore(HttpMessageHandler handler)
+      : base(handler, false)
+    {
+    }
+
     public override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
     {
       if (this.DefaultRequestHeaders.CacheControl == null)

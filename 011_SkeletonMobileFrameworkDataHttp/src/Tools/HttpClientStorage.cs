@@ -1,5 +1,6 @@
 namespace Skeleton.Mobile.Framework.Data.Http.Tools
 {
+  using System.Net.Http;
   using System.Threading;
   using System.Threading.Tasks;
   using Skeleton.Mobile.Framework.Error.Log;
@@ -7,6 +8,29 @@ namespace Skeleton.Mobile.Framework.Data.Http.Tools
   public static class HttpClientStorage
   {
     private static SemaphoreSlim instanceSemaphore = new SemaphoreSlim(1);
+
+    private static HttpMessageHandler messageHandler;
+
+    /// <summary>
+    /// Handler that sends the requests of the shared client; null for the platform's default one.
+    /// </summary>
+    public static HttpMessageHandler MessageHandler
+    {
+      get
+      {
+        return messageHandler;
+      }
+      set
+      {
+        messageHandler = value;
+
+        // A client sends through the handler it was made with, so an existing one is replaced.
+        if (ClientStorage.Instance.HttpClient != null)
+        {
+          ClientStorage.Instance.CreateNewClient((int)ClientStorage.Instance.HttpClient.Timeout.TotalSeconds);
+        }
+      }
+    }
 
     public static async Task<SafetyHttpClient> GetSafetyHttpClient(int timeoutInSeconds = 0)
     {

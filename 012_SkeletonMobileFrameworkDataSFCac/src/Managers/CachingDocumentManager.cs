@@ -1,11 +1,8 @@
 using Skeleton.Mobile.Framework.Data.SF.Cache.Database;
 using Skeleton.Mobile.Framework.Data.SF.Cache.Database.Model;
 using Skeleton.Mobile.Framework.Data.SF.Contracts.Filters;
-using Skeleton.Mobile.Framework.Data.SF.Contracts.Filters.Base;
 using Skeleton.Mobile.Framework.Data.SF.Contracts.Models;
-using Skeleton.Mobile.Framework.Data.SF.Contracts.Models.Base;
 using Skeleton.Mobile.Framework.Data.SF.Managers;
-using Skeleton.Mobile.Framework.Data.SF.Models;
 using Skeleton.Mobile.Framework.Device;
 using Skeleton.Mobile.Framework.Device.Files;
 using Skeleton.Mobile.Framework.Error.Log;

@@ -294,7 +294,8 @@ namespace Skeleton.Mobile.Framework.Data.Soap.SoapWebRepository
             XmlRootAttribute root = new XmlRootAttribute
             {
                 ElementName = methodName + "Result",
-                IsNullable = true,
+                // XmlSerializer refuses a nullable root for a value type such as int.
+                IsNullable = !typeof(T).IsValueType,
                 Namespace = XmlNamespace
             };
             XmlSerializer serializer = new XmlSerializer(typeof(T), root);

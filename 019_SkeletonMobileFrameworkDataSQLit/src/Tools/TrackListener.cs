@@ -35,6 +35,7 @@ namespace Skeleton.Mobile.Framework.Data.SQLitePCL.Tools
 
     public void RegisterConnection(SQLiteConnection connection)
     {
+      connection.TableChanged += Connection_TableChanged;
     }
 
     public void UnregisterConnection(SQLiteConnection connection)

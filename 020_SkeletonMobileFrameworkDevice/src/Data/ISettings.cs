@@ -34,6 +34,23 @@ namespace Skeleton.Mobile.Framework.Device.Data
         public abstract void ClearSettings();
 
         /// <summary>
+        /// Gets a variable through the typed overload that fits T.
+        /// </summary>
+        public T GetVariable<T>(string key, T defaultValue)
+        {
+            switch ((object)defaultValue)
+            {
+                case bool boolValue: return (T)(object)GetVariable(key, boolValue);
+                case int intValue: return (T)(object)GetVariable(key, intValue);
+                case long longValue: return (T)(object)GetVariable(key, longValue);
+                case float floatValue: return (T)(object)GetVariable(key, floatValue);
+                case decimal decimalValue: return (T)(object)GetVariable(key, decimalValue);
+                case DateTime dateValue: return (T)(object)GetVariable(key, dateValue);
+                default: return (T)(object)GetVariable(key, (string)(object)defaultValue);
+            }
+        }
+
+        /// <summary>
         /// Sets value of variable type DateTime stored as formatted string
         /// Hint: use GetVariable(string key, DateTime defaut);
         /// </summary>

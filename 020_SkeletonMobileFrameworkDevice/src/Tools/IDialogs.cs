@@ -51,14 +51,15 @@ namespace Skeleton.Mobile.Framework.Device.Tools
 	}
 
     /// <summary>
-    /// Unknown is the default value, used before any button has been reported.
+    /// Unknown is the default value, used before any button has been reported. Positive, Negative
+    /// and Cancel name the button that closed the dialog; Cancel also when it was closed without one.
     /// </summary>
     public enum DialogResult
     {
         Unknown,
-        Accepted,
-        Dismissed,
-        Canceled
+        Positive,
+        Negative,
+        Cancel
     }
 
 }

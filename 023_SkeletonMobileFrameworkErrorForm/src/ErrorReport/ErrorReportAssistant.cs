@@ -4,11 +4,9 @@ using Skeleton.Mobile.Framework.Data.SF.ErrorReport;
 using Skeleton.Mobile.Framework.Data.SF.ErrorReport.Models;
 using Skeleton.Mobile.Framework.Error.Forms.ErrorReport;
 using Skeleton.Mobile.Framework.Error.Log;
-using Skeleton.Mobile.Framework.Error.Resources;
 using Skeleton.Mobile.Framework.Device;
 using System;
 using Skeleton.Mobile.Framework.Controls.Dialogs;
-using Skeleton.Mobile.Framework.Controls.Page.Background;
 using Xamarin.Forms;
 
 namespace Skeleton.Mobile.Framework.Error.Forms.ErrorReport

@@ -10,7 +10,6 @@ using Skeleton.Mobile.Framework.Data.Configuration;
 using Skeleton.Mobile.Framework.Device;
 using System.Threading.Tasks;
 using System.Threading;
-using Skeleton.Mobile.Framework.Data.Tools;
 using Skeleton.Mobile.Framework.Controls.Dialogs;
 
 namespace Skeleton.Mobile.Framework.Error.Forms.ErrorReport
@@ -302,17 +301,18 @@ namespace Skeleton.Mobile.Framework.Error.Forms.ErrorReport
 
                 Device.Device.Instance.Settings.SetVariable(email, ErrorReportViewModel.UserEmailKey);
 
-                // Only Ok and InvalidInput lead to a message; any other result leaves the page
-                // open with no notice.
+                // Success closes the page after its message; NotSaved and UploadError tell the user
+                // that the report was not sent and leave the page open.
                 switch (result)
                 {
-                    case ReportResult.Ok:
+                    case ReportResult.Success:
 
                         // The page is popped only after the user closes the success alert, and
                         // both steps run on the main thread.
                         Xamarin.Forms.Device.BeginInvokeOnMainThread(async () => await Application.Current.MainPage.DisplayAlert(ReportSuccessfullySendedTitle, ReportSuccessfullySendedMessage, "Ok").ContinueWith((task) => Xamarin.Forms.Device.BeginInvokeOnMainThread(async () => await staticNavigationPage.PopAsync())));
                         break;
-                    case ReportResult.InvalidInput:
+                    case ReportResult.NotSaved:
+                    case ReportResult.UploadError:
                         Device.Device.Instance.Dialogs.ShowDialog(ReportUnsuccessfullySendedTitle, ReportUnsuccessfullySendedMessage);
                         break;
                 }

@@ -5,11 +5,8 @@ using Skeleton.Mobile.Framework.Data.Manager;
 using Skeleton.Mobile.Framework.Data.SF.ErrorReport;
 using Skeleton.Mobile.Framework.Error.Forms.ErrorReport;
 using Skeleton.Mobile.Framework.Error.Log;
-using Skeleton.Mobile.Framework.Error.Resources;
 using Skeleton.Mobile.Framework.Device;
 using System;
-using Skeleton.Mobile.Framework.Data.Tools;
-using Skeleton.Mobile.Framework.Controls.Validation;
 using Xamarin.Forms;
 
 namespace Skeleton.Mobile.Framework.Error.Forms.Tools
@@ -22,7 +19,7 @@ namespace Skeleton.Mobile.Framework.Error.Forms.Tools
     {
         protected abstract INavigation Navigation { get; }
 
-        public AbsReportManagerAssistant(Skeleton.Mobile.Framework.Controls.Assistant.IBackgroundPage page, Skeleton.Mobile.Framework.Data.Manager.IManager manager, string loadingText, bool startPageBackgroundWorking = true, bool finishAfterError = false, bool showDialogAfterError = true, bool showDialogAfterNetworkError = true) : base(page, manager, loadingText, startPageBackgroundWorking, finishAfterError, showDialogAfterError, showDialogAfterNetworkError)
+        public AbsReportManagerAssistant(Skeleton.Mobile.Framework.Controls.Assistant.IBackgroundPage page, Skeleton.Mobile.Framework.Data.Manager.IManager manager = null, string loadingText = "", bool startPageBackgroundWorking = true, bool finishAfterError = false, bool showDialogAfterError = true, bool showDialogAfterNetworkError = true) : base(page, manager, loadingText, startPageBackgroundWorking, finishAfterError, showDialogAfterError, showDialogAfterNetworkError)
         {
         }
 

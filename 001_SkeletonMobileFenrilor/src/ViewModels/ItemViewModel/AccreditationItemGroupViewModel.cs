@@ -77,6 +77,14 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
         public bool ShowAccreditationBarCode { get; set; }
 
         /// <summary>
+        /// Plain-text forms of the rows the accreditation list shows.
+        /// </summary>
+        public Badge Badge => model;
+        public string Stage => StageFormatted.ToString();
+        public string Validity => ValidityFormatted?.ToString();
+        public string Barcode => model.Barcode;
+
+        /// <summary>
         /// A new FormattedString is built on each read, so bindings never share span instances.
         /// </summary>
         public FormattedString StageFormatted => new FormattedString

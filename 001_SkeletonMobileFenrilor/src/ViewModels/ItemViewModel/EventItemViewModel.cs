@@ -167,7 +167,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
             {
                 EventManager manager = new EventManager();
 
-                using (new ManagerAssistant(this, manager, showAlert: false))
+                using (new ManagerAssistant(this, manager, showDialogAfterError: false))
                 {
                     await manager.SaveMySchedulePublicEvent(model as PublicEvent, true);
                     RefreshIcon();
@@ -196,7 +196,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
             {
                 EventManager manager = new EventManager();
 
-                using (new ManagerAssistant(this, manager, showAlert: false))
+                using (new ManagerAssistant(this, manager, showDialogAfterError: false))
                 {
                     await manager.RemoveIsBoughtFromPublicEvent((PublicEvent)model);
                 }

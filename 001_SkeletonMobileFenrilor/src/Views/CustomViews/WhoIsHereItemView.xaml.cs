@@ -1,7 +1,3 @@
-using Skeleton.Mobile.Framework.Controls.Forms.ControlExtensions;
-
-
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

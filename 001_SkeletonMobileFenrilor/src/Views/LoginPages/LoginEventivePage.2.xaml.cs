@@ -5,11 +5,15 @@ using Skeleton.Mobile.Framework.Controls.Forms.Inputs;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
+using Entry = Xamarin.Forms.Entry;
 
 namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
 {
     public partial class LoginEventivePage : FenrilorPage
     {
+        private Entry userNameEntry;
+        private Entry passwordEntry;
+
         /// <summary>
         /// Builds the page in code; every resource key must exist in Application resources, since
         /// each lookup casts and would throw if missing.

@@ -36,5 +36,15 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
                     .MultiplyAlpha(0.5);
             
         }
+
+        /// <summary>
+        /// The login state is read on every appearance, e.g. after signing in through the
+        /// Fenrilor account on a pushed page.
+        /// </summary>
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            await this.viewModel.LoadData();
+        }
     }
 }

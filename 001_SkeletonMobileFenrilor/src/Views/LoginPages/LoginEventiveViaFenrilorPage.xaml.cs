@@ -120,7 +120,6 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
 
                     loginResult = await (BindingContext as LoginEventiveViaFenrilorViewModel).FenrilorLogin(uri.Query);
                     await AfterLogout();
-                    await AfterLogout();
                 }
                 else if (uri.LocalPath.Contains("auth"))
                 {

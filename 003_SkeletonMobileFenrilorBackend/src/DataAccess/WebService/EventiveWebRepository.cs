@@ -9,6 +9,7 @@ using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Framework.Data.Models;
 using Skeleton.Mobile.Framework.Data.Models.Exceptions;
 using Skeleton.Mobile.Framework.Data.Rest.RestWebRepository;
+using Skeleton.Mobile.Framework.Data.WebRepositories.SkeletonWebService;
 using Skeleton.Mobile.Framework.Error.Log;
 using Skeleton.Mobile.Framework.Tools.Guid;
 

@@ -23,7 +23,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.DataAccess.WebService
         /// <param name="loginData">The login data.</param>
         /// <param name="language">The language.</param>
         /// <returns></returns>
-        public async Task<Account> GetSkeletonPassword(OAuthLoginResult loginData, Language language)
+        public async Task<Models.Account> GetSkeletonPassword(OAuthLoginResult loginData, Language language)
         {
             string festivalKey = BackendConfigurationFactory.FestivalKey;
             string methodName = "festivalskeletonverify";
@@ -34,7 +34,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.DataAccess.WebService
 
             // Unlike the other calls, this goes through SendSkeletonGetRequest, and its token is
             // inserted into the query unescaped.
-            var ret = await SendSkeletonGetRequest<Account>(methodName,
+            var ret = await SendSkeletonGetRequest<Models.Account>(methodName,
                                                             $"?CurrentServiceType={loginData.CurrentServiceType}&Token={loginData.Token}&Key={festivalKey}&Lang={language.Code}");
 
             // A null Account makes ToString() throw here.

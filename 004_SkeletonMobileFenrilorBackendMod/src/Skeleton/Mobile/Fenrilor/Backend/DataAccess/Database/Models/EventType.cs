@@ -1,4 +1,4 @@
-namespace Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database.Models
+namespace Skeleton.Mobile.Fenrilor.Backend.Models
 {
     public enum EventType
     {
@@ -7,6 +7,9 @@ namespace Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database.Models
         /// </summary>
         Film,
         FilmPackage,
-        Event
+        Event,
+        PublicEvent = Event,
+        Package = FilmPackage,
+        FilmScreeningEvent = FilmPackage
     }
 }

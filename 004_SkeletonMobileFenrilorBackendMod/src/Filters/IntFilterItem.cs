@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace Skeleton.Mobile.Fenrilor.Backend.Models.Filters
+{
+    public class IntFilterItem
+    {
+        public int Id { get; set; }
+        public string DisplayName { get; set; }
+        public List<int> Ids { get; set; }
+        public int ItemCount { get; set; }
+    }
+}

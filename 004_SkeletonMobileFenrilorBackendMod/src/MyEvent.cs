@@ -1,0 +1,9 @@
+namespace Skeleton.Mobile.Fenrilor.Backend.Models
+{
+    /// <summary>
+    /// The user's own event, as listed in the account data.
+    /// </summary>
+    public class MyEvent : Event
+    {
+    }
+}

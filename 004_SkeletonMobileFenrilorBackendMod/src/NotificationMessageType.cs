@@ -1,0 +1,8 @@
+namespace Skeleton.Mobile.Fenrilor.Backend.Models
+{
+    public enum NotificationMessageType
+    {
+        EventReminder,
+        News
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Skeleton.Mobile.Framework.Controls.Forms.Inputs
+{
+    /// <summary>
+    /// Picker of the framework's apps.
+    /// </summary>
+    public class SkeletonPicker : Picker
+    {
+    }
+}
