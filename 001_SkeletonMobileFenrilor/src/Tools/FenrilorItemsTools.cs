@@ -10,8 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 
 namespace Skeleton.Mobile.Fenrilor.Tools
@@ -239,8 +237,8 @@ namespace Skeleton.Mobile.Fenrilor.Tools
                         // Each travel adds two rows, one for the inbound leg and one for the
                         // outbound leg, and both carry the same tr.Id. For example, 3 upcoming
                         // travels give 6 rows.
-                        all.Add(new TravelItemViewModel(tr.Inbound, tr.Id, upcoming: true, isInEvent: true));
-                        all.Add(new TravelItemViewModel(tr.Outbound, tr.Id, upcoming: true, isInEvent: true));
+                        all.Add(new TravelItemViewModel(tr.Inbound, tr.Id, isUpcoming: true, isInMixedSchedule: true));
+                        all.Add(new TravelItemViewModel(tr.Outbound, tr.Id, isUpcoming: true, isInMixedSchedule: true));
                     }
                 }
 
@@ -249,8 +247,8 @@ namespace Skeleton.Mobile.Fenrilor.Tools
                 {
                     foreach (var tr in momentOfPerceptionTravels)
                     {
-                        all.Add(new TravelItemViewModel(tr.Inbound, tr.Id, upcoming: false, isInEvent: true));
-                        all.Add(new TravelItemViewModel(tr.Outbound, tr.Id, upcoming: false, isInEvent: true));
+                        all.Add(new TravelItemViewModel(tr.Inbound, tr.Id, isUpcoming: false, isInMixedSchedule: true));
+                        all.Add(new TravelItemViewModel(tr.Outbound, tr.Id, isUpcoming: false, isInMixedSchedule: true));
                     }
                 }
             }
@@ -265,14 +263,14 @@ namespace Skeleton.Mobile.Fenrilor.Tools
                 if (upcomingTransfers != null)
                 {
                     foreach (var t in upcomingTransfers)
-                        all.Add(new TransferItemViewModel(t, upcoming: true, isInEvent: true));
+                        all.Add(new TransferItemViewModel(t, isUpcoming: true, isInMixedSchedule: true));
                 }
 
                 var momentOfPerceptionTransfers = await travelManager.GetTransfers(false);
                 if (momentOfPerceptionTransfers != null)
                 {
                     foreach (var t in momentOfPerceptionTransfers)
-                        all.Add(new TransferItemViewModel(t, upcoming: false, isInEvent: true));
+                        all.Add(new TransferItemViewModel(t, isUpcoming: false, isInMixedSchedule: true));
                 }
             }
 
@@ -284,14 +282,14 @@ namespace Skeleton.Mobile.Fenrilor.Tools
                 if (upcomingStays != null)
                 {
                     foreach (var s in upcomingStays)
-                        all.Add(new HotelStayItemViewModel(s, upcoming: true, isInEvent: true));
+                        all.Add(new HotelStayItemViewModel(s, isUpcoming: true, isInMixedSchedule: true));
                 }
 
                 var momentOfPerceptionStays = await hotelStayManager.GetHotelStays(false);
                 if (momentOfPerceptionStays != null)
                 {
                     foreach (var s in momentOfPerceptionStays)
-                        all.Add(new HotelStayItemViewModel(s, upcoming: false, isInEvent: true));
+                        all.Add(new HotelStayItemViewModel(s, isUpcoming: false, isInMixedSchedule: true));
                 }
             }
 
@@ -331,7 +329,7 @@ namespace Skeleton.Mobile.Fenrilor.Tools
                 if (upcomingMeetings != null)
                 {
                     foreach (var m in upcomingMeetings)
-                        all.Add(new MeetingItemViewModel(m, upcoming: true, isInEvent: true));
+                        all.Add(new MeetingItemViewModel(m, isUpcoming: true, isInMixedSchedule: true));
                 }
 
                 //Past
@@ -339,7 +337,7 @@ namespace Skeleton.Mobile.Fenrilor.Tools
                 if (pastMeetings != null)
                 {
                     foreach (var m in pastMeetings)
-                        all.Add(new MeetingItemViewModel(m, upcoming: false, isInEvent: true));
+                        all.Add(new MeetingItemViewModel(m, isUpcoming: false, isInMixedSchedule: true));
                 }
             }
 

@@ -2,8 +2,6 @@ using Skeleton.Mobile.Framework.Error.Forms.Tools;
 using Skeleton.Mobile.Framework.Tools;
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
-using Skeleton.Mobile.Fenrilor.Backend.Strings;
-using Skeleton.Mobile.Fenrilor.CustomPages;
 using Skeleton.Mobile.Fenrilor.Models;
 using Skeleton.Mobile.Fenrilor.Views;
 using Skeleton.Mobile.Framework.Controls.Assistant;

@@ -4,7 +4,7 @@ using Skeleton.Mobile.Fenrilor.DependencyServices;
 using Skeleton.Mobile.Fenrilor.Tools.Notifications;
 using Skeleton.Mobile.Fenrilor.ViewModels.Interfaces;
 using Skeleton.Mobile.Fenrilor.Views.Interfaces;
-using Skeleton.Mobile.Fenrilor.Views.RootPage;
+using static Skeleton.Mobile.Fenrilor.Views.RootPage;
 
 namespace Skeleton.Mobile.Fenrilor.Tools
 {

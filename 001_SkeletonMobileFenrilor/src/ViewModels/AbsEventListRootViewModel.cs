@@ -48,7 +48,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
 
                     foreach (var item in outputUpcoming)
                     {
-                        upcomingIVM.Add(await EventItemViewModel.CreateEventItemViewModel(item));
+                        upcomingIVM.Add(await EventItemViewModel.CreateEventItemViewModel(item, true));
                     }
 
                     // Groups by the start's Date only, so two events on the same day share a
@@ -69,8 +69,8 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
 
                     foreach (var item in outputPast)
                     {
-                        // Past items are created with the second argument false, unlike upcoming
-                        // ones, which use the default.
+                        // Past items are created with the second argument false, upcoming ones with
+                        // true.
                         upcomingIVM.Add(await EventItemViewModel.CreateEventItemViewModel(item, false));
                     }
 

@@ -215,6 +215,24 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
 
         public bool IsInMixedSchedule { get; }
 
+        private bool couldOverlap;
+
+        public bool CouldOverlap
+        {
+            get => couldOverlap;
+            set
+            {
+                couldOverlap = value;
+                OnPropertyChanged(nameof(CouldOverlap));
+                OnPropertyChanged(nameof(IsOverlapping));
+            }
+        }
+
+        /// <summary>
+        /// Only an event in the schedule can clash with it.
+        /// </summary>
+        public bool IsOverlapping => IsInMySchedule && CouldOverlap;
+
         public bool IsInMySchedule
         {
             get { return this.model.IsInMySchedule; }

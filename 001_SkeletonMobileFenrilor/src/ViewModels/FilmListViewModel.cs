@@ -4,6 +4,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
     using Backend.Models;
     using Backend.Models.Filters;
     using DependencyServices;
+    using Extensions;
     using Framework.Controls.Forms.ViewModels;
     using Framework.Tools.Collections;
     using System.Collections.Generic;
@@ -15,7 +16,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
     using Xamarin.Forms;
     using Views;
     using Views.Abstract;
-    using Views.RootPage;
+    using static Views.RootPage;
     using ViewModels.ItemViewModel;
     using Framework.Controls.Forms.Tools;
 

@@ -60,8 +60,8 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             {
                 foreach (HotelStay transfer in transfers)
                 {
-                    // Every item gets a share button in this list.
-                    HotelStayItemViewModel itemModel = new HotelStayItemViewModel(transfer, showShareButton: true);
+                    // As in the manager, a stay is upcoming until its check-in.
+                    HotelStayItemViewModel itemModel = new HotelStayItemViewModel(transfer, transfer.CheckIn >= DateTime.Now);
                     items.Add(itemModel);
                 }
             }

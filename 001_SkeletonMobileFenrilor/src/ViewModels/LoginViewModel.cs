@@ -24,7 +24,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             // them, before any SDK is called.
             if (!BackendConfigurationFactory.IsSocialNetworkLoginEnabled)
             {
-                Device.Instance.Dialogs.ShowDialog("Login_SocialNetworkLoginDisabledTitle".LocalizeResx(), "Login_SocialNetworkLoginDisabledMessage".LocalizeResx(), false);
+                Device.Instance.Dialogs.ShowDialog("Login_SocialNetworkLoginDisabledTitle".LocalizeResx(), "Login_SocialNetworkLoginDisabledMessage".LocalizeResx(), isSingleton: false);
 
                 return false;
             }
@@ -43,9 +43,9 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
 
                 await Task.Delay(250);
 
-                // The third argument is true for both social logins and false for the organiser
+                // The last argument is true for both social logins and false for the organiser
                 // login.
-                var loginSuccess = await LoginAssistant.Login(loginData, this, true);
+                var loginSuccess = await LoginAssistant.Login(loginData, this, "Facebook", true);
                 // Logs out of the Facebook SDK session once the backend login finishes, whether it
                 // succeeded or failed, so the next attempt starts a fresh session.
                 fb.Logout();
@@ -54,7 +54,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             }
             else
             {
-                Device.Instance.Dialogs.ShowDialog("Login_FacebookErrorTitle".LocalizeResx(), "Login_FacebookErrorMessage".LocalizeResx(), false);
+                Device.Instance.Dialogs.ShowDialog("Login_FacebookErrorTitle".LocalizeResx(), "Login_FacebookErrorMessage".LocalizeResx(), isSingleton: false);
 
                 // Only the success flag, the error and the Id go into the log, never the token.
                 await ErrorLog.Instance.AddRecord(ErrorTypes.AppError, string.Format("Facebook login failed - {0}, {1}, {2}", result.Success, result.Error, result.Id), false);
@@ -67,7 +67,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
         {
             if (!BackendConfigurationFactory.IsSocialNetworkLoginEnabled)
             {
-                Device.Instance.Dialogs.ShowDialog("Login_SocialNetworkLoginDisabledTitle".LocalizeResx(), "Login_SocialNetworkLoginDisabledMessage".LocalizeResx(), false);
+                Device.Instance.Dialogs.ShowDialog("Login_SocialNetworkLoginDisabledTitle".LocalizeResx(), "Login_SocialNetworkLoginDisabledMessage".LocalizeResx(), isSingleton: false);
 
                 return false;
             }
@@ -77,14 +77,14 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             var result = await google.Login();
             if (result.Success && !string.IsNullOrEmpty(result.AuthToken))
             {
-                bool loginSuccess = await LoginAssistant.Login(new OAuthLoginResult() { CurrentServiceType = OAuthLoginResult.ServiceType.Google, Token = result.AuthToken }, this, true);
+                bool loginSuccess = await LoginAssistant.Login(new OAuthLoginResult() { CurrentServiceType = OAuthLoginResult.ServiceType.Google, Token = result.AuthToken }, this, "Google", true);
                 await google.Logout();
 
                 return loginSuccess;
             }
             else
             {
-                Device.Instance.Dialogs.ShowDialog("Login_GoogleErrorTitle".LocalizeResx(), "Login_GoogleErrorMessage".LocalizeResx(), false);
+                Device.Instance.Dialogs.ShowDialog("Login_GoogleErrorTitle".LocalizeResx(), "Login_GoogleErrorMessage".LocalizeResx(), isSingleton: false);
 
                 // Only whether a token was present is logged, not the token itself.
                 await ErrorLog.Instance.AddRecord(ErrorTypes.AppError, string.Format("Google login failed - {0}, {1}, {2}", result.Success, result.Error, !string.IsNullOrEmpty(result.AuthToken)), false);
@@ -104,7 +104,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             loginData.CurrentServiceType = OAuthLoginResult.ServiceType.Fenrilor;
             loginData.Token = uri.Get("code");
 
-            return await LoginAssistant.Login(loginData, this, false);
+            return await LoginAssistant.Login(loginData, this, "Fenrilor", false);
         }
     }
 }

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
-using Skeleton.Mobile.Fenrilor.Engine;
 using Skeleton.Mobile.Fenrilor.Tools;
-using Skeleton.Mobile.Fenrilor.ViewModels.CellModel;
 using Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel;
 using Skeleton.Mobile.Framework.Controls.Forms.Tools;
 using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;

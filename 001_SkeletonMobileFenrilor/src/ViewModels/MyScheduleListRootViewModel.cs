@@ -9,7 +9,6 @@ using Skeleton.Mobile.Fenrilor.Tools;
 using Skeleton.Mobile.Fenrilor.ViewModels.Interfaces;
 using Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel;
 using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;
-using Skeleton.Mobile.Framework.Device;
 using Skeleton.Mobile.Framework.Device.Tools;
 using Skeleton.Mobile.Framework.Error.Log;
 using Xamarin.Forms;
@@ -201,7 +200,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
                         item.Screening.VenueModel.Address?.City
                     }.Where(x => !string.IsNullOrEmpty(x)));
 
-                var result = await Device.Instance.Dialogs.ShowDialog("Venue_NavigateTitle".LocalizeResx(),
+                var result = await Framework.Device.Device.Instance.Dialogs.ShowDialog("Venue_NavigateTitle".LocalizeResx(),
                     "Venue_NavigateToVenue".LocalizeResx(),
                     "Yes".LocalizeResx(), "No".LocalizeResx());
 

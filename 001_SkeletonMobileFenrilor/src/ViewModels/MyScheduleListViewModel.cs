@@ -6,7 +6,6 @@ using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;
 using Xamarin.Forms;
 using Skeleton.Mobile.Fenrilor.ViewModels.Interfaces;
 using Skeleton.Mobile.Fenrilor.Views;
-using Skeleton.Mobile.Framework.Controls.Forms.Models;
 using Skeleton.Mobile.Framework.Error;
 using Skeleton.Mobile.Fenrilor.Models;
 using Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel;

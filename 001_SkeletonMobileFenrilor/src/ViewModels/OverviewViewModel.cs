@@ -1,10 +1,8 @@
 using Skeleton.Mobile.Fenrilor.Backend.Configuration;
-using Skeleton.Mobile.Fenrilor.Backend.Log.Helpers;
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Fenrilor.ViewModels.Interfaces;
 using Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel;
-using Skeleton.Mobile.Fenrilor.ViewModels.MasterViewModel;
 using Skeleton.Mobile.Fenrilor.Views;
 using Skeleton.Mobile.Framework.Tools;
 using Skeleton.Mobile.Fenrilor.Tools;
@@ -21,7 +19,6 @@ using System.Windows.Input;
 using Skeleton.Mobile.Framework.Data.Models;
 using Skeleton.Mobile.Fenrilor.Extensions;
 using Skeleton.Mobile.Framework.Tools.Collections;
-using Skeleton.Mobile.Fenrilor.Backend.Rest.Exceptions;
 using Skeleton.Mobile.Framework.Error.Log;
 using System.IO;
 

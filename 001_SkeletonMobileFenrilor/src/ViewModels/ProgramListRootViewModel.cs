@@ -1,4 +1,3 @@
-using Skeleton.Mobile.Fenrilor.Backend.Helpers;
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Fenrilor.Extensions;

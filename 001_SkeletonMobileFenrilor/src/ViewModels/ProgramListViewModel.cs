@@ -199,7 +199,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             // run.
             await Task.Yield();
             await AccountPermissionsAssistant.RefreshAccountScreenings();
-            var items = await FenrilorItemsTools.GetFestivalProgramItemsList(this, IsFavorites, isUpcoming: IsUpcoming);
+            var items = await FenrilorItemsTools.GetFestivalProgramItemsList(this, IsFavorites, upcoming: IsUpcoming);
             var groups = items.OrderBy(x => x.OrderDate)
                                              .GroupBy(x => x.OrderDate.Date)
                                              .ToList();

@@ -1,7 +1,6 @@
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Fenrilor.Controls.ScheduleTable;
-using Skeleton.Mobile.Fenrilor.Helpers;
 using Skeleton.Mobile.Fenrilor.Models.ScheduleTable;
 using Skeleton.Mobile.Fenrilor.Tools;
 using Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel;

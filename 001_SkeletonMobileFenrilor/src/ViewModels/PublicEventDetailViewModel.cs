@@ -15,7 +15,7 @@ using Skeleton.Mobile.Fenrilor.Tools;
 using Skeleton.Mobile.Fenrilor.Tools.Notifications;
 using Skeleton.Mobile.Fenrilor.ViewModels.Interfaces;
 using Skeleton.Mobile.Fenrilor.Views;
-using Skeleton.Mobile.Fenrilor.Views.RootPage;
+using static Skeleton.Mobile.Fenrilor.Views.RootPage;
 using Skeleton.Mobile.Framework.Controls.Forms.Tools;
 using Skeleton.Mobile.Framework.Device;
 using Skeleton.Mobile.Framework.Device.Tools;

@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Fenrilor.Models.Events;
 using Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel;
-using Skeleton.Mobile.Fenrilor.Views.RootPage;
+using static Skeleton.Mobile.Fenrilor.Views.RootPage;
 using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;
 
 namespace Skeleton.Mobile.Fenrilor.ViewModels

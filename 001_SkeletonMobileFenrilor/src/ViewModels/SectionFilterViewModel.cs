@@ -2,7 +2,6 @@ using Skeleton.Mobile.Fenrilor.Backend.Models.Filters;
 using Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel;
 using Skeleton.Mobile.Fenrilor.Views;
 using Skeleton.Mobile.Fenrilor.Views.Abstract;
-using Skeleton.Mobile.Fenrilor.Views.BaseClasses;
 using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;
 using Skeleton.Mobile.Framework.Data.Models;
-using Skeleton.Mobile.Framework.Data.SQLPersistence;
 using Skeleton.Mobile.Framework.Device;
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Backend.Configuration;
@@ -411,7 +410,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
 
             // DataUpdated from the permanent login counts as online. Only then are alerts and
             // account screenings rebuilt in the new language.
-            bool isOnline = (await LoginAssistant.PermanentLoginForResult(false, this)).DataUpdated;
+            bool isOnline = (await LoginAssistant.PermanentLoginForResult(false, this, true)).DataUpdated;
 
             if (isOnline)
             {

@@ -1,8 +1,7 @@
 using Skeleton.Mobile.Fenrilor.Backend.Configuration;
-using Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database.Database;
+using Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database;
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
-using Skeleton.Mobile.Fenrilor.Renderers;
 using Skeleton.Mobile.Fenrilor.Tools;
 using Skeleton.Mobile.Fenrilor.Views;
 using System;
@@ -50,7 +49,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
                 await DataManager.CopyFilesToInternalStorage();
                 await Database.InitializeDatabase();
 
-                await LoginAssistant.PermanentOfflineLogin(true, this);
+                await LoginAssistant.PermanentOfflineLogin(true, this, true);
 
                 // When this check returns false, nothing navigates from here; CancelHandler reruns
                 // the whole check instead.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Skeleton.Mobile.Fenrilor.Backend.Models.Filters;
-using Skeleton.Mobile.Fenrilor.Renderers;
 using Skeleton.Mobile.Fenrilor.Views;
 using Skeleton.Mobile.Fenrilor.Views.Abstract;
 using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;

@@ -1,7 +1,5 @@
-using Skeleton.Mobile.Fenrilor.Managers;
 using Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel;
 using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;
-using Skeleton.Mobile.Framework.Controls.Forms.Views;
 using System.Collections.Generic;
 using Xamarin.Forms;
 

@@ -1,10 +1,9 @@
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Extensions;
-using Skeleton.Mobile.Fenrilor.Managers;
+using Skeleton.Mobile.Fenrilor.Tools;
 using Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel;
 using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;
-using Skeleton.Mobile.Framework.Controls.Forms.Views;
-using Skeleton.Mobile.Framework.Skeleton.Mobile.Framework.Error.Forms.Interface;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -76,13 +75,16 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             {
                 foreach (var i in transfers)
                 {
-                    var itemVMOutbound = new TravelItemViewModel(i.Outbound, i.Id);
+                    // As in the manager, the outbound departure decides whether the travel is
+                    // upcoming.
+                    bool isUpcoming = i.Outbound?.DepartureTime >= DateTime.Now;
+                    var itemVMOutbound = new TravelItemViewModel(i.Outbound, i.Id, isUpcoming);
                     // The overlap checks are awaited one at a time, so load time grows with the
                     // number of items.
                     itemVMOutbound.CouldOverlap = await MyProgramExtensions.CouldOverlap(itemVMOutbound, this);
                     output.Add(itemVMOutbound);
 
-                    var itemVMInbound = new TravelItemViewModel(i.Inbound, i.Id);
+                    var itemVMInbound = new TravelItemViewModel(i.Inbound, i.Id, isUpcoming);
                     itemVMInbound.CouldOverlap = await MyProgramExtensions.CouldOverlap(itemVMInbound, this);
                     output.Add(itemVMInbound);
                 }
@@ -99,7 +101,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             {
                 foreach (var i in transfers)
                 {
-                    var itemVM = new TransferItemViewModel(i);
+                    var itemVM = new TransferItemViewModel(i, i.DateTime.AddMinutes(i.Duration) >= DateTime.Now);
                     itemVM.CouldOverlap = await MyProgramExtensions.CouldOverlap(itemVM, this);
                     output.Add(itemVM);
                 }

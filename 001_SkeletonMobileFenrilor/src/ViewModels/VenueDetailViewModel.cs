@@ -5,7 +5,6 @@ using Skeleton.Mobile.Fenrilor.ViewModels.Abstract;
 using Skeleton.Mobile.Fenrilor.ViewModels.Interfaces;
 using Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel;
 using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;
-using Skeleton.Mobile.Framework.Data.Database;
 using Skeleton.Mobile.Framework.Device;
 using Skeleton.Mobile.Framework.Error.Log;
 using Skeleton.Mobile.Fenrilor.Backend.Managers;

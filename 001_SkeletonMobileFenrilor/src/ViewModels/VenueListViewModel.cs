@@ -1,11 +1,9 @@
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Fenrilor.DependencyServices;
-using Skeleton.Mobile.Fenrilor.Fenrilor.Renderers;
 using Skeleton.Mobile.Fenrilor.Tools;
 using Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel;
 using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;
-using Skeleton.Mobile.Framework.Data.Database;
 using Skeleton.Mobile.Framework.Device;
 using Skeleton.Mobile.Framework.Device.Location;
 using Skeleton.Mobile.Framework.Error.Log;

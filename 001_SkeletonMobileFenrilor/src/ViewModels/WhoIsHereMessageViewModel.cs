@@ -1,7 +1,6 @@
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Fenrilor.DependencyServices;
-using Skeleton.Mobile.Fenrilor.Fenrilor.Renderers;
 using Skeleton.Mobile.Fenrilor.Tools;
 using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;
 using System;

@@ -1,5 +1,4 @@
 using Skeleton.Mobile.Fenrilor.ViewModels;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

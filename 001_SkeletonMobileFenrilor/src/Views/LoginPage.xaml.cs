@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 using Skeleton.Mobile.Framework.Error.Log;
 using Skeleton.Mobile.Fenrilor.Views.Abstract;
 using Skeleton.Mobile.Fenrilor.DependencyServices;
-using Skeleton.Mobile.Fenrilor.Common;
 using System;
 using Skeleton.Mobile.Fenrilor.ViewModels;
 using System.Threading.Tasks;

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Skeleton.Mobile.Fenrilor.Tools;
 using Skeleton.Mobile.Fenrilor.ViewModels;
-using Skeleton.Mobile.Error;
 using System;
 using Skeleton.Mobile.Framework.Tools;
 

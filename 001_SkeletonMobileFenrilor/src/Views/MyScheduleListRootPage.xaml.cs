@@ -4,7 +4,6 @@ using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Fenrilor.DependencyServices;
 using Skeleton.Mobile.Fenrilor.Tools;
 using Skeleton.Mobile.Fenrilor.ViewModels;
-using Skeleton.Mobile.Fenrilor.ViewModels.Abstractions;
 using Skeleton.Mobile.Fenrilor.Views.Abstract;
 using Skeleton.Mobile.Fenrilor.Views.Interfaces;
 using Skeleton.Mobile.Framework.Controls.Forms.Pages.TabPageLoading;

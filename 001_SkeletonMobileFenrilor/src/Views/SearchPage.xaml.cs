@@ -1,4 +1,3 @@
-using Skeleton.Mobile.Fenrilor.Resources.i18n;
 using Skeleton.Mobile.Fenrilor.Views.Abstract;
 using System;
 using Skeleton.Mobile.Fenrilor.ViewModels;

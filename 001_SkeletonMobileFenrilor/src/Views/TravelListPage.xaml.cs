@@ -1,6 +1,5 @@
 using Skeleton.Mobile.Fenrilor.ViewModels;
 using Skeleton.Mobile.Fenrilor.Views.Abstract;
-using Skeleton.Mobile.Models;
 using System;
 using Xamarin.Forms;
 

@@ -1,3 +1,4 @@
+using Xamarin.Forms;
 namespace Skeleton.Mobile.Fenrilor.Views
 {
     

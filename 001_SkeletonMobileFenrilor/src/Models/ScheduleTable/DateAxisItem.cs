@@ -37,8 +37,8 @@ namespace Skeleton.Mobile.Fenrilor.Models.ScheduleTable
         public override string ToString()
         {
             System.Globalization.CultureInfo CurrentCulture = Device.Instance.LanguageManager.GetApplicationLanguage();
-            return $"{start.ToString(StringExtensions.LocalizeResx(nameof(Resources.Common_DateFormatNoYear)))}\r\n" 
-                + $"{start.ToString(StringExtensions.LocalizeResx(nameof(Resources.Common_DayShortcut)), new System.Globalization.CultureInfo(CurrentCulture.TwoLetterISOLanguageName))}";
+            return $"{start.ToString(StringExtensions.LocalizeResx("Common_DateFormatNoYear"))}\r\n" 
+                + $"{start.ToString(StringExtensions.LocalizeResx("Common_DayShortcut"), new System.Globalization.CultureInfo(CurrentCulture.TwoLetterISOLanguageName))}";
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Skeleton.Mobile.Fenrilor.Models.ScheduleTable
             DisplayName = Model.Title;
             // Description always shows the real start time, even when StartTime is a clipped fake
             // start.
-            Description = Model.Start.ToString(StringExtensions.LocalizeResx(nameof(Resources.Common_TimeFormat))) ?? "";
+            Description = Model.Start.ToString(StringExtensions.LocalizeResx("Common_TimeFormat")) ?? "";
             IsYesterdayStart = isYesterdayStart;
             IsTomorrowEnd = isTomorrowEnd;
             LoadFilterColors();

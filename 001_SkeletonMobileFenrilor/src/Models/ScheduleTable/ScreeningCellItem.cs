@@ -62,7 +62,7 @@ namespace Skeleton.Mobile.Fenrilor.Models.ScheduleTable
 
             if (axisItem is VenueAxisItem venueItem)
             {
-                belongs = Model?.Venue?.Id == venueItem.Id;
+                belongs = Model?.VenueModel?.Id == venueItem.Id;
             }
             else if (axisItem is DateAxisItem dateItem)
             {

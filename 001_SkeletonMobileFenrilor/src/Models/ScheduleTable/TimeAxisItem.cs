@@ -28,7 +28,7 @@ namespace Skeleton.Mobile.Fenrilor.Models.ScheduleTable
         public override string ToString()
         {
             // Label shows only the start in the localized time format.
-            return start.ToString(StringExtensions.LocalizeResx(nameof(Resources.Common_TimeFormat))) ?? "";
+            return start.ToString(StringExtensions.LocalizeResx("Common_TimeFormat")) ?? "";
         }
     }
 }

@@ -5,7 +5,7 @@ using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Fenrilor.DependencyServices;
 using Skeleton.Mobile.Fenrilor.Tools;
-using Skeleton.Mobile.Fenrilor.Views.RootPage;
+using static Skeleton.Mobile.Fenrilor.Views.RootPage;
 using Skeleton.Mobile.Framework.Controls.Assistant;
 using Skeleton.Mobile.Framework.Device;
 using Xamarin.Essentials;

@@ -1,6 +1,6 @@
 using Skeleton.Mobile.Fenrilor.Controls;
 using Skeleton.Mobile.Fenrilor.Views.Abstract;
-using Skeleton.Mobile.Fenrilor.Views.RootPage;
+using static Skeleton.Mobile.Fenrilor.Views.RootPage;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;

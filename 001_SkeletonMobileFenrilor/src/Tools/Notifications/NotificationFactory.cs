@@ -38,7 +38,7 @@ namespace Skeleton.Mobile.Fenrilor.Tools.Notifications
             await CancelAll();
             var minutesBeforeEvent = GetMinutesBeforeEvent();
 
-            var myScheduleItemViewModels = await FenrilorItemsTools.GetMyScheduleItemsList();
+            var myScheduleItemViewModels = await FenrilorItemsTools.GetMyScheduleItemsList(null);
 
             // When reminders are turned off, the old ones are still cancelled but no new ones are
             // created.

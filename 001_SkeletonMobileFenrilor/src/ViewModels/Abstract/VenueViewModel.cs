@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Skeleton.Mobile.Fenrilor.Backend.Exceptions;
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;

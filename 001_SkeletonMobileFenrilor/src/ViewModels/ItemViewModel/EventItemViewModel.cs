@@ -1,6 +1,5 @@
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
-using Skeleton.Mobile.Fenrilor.Backend.Tools;
 using Skeleton.Mobile.Fenrilor.Modules.Ticketing;
 using Skeleton.Mobile.Fenrilor.Tools;
 using Skeleton.Mobile.Fenrilor.Tools.Notifications;
@@ -344,7 +343,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
                         publicEvent.VenueModel.Address?.Street,
                         publicEvent.VenueModel.Address?.City }.Where(x => !string.IsNullOrEmpty(x)));
 
-                var result = await Device.Instance.Dialogs.ShowDialog("Venue_NavigateTitle".LocalizeResx(), "Venue_NavigateToVenue".LocalizeResx(), "Yes".LocalizeResx(), "No".LocalizeResx(), false);
+                var result = await Device.Instance.Dialogs.ShowDialog("Venue_NavigateTitle".LocalizeResx(), "Venue_NavigateToVenue".LocalizeResx(), "Yes".LocalizeResx(), "No".LocalizeResx(), isSingleton: false);
 
                 if (result == Framework.Device.Tools.DialogResult.Positive)
                 {
@@ -488,6 +487,24 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
                 }
             }
         }
+
+        private bool couldOverlap;
+
+        public bool CouldOverlap
+        {
+            get => couldOverlap;
+            set
+            {
+                couldOverlap = value;
+                OnPropertyChanged(nameof(CouldOverlap));
+                OnPropertyChanged(nameof(IsOverlapping));
+            }
+        }
+
+        /// <summary>
+        /// Only an event in the schedule can clash with it.
+        /// </summary>
+        public bool IsOverlapping => IsInMySchedule && CouldOverlap;
         #endregion
 
         /// <summary>

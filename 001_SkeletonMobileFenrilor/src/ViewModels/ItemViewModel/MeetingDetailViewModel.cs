@@ -1,8 +1,6 @@
 using Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database.Models;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
-using Skeleton.Mobile.Fenrilor.Modules.Map.Util;
 using Skeleton.Mobile.Fenrilor.Tools;
-using Skeleton.Mobile.Fenrilor.Views.ItemView.Details.Abstract;
 
 namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel;
 

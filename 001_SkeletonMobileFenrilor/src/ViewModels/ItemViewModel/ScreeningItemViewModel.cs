@@ -10,7 +10,6 @@ using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Fenrilor.Extensions;
 using Skeleton.Mobile.Fenrilor.Models;
 using Skeleton.Mobile.Fenrilor.Modules.Ticketing;
-using Skeleton.Mobile.Fenrilor.Resx;
 using Skeleton.Mobile.Fenrilor.Tools;
 using Skeleton.Mobile.Fenrilor.Tools.Notifications;
 using Skeleton.Mobile.Fenrilor.ViewModels.Abstract;

@@ -2,7 +2,6 @@ using System;
 using Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database.Models;
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
-using Skeleton.Mobile.Fenrilor.Resx;
 using Skeleton.Mobile.Fenrilor.Tools;
 using Skeleton.Mobile.Fenrilor.ViewModels.Interfaces;
 using Skeleton.Mobile.Fenrilor.Views;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Skeleton.Mobile.Fenrilor.Resx;
 using Skeleton.Mobile.Fenrilor.Tools;
 using Skeleton.Mobile.Fenrilor.ViewModels.Abstract;
 using Skeleton.Mobile.Fenrilor.Views.Abstract;
@@ -8,12 +7,9 @@ using Xamarin.Forms;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Framework.Device.Location;
 using Skeleton.Mobile.Framework.Device;
-using Skeleton.Mobile.Framework.Controls.Forms.ViewModels.Abstract;
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database.Models;
 using Skeleton.Mobile.Fenrilor.Extensions;
-using Skeleton.Mobile.Fenrilor.Backend.Repositories;
-using Skeleton.Mobile.Framework.Data.Repositories.Models;
 
 namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
 {

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using System.Linq;
-using Skeleton.Mobile.Fenrilor.Resx;
 using Skeleton.Mobile.Fenrilor.Tools;
 using Xamarin.Forms;
 using Skeleton.Mobile.Fenrilor.Views;
@@ -12,7 +11,6 @@ using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.ViewModels.Interfaces;
 using Skeleton.Mobile.Fenrilor.Views.Abstract;
 using System.Threading;
-using Skeleton.Mobile.Fenrilor.Backend.ClientService.RPC;
 
 namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
 {

@@ -1,6 +1,5 @@
 using Skeleton.Mobile.Fenrilor.Converters;
 using Skeleton.Mobile.Fenrilor.Extensions;
-using Skeleton.Mobile.Fenrilor.Helpers;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

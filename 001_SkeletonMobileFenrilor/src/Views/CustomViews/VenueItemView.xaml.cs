@@ -1,4 +1,3 @@
-using Fenrilor.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

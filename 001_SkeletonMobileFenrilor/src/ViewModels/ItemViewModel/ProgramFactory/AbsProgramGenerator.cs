@@ -5,9 +5,7 @@ using System.Threading.Tasks;
 using Skeleton.Mobile.Fenrilor.Backend.Managers.Factories;
 using Skeleton.Mobile.Fenrilor.Backend.Managers.Interfaces;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
-using Skeleton.Mobile.Fenrilor.Modules.ContentNode.ContentNodePairings;
 using Skeleton.Mobile.Fenrilor.Tools;
-using Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel.ProgramFactory.ContentNodePairings;
 using Skeleton.Mobile.Framework.Controls.Assistant;
 
 namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel.ProgramFactory;
