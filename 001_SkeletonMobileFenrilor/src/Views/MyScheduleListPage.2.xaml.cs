@@ -155,7 +155,9 @@ namespace Skeleton.Mobile.Fenrilor.Views
                     return items;
                 })
             };
-            expander.SetBinding(Expander.IsExpandedProperty, "Expanded", BindingMode.TwoWay);
+            // One-way, so the expander's own toggle does not write back to Expanded; the command
+            // reports the change to the group.
+            expander.SetBinding(Expander.IsExpandedProperty, "Expanded", BindingMode.OneWay);
             expander.SetBinding(Expander.CommandProperty, "ExpandCommand");
 
             return expander;

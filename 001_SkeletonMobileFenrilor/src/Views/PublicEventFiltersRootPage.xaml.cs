@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
 using Skeleton.Mobile.Fenrilor.Models.Events;
 using Skeleton.Mobile.Fenrilor.ViewModels;
@@ -127,12 +131,22 @@ namespace Skeleton.Mobile.Fenrilor.Views
 
         #region · Events Treatment ·
         /// <summary>
+        /// The public events that hold the chosen value, by the ids the filtered event list keeps.
+        /// </summary>
+        private static async Task<List<int>> GetPublicEventIds(Func<PublicEvent, bool> holdsValue)
+        {
+            var publicEvents = await new EventManager().GetPublicEvents();
+            return publicEvents?.Where(holdsValue).Select(x => x.SystemId).ToList() ?? new List<int>();
+        }
+
+        /// <summary>
         /// Opens the event list filtered by the chosen category, then re-raises the change on this
         /// page for outside subscribers.
         /// </summary>
         async void Category_CategoryChanged(object sender, CategoryChangedEventArgs e)
         {
-            PublicEventListPage publicEventListPage = new PublicEventListPage(e.SelectedCategory);
+            string categoryName = e.SelectedCategory.DisplayName;
+            PublicEventListPage publicEventListPage = new PublicEventListPage(categoryName, await GetPublicEventIds(x => x.Categories?.Contains(categoryName) == true), "PublicEventFilters");
             // The push is animated everywhere except iOS. Awaiting it means subscribers hear of
             // the change only after the list page has been pushed.
             await RootPage.RootNavigationPage.PushAsync(publicEventListPage, Device.RuntimePlatform != Device.iOS);
@@ -147,7 +161,8 @@ namespace Skeleton.Mobile.Fenrilor.Views
         /// </summary>
         async void Type_TypeChanged(object sender, TypeChangedEventArgs e)
         {
-            PublicEventListPage publicEventListPage = new PublicEventListPage(e.SelectedType);
+            string typeName = e.SelectedType.DisplayName;
+            PublicEventListPage publicEventListPage = new PublicEventListPage(typeName, await GetPublicEventIds(x => x.Types?.Contains(typeName) == true), "PublicEventFilters");
             await RootPage.RootNavigationPage.PushAsync(publicEventListPage, Device.RuntimePlatform != Device.iOS);
 
             TypeChanged?.Invoke(this, new TypeChangedEventArgs(e.SelectedType));
@@ -162,7 +177,8 @@ namespace Skeleton.Mobile.Fenrilor.Views
         /// </summary>
         async void Venue_VenueChanged(object sender, VenueChangedEventArgs e)
         {
-            PublicEventListPage publicEventListPage = new PublicEventListPage(e.SelectedVenue);
+            string venueName = e.SelectedVenue.DisplayName;
+            PublicEventListPage publicEventListPage = new PublicEventListPage(venueName, await GetPublicEventIds(x => x.Venue == venueName), "PublicEventFilters");
             await RootPage.RootNavigationPage.PushAsync(publicEventListPage, Device.RuntimePlatform != Device.iOS);
 
             VenueChanged?.Invoke(this, new VenueChangedEventArgs(e.SelectedVenue));

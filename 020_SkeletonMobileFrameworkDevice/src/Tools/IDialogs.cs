@@ -51,15 +51,25 @@ namespace Skeleton.Mobile.Framework.Device.Tools
 	}
 
     /// <summary>
-    /// Unknown is the default value, used before any button has been reported. Positive, Negative
-    /// and Cancel name the button that closed the dialog; Cancel also when it was closed without one.
+    /// Unknown is the default value, used before any button has been reported.
+    /// The other names say which button closed the dialog; the names callers use for the same
+    /// button share its value.
     /// </summary>
     public enum DialogResult
     {
         Unknown,
-        Positive,
-        Negative,
-        Cancel
+        Accepted,
+        Dismissed,
+        Canceled,
+        Positive = Accepted,
+        OK = Accepted,
+        Ok = Accepted,
+        Yes = Accepted,
+        Primary = Accepted,
+        FirstButton = Accepted,
+        Left = Accepted,
+        Negative = Dismissed,
+        Cancel = Canceled
     }
 
 }
