@@ -7,7 +7,7 @@ using Xamarin.Forms.Internals;
 
 namespace Skeleton.Mobile.Fenrilor.Host.Forms
 {
-    public static class FormsPlatform
+    public static partial class FormsPlatform
     {
         public static void Init(UiThread ui, HttpMessageHandler handler, string dataFolder)
         {
@@ -16,8 +16,14 @@ namespace Skeleton.Mobile.Fenrilor.Host.Forms
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
 
             // The app's DependencyServices interfaces (001 src/DependencyServices) that the Android head
-            // implements are registered here once the app compiles: INotifications, IBadgeTools,
-            // IWebViewCleaner, ITextWidth, ILayoutDirection, IFacebookLogin, IGoogleLogin, IAppleLogin.
+            // implements: INotifications, IBadgeTools, IWebViewCleaner, ITextWidth, ILayoutDirection,
+            // IFacebookLogin, IGoogleLogin, IAppleLogin.
+            RegisterAppServices();
         }
+
+        /// <summary>
+        /// Registers the app's dependency services (in App/, with the app in the build).
+        /// </summary>
+        static partial void RegisterAppServices();
     }
 }

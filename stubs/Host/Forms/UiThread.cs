@@ -1,7 +1,8 @@
 // Stands in for the phone's main (UI) thread and its looper: one thread runs the posted work in order,
-// with a SynchronizationContext of its own so that awaits come back to it.
+// with a SynchronizationContext of its own so that awaits come back to it. It knows when it has nothing to do.
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 
@@ -10,7 +11,9 @@ namespace Skeleton.Mobile.Fenrilor.Host.Forms
     public class UiThread : SynchronizationContext
     {
         private readonly BlockingCollection<(SendOrPostCallback, object)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
+        private readonly ConcurrentDictionary<object, DateTime> timers = new ConcurrentDictionary<object, DateTime>();
         private readonly Thread thread;
+        private int pending;
 
         public UiThread()
         {
@@ -21,12 +24,43 @@ namespace Skeleton.Mobile.Fenrilor.Host.Forms
         public bool IsCurrent => Thread.CurrentThread == thread;
 
         /// <summary>
+        /// Nothing is posted or running.
+        /// </summary>
+        public bool IsIdle => Volatile.Read(ref pending) == 0;
+
+        /// <summary>
+        /// Runs on the thread each time it has done all the work posted, as the looper's idle handlers do.
+        /// </summary>
+        public event Action Drained;
+
+        /// <summary>
+        /// Notes when the timer key calls back next; null when it has stopped.
+        /// </summary>
+        public void SetTimer(object key, DateTime? due)
+        {
+            if (due == null)
+            {
+                timers.TryRemove(key, out _);
+            }
+            else
+            {
+                timers[key] = due.Value;
+            }
+        }
+
+        /// <summary>
+        /// A timer calls back within the time given.
+        /// </summary>
+        public bool TimerDueWithin(TimeSpan time) => timers.Values.Any(due => due <= DateTime.UtcNow + time);
+
+        /// <summary>
         /// Work posted after Quit is dropped, as a finished activity's looper drops it.
         /// </summary>
         public override void Post(SendOrPostCallback d, object state)
         {
             if (!queue.IsAddingCompleted)
             {
+                Interlocked.Increment(ref pending);
                 queue.Add((d, state));
             }
         }
@@ -79,6 +113,10 @@ namespace Skeleton.Mobile.Fenrilor.Host.Forms
             foreach (var (callback, state) in queue.GetConsumingEnumerable())
             {
                 callback(state);
+                if (Interlocked.Decrement(ref pending) == 0)
+                {
+                    Drained?.Invoke();
+                }
             }
         }
     }

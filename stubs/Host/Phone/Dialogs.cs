@@ -47,7 +47,7 @@ namespace Skeleton.Mobile.Fenrilor.Host.Phone
         /// <summary>
         /// Empty button texts give no button. isSingleton closes the last dialog shown if it is still open.
         /// </summary>
-        private PendingDialog Show(string title, string message, bool isSingleton, Action<int> answered, params string[] buttons)
+        public PendingDialog Show(string title, string message, bool isSingleton, Action<int> answered, params string[] buttons)
         {
             var dialog = new PendingDialog(title, message, buttons.Where(b => !string.IsNullOrEmpty(b)).ToArray(), answered);
             lock (open)
