@@ -10,6 +10,12 @@ namespace Fenrilor.Server
     {
         public static void Main(string[] args)
         {
+            Build(args).Run();
+        }
+
+        /// <summary>The server with its routes, not yet started.</summary>
+        public static WebApplication Build(string[] args)
+        {
             WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
             builder.Services.ConfigureHttpJsonOptions(options => options.SerializerOptions.PropertyNamingPolicy = null);
             var data = new FestivalData(
@@ -25,7 +31,7 @@ namespace Fenrilor.Server
 
             app.Logger.LogInformation("Festival days: {First:d} to {Last:d}; signing in as {Login}; store: {Store}",
                 data.Festival.FirstDay.AddDays(data.ShiftDays), data.Festival.FirstDay.AddDays(data.ShiftDays + 2), data.SignInAs.Login, data.Store);
-            app.Run();
+            return app;
         }
     }
 }

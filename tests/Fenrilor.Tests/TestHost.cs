@@ -25,6 +25,7 @@ namespace Fenrilor.Tests
                     Directory.Delete(data, true);
                 }
                 File.Delete(Program.Device.SettingsFile);
+                File.Delete(Xamarin.Essentials.SecureStorage.StorageFile);
             };
             Program.Start(new HostOptions { Data = data });
             return Program.Device;

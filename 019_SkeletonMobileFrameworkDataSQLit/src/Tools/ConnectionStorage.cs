@@ -103,7 +103,7 @@ namespace Skeleton.Mobile.Framework.Data.SQLitePCL.Tools
             {
                 // Runs a full write-ahead-log checkpoint so committed changes are copied into the
                 // main database file.
-                connection.Value.CreateCommand("PRAGMA main.wal_checkpoint(FULL);").ExecuteQuery<Object>();
+                connection.Value.CreateCommand("PRAGMA main.wal_checkpoint(FULL);").ExecuteScalar<int>();
             }
         }
 

@@ -18,6 +18,7 @@ namespace Skeleton.Mobile.Fenrilor.Host.Forms
             DependencyService.Register<IFacebookLogin, FacebookLogin>();
             DependencyService.Register<IGoogleLogin, GoogleLogin>();
             DependencyService.Register<IAppleLogin, AppleLogin>();
+            DependencyService.Register<IStoreLinker, StoreLinker>();
         }
     }
 }
