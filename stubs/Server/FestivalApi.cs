@@ -23,9 +23,10 @@ namespace Fenrilor.Server
                 {
                     return Results.Json(WrongKey());
                 }
-                // A version below the festival's minimum must update first.
+                // A version below the festival's minimum must update first; one below the latest may update or go on.
                 bool old = System.Version.TryParse(Version, out Version version) && version < System.Version.Parse(festival.MinVersion);
-                return Results.Json(new { Message = old ? festival.UpdateMessage : string.Empty, ShowPage = old, IsUpdate = old, IsContinue = !old });
+                bool behind = !old && version != null && festival.LatestVersion != null && version < System.Version.Parse(festival.LatestVersion);
+                return Results.Json(new { Message = old ? festival.UpdateMessage : behind ? festival.LatestMessage : string.Empty, ShowPage = old || behind, IsUpdate = old || behind, IsContinue = !old });
             });
 
             app.MapGet(api + "FestivalPublic", (string Key, string Date) =>

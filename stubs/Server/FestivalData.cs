@@ -19,6 +19,9 @@ namespace Fenrilor.Server
         public DateTime FirstDay { get; set; }
         public string MinVersion { get; set; }
         public string UpdateMessage { get; set; }
+        /// <summary>Optional: a version below it (but not below MinVersion) is offered the update and may go on.</summary>
+        public string LatestVersion { get; set; }
+        public string LatestMessage { get; set; }
         public string MobileApplication { get; set; }
         public string ErrorReportApplication { get; set; }
         public int ErrorReportMaxRequestSize { get; set; }

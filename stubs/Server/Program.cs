@@ -28,6 +28,7 @@ namespace Fenrilor.Server
             EventiveApi.Map(app, data);
             SignInApi.Map(app, data);
             SoapApi.Map(app, data);
+            TicketDeskApi.Map(app, data);
 
             app.Logger.LogInformation("Festival days: {First:d} to {Last:d}; signing in as {Login}; store: {Store}",
                 data.Festival.FirstDay.AddDays(data.ShiftDays), data.Festival.FirstDay.AddDays(data.ShiftDays + 2), data.SignInAs.Login, data.Store);

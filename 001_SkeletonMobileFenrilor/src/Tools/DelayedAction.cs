@@ -27,8 +27,8 @@ internal class DelayedAction : IDisposable
 
 	private void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 	{
-		// Runs on a thread-pool thread, not the UI thread.
-		action.Invoke();
+		// The timer fires on a thread-pool thread; the action changes bound lists, so it runs on the UI thread.
+		Xamarin.Forms.Device.BeginInvokeOnMainThread(action);
 	}
 
 	/// <summary>

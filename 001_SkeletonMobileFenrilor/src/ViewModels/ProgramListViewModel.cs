@@ -30,6 +30,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             {
                 itemsGroups = value;
                 OnPropertyChanged(nameof(ItemsGroups));
+                OnPropertyChanged(nameof(IsProgramEmpty));
             }
         }
 
@@ -301,9 +302,9 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             }
 
 
-            // Groups appended above end up at the tail, so the list is re-sorted by Name to
-            // restore order.
-            ItemsGroups.Sort((a, b) => a.Name.CompareTo(b.Name));
+            // Groups appended above end up at the tail, so the list is re-sorted by day to
+            // restore order (each group keeps at least one item after the passes above).
+            ItemsGroups.Sort((a, b) => a[0].OrderDate.Date.CompareTo(b[0].OrderDate.Date));
             OnPropertyChanged(nameof(ItemsGroups));
             // allGroups is pointed at the merged collection so a later search filters the
             // refreshed data rather than the stale set.

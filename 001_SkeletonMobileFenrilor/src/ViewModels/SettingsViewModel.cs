@@ -54,8 +54,9 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
         public SettingsViewModel() : base()
         {
             // Construction fails when no language is stored. Everything else on this screen
-            // assumes one is present.
-            this.selectedLanguage = SettingsManager.Instance.LoadLanguage();
+            // assumes one is present. The item of Languages is taken, as the picker and the setter
+            // compare languages by reference.
+            this.selectedLanguage = this.Languages.FirstOrDefault(x => x.Code == SettingsManager.Instance.LoadLanguage()?.Code);
             if (this.selectedLanguage == null)
             {
                 throw new Exception("Language not found");

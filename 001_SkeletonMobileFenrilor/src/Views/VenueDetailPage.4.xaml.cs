@@ -18,9 +18,9 @@ namespace Skeleton.Mobile.Fenrilor.Views
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 Spacing = 0
             };
-            // An empty Binding makes the layout's items source its whole BindingContext, so the
+            // A binding to "." makes the layout's items source its whole BindingContext, so the
             // bound object must itself be the programme collection.
-            programItems.SetBinding(BindableLayout.ItemsSourceProperty, new Binding());
+            programItems.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("."));
             // The selector is the one InitializeComponent puts in the page's resources.
             BindableLayout.SetItemTemplateSelector(programItems, FindResource("newFestivalProgramItemDataTemplateSelector") as DataTemplateSelector);
             return programItems;

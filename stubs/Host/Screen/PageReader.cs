@@ -155,6 +155,9 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
                         Add(indent, "[working]", null);
                     }
                     return;
+                case RefreshView refreshView:
+                    Add(indent, "[pull to refresh]" + (refreshView.IsRefreshing ? " (refreshing)" : string.Empty) + Off(refreshView), Enabled<Action>(refreshView, () => refreshView.IsRefreshing = true));
+                    break;
                 case Label label when taps.Count == 0:
                     string text = LabelText(label);
                     if (!string.IsNullOrWhiteSpace(text))
@@ -283,7 +286,7 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
         private void ReadItems(ItemsView itemsView, int indent)
         {
             var structured = itemsView as StructuredItemsView;
-            Header(structured?.Header, structured?.HeaderTemplate, indent);
+            Header(itemsView, structured?.Header, structured?.HeaderTemplate, indent);
             var items = itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
             if ((itemsView as GroupableItemsView)?.IsGrouped == true)
             {
@@ -306,7 +309,7 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
             }
             if (items.Count == 0)
             {
-                Header(itemsView.EmptyView, itemsView.EmptyViewTemplate, indent);
+                Header(itemsView, itemsView.EmptyView, itemsView.EmptyViewTemplate, indent);
             }
             else if (itemsView.RemainingItemsThreshold >= 0 && !(thresholdCounts.TryGetValue(itemsView, out object count) && (int)count == items.Count))
             {
@@ -314,7 +317,7 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
                 itemsView.SendRemainingItemsThresholdReached();
                 changed = true;
             }
-            Header(structured?.Footer, structured?.FooterTemplate, indent);
+            Header(itemsView, structured?.Footer, structured?.FooterTemplate, indent);
         }
 
         private void ItemUnit(ItemsView itemsView, DataTemplate template, object item, int indent, string mark, Action tap)
@@ -333,16 +336,22 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
                 itemsView.AddLogicalChild(view);
                 views[item] = view;
             }
-            Unit(view, indent, mark, tap);
+            var taps = Taps(view);
+            Unit(view, indent, mark, tap ?? (taps.Count > 0 ? Enabled<Action>(view, () => taps.ForEach(t => t.SendTapped(view))) : null));
         }
 
         /// <summary>
-        /// A header, footer or empty view given as a view, as text, or as a template for the object.
+        /// A header, footer or empty view given as a view (a logical child of the list, as the renderer makes it), as text,
+        /// or as a template for the object.
         /// </summary>
-        private void Header(object header, DataTemplate template, int indent)
+        private void Header(ItemsView itemsView, object header, DataTemplate template, int indent)
         {
             if (header is View view)
             {
+                if (view.Parent == null)
+                {
+                    itemsView.AddLogicalChild(view);
+                }
                 Visit(view, indent, null);
             }
             else if (header != null && template != null)
@@ -394,7 +403,7 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
         }
 
         /// <summary>
-        /// Typing puts the text in and presses the keyboard's action key.
+        /// Typing focuses the field, puts the text in and presses the keyboard's action key, which leaves the field.
         /// </summary>
         private void ReadInput(InputView input, int indent)
         {
@@ -402,6 +411,7 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
             Line line = Add(indent, $"[entry \"{input.Text}\"" + (string.IsNullOrEmpty(placeholder) ? "]" : $" {placeholder}]") + Off(input), null);
             line.Type = Enabled<Func<string, Action>>(input, text => () =>
             {
+                ((IVisualElementController)input).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                 input.Text = text;
                 switch (input)
                 {
@@ -415,6 +425,7 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
                         searchBar.OnSearchButtonPressed();
                         break;
                 }
+                ((IVisualElementController)input).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
             });
         }
 

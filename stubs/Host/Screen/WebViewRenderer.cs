@@ -77,7 +77,8 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
         {
             Address = url;
             var (last, result) = await WebBrowser.Instance.Load(url, next => number != load || Navigating(next));
-            if (number != load)
+            // As the Android client, an address after the first that the view cancels (a redirect) ends the load unreported.
+            if (number != load || (result == WebNavigationResult.Cancel && last != url))
             {
                 return;
             }

@@ -19,6 +19,9 @@ namespace Fenrilor.Tests.App
 
         public readonly string Data = Path.Combine(Path.GetTempPath(), "fenrilor-app-" + Guid.NewGuid().ToString("N"));
 
+        /// <summary>More options for the program, after its data folder and server (a later --server wins).</summary>
+        public readonly List<string> Options = new List<string>();
+
         public void Dispose()
         {
             if (Directory.Exists(Data))
@@ -42,7 +45,7 @@ namespace Fenrilor.Tests.App
                 RedirectStandardOutput = true,
                 UseShellExecute = false,
             };
-            foreach (string arg in new[] { typeof(Skeleton.Mobile.Fenrilor.Host.Program).Assembly.Location, "--data", Data, "--server", ServerFixture.Address.ToString() })
+            foreach (string arg in new[] { typeof(Skeleton.Mobile.Fenrilor.Host.Program).Assembly.Location, "--data", Data, "--server", ServerFixture.Address.ToString() }.Concat(Options))
             {
                 start.ArgumentList.Add(arg);
             }

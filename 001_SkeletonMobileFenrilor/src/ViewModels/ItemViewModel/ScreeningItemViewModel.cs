@@ -472,6 +472,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
         /// </summary>
         public void RefreshIcon()
         {
+            this.OnPropertyChanged(nameof(IsBought));
             this.CreateItemActions();
         }
 

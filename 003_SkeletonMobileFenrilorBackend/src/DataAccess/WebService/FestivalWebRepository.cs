@@ -39,9 +39,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.DataAccess.WebService
             // full data set.
             WSResult ret = await SendGetRequest<WSResult>("FestivalPublic",
                 "?Key=" + festivalKey + "&Lang=" + lang.Code + (lastLoaded == DateTime.MinValue ? string.Empty : "&Date=" + lastLoaded.ToString("o")));
-            // ret.ToString() throws when SendGetRequest returned null, so an unreachable service
-            // surfaces here as an exception, not a null result.
-            ErrorLog.Instance.StartAddRecord(ErrorTypes.App, ret.ToString(), string.Empty, "FestivalWebRepository.FestivalPublic finished");
+            ErrorLog.Instance.StartAddRecord(ErrorTypes.App, ret?.ToString(), string.Empty, "FestivalWebRepository.FestivalPublic finished");
             return ret;
         }
         #endregion
@@ -75,8 +73,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.DataAccess.WebService
                 ret = await SendGetRequest<List<CustomPageResult>>("custompage",
                 "?Key=" + festivalKey + "&Lang=" + lang.Code);
             }
-            // As in FestivalPublic, a null result throws here on ToString().
-            ErrorLog.Instance.StartAddRecord(ErrorTypes.App, ret.ToString(), string.Empty, "FestivalWebRepository.FestivalCustomPages finished");
+            ErrorLog.Instance.StartAddRecord(ErrorTypes.App, ret?.ToString(), string.Empty, "FestivalWebRepository.FestivalCustomPages finished");
             return ret;
         }
         #endregion
@@ -109,8 +106,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.DataAccess.WebService
                 ret = await SendGetRequest<List<NewsResult>>("news",
                     "?Key=" + festivalKey + "&Lang=" + lang.Code);
             }
-            // A null result throws here on ToString() before it can be returned.
-            ErrorLog.Instance.StartAddRecord(ErrorTypes.App, ret.ToString(), string.Empty, "FestivalWebRepository.FestivalNews finished");
+            ErrorLog.Instance.StartAddRecord(ErrorTypes.App, ret?.ToString(), string.Empty, "FestivalWebRepository.FestivalNews finished");
             return ret;
         }
 
