@@ -1,8 +1,9 @@
 // Stands in for the Android head's start of the app: SplashScreen opens the database, then MainActivity makes
 // the app, from the extras of a tapped notification when the host was given one (--notification), or else after
-// registering or unregistering the device for news, and loads it.
+// registering or unregistering the device for news, and loads it; and Firebase's first push token.
 using System.Threading;
 using Skeleton.Mobile.Fenrilor.Backend.Configuration;
+using Skeleton.Mobile.Fenrilor.Backend.DataAccess.AccountStorage;
 using Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database;
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Backend.Models;
@@ -50,6 +51,13 @@ namespace Skeleton.Mobile.Fenrilor.Host
                 }
 
                 Platform.LoadApplication(new Fenrilor.App());
+
+                // Firebase's part: the first start gets a push token, which the head's instance-id service
+                // hands to UserManager.
+                if (string.IsNullOrEmpty(await SecureStore.LoadPushToken()))
+                {
+                    await UserManager.Instance.RefreshDeviceRegistration("host-" + System.Guid.NewGuid().ToString("N"), CancellationToken.None);
+                }
             }, null);
         }
     }

@@ -22,12 +22,7 @@ namespace Fenrilor.Tests.Jobs
         [Fact]
         public async Task CategoryChipFindsItsEventFilterAndAnUnknownCategoryNone()
         {
-            _ = ServerFixture.Address;
-            await Database.InitializeDatabase();
-            SettingsManager.Instance.SaveLastLoadedPublicData(DateTime.MinValue);
-            var update = await DataUpdateManager.Instance.CheckForUpdatePublicData();
-            Assert.True(await DataUpdateManager.Instance.UpdatePublicData(update.Url, update.Date.Value));
-            await DataManager.ForceScheduleDataRefresh();
+            await ServerFixture.LoadFestival();
             var manager = new FilterManager();
 
             // As the detail's category chip asks: the event filters' category of that name.

@@ -38,11 +38,7 @@ namespace Fenrilor.Tests.Jobs
             {
                 try
                 {
-                    await Database.InitializeDatabase();
-                    SettingsManager.Instance.SaveLastLoadedPublicData(DateTime.MinValue);
-                    var update = await DataUpdateManager.Instance.CheckForUpdatePublicData();
-                    Assert.True(await DataUpdateManager.Instance.UpdatePublicData(update.Url, update.Date.Value));
-                    await DataManager.ForceScheduleDataRefresh();
+                    await ServerFixture.LoadFestival();
                     if (!(Application.Current is Skeleton.Mobile.Fenrilor.App))
                     {
                         new Skeleton.Mobile.Fenrilor.App();

@@ -32,12 +32,7 @@ namespace Fenrilor.Tests.Jobs
         [Fact]
         public async Task AccreditationDetailDrawsTheCodeAsTheFestivalsBarcodeBesideThePhoto()
         {
-            _ = ServerFixture.Address;
-            await Database.InitializeDatabase();
-            SettingsManager.Instance.SaveLastLoadedPublicData(DateTime.MinValue);
-            var update = await DataUpdateManager.Instance.CheckForUpdatePublicData();
-            Assert.True(await DataUpdateManager.Instance.UpdatePublicData(update.Url, update.Date.Value));
-            await DataManager.ForceScheduleDataRefresh();
+            await ServerFixture.LoadFestival();
             using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
             {
                 HttpResponseMessage response = await client.GetAsync(new Uri(ServerFixture.Address, "auth/realms/Festival/protocol/openid-connect/auth?response_type=code&redirect_uri=com.example.festivalapp:/auth"));

@@ -17,12 +17,7 @@ namespace Fenrilor.Tests.Jobs
     {
         private static async Task LoadSampleFestival()
         {
-            _ = ServerFixture.Address;
-            await Database.InitializeDatabase();
-            SettingsManager.Instance.SaveLastLoadedPublicData(DateTime.MinValue);
-            var update = await DataUpdateManager.Instance.CheckForUpdatePublicData();
-            Assert.True(await DataUpdateManager.Instance.UpdatePublicData(update.Url, update.Date.Value));
-            await DataManager.ForceScheduleDataRefresh();
+            await ServerFixture.LoadFestival();
         }
 
         [Fact]

@@ -1,9 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database;
+using Skeleton.Mobile.Fenrilor.Backend.Managers;
 using Skeleton.Mobile.Fenrilor.Host.Net;
 using Skeleton.Mobile.Framework.Data.Http.Tools;
+using Xunit;
 
 namespace Fenrilor.Tests.Server
 {
@@ -37,5 +41,18 @@ namespace Fenrilor.Tests.Server
 
         /// <summary>The folder where the server keeps device registrations, messages and error reports.</summary>
         public static string Store { get; private set; }
+
+        /// <summary>
+        /// The sample festival downloaded through the app's own update path, as the first start does, and loaded.
+        /// </summary>
+        public static async Task LoadFestival()
+        {
+            _ = Address;
+            await Database.InitializeDatabase();
+            SettingsManager.Instance.SaveLastLoadedPublicData(DateTime.MinValue);
+            var update = await DataUpdateManager.Instance.CheckForUpdatePublicData();
+            Assert.True(await DataUpdateManager.Instance.UpdatePublicData(update.Url, update.Date.Value));
+            await DataManager.ForceScheduleDataRefresh();
+        }
     }
 }
