@@ -6,5 +6,6 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Models.Filters
     {
         public string DisplayName { get; set; }
         public List<int> Ids { get; set; }
+        public int ItemCount { get; set; }
     }
 }

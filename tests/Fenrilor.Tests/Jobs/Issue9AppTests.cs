@@ -92,7 +92,7 @@ namespace Fenrilor.Tests.Jobs
             Assert.Contains("No films found.", s[4]);
             Assert.Contains("9) * The Lighthouse Keeper", s[5]);
             Assert.Matches("(?s)== Film filters ==.*Sections.*Countries.*Genres.*Competition · 2.*Documentaries · 1.*Shorts · 2", s[6]);
-            Assert.Matches("(?s)Countries\\] \\*.*Czech Republic.*France.*6\\) \\* Norway", s[7]);
+            Assert.Matches("(?s)Countries\\] \\*.*Czech Republic · 3.*France · 2.*6\\) \\* Norway", s[7]);
             Assert.Matches("(?s)== Films - Norway ==.*2\\) \\* Northern Rivers[^\n]*$", s[8].TrimEnd());
 
             // The package: its screenings by start and its films; the gallery; the section chip.
@@ -140,7 +140,7 @@ namespace Fenrilor.Tests.Jobs
                 int category = xml.IndexOf("<StringFilterContainer><Type>Category</Type>");
                 int end = xml.IndexOf("</StringFilterContainer>", category);
                 xml = xml.Substring(0, category) + "<IntFilterContainer><Type>Venue</Type><DisplayName>Venues</DisplayName><Items/></IntFilterContainer>" + xml.Substring(end + "</StringFilterContainer>".Length);
-                xml = xml.Replace("<StringFilterItem><DisplayName>Norway</DisplayName><Ids><int>103</int></Ids></StringFilterItem>", "");
+                xml = xml.Replace("<StringFilterItem><DisplayName>Norway</DisplayName><Ids><int>103</int></Ids><ItemCount>1</ItemCount></StringFilterItem>", "");
                 xml = xml.Replace("</Films>", string.Concat(Enumerable.Range(1, 20).Select(i => $"<Film><SystemId>{900 + i}</SystemId><MainTitle>Extra Film {i:00}</MainTitle><Screenings/></Film>")) + "</Films>");
                 File.WriteAllText(file, xml);
 
