@@ -62,7 +62,7 @@ namespace Fenrilor.Tests.App
         }
 
         /// <summary>
-        /// The first start: the festival's data comes from the server, and shows from the next start on.
+        /// The first start: the festival the app ships, which the server's (its dates moved) replaces.
         /// </summary>
         public void FirstStart()
         {

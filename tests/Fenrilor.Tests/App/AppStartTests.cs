@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -27,8 +27,6 @@ namespace Fenrilor.Tests.App
 
         private readonly AppSession session = new AppSession();
 
-        private string data => session.Data;
-
         public void Dispose()
         {
             session.Dispose();
@@ -47,9 +45,10 @@ namespace Fenrilor.Tests.App
         [Fact]
         public void StartLoadsTheFestivalAndOpensTheHomePage()
         {
-            string first = Run();
-            Assert.Contains("Festival programme", first);
-            Assert.Contains("<FestivalName>Fenrilor Film Festival</FestivalName>", File.ReadAllText(Path.Combine(data, "Fenrilor_serialized_en-GB.xml")));
+            // The first start has the menu of the festival the app ships; a page opened after the download shows the server's dates.
+            string first = Run("menu", "tap 3", "menu");
+            Assert.Contains("Programme", AppSession.Menu(first));
+            Assert.Contains(DateTime.Today.AddDays(1).ToString("dddd, d MMMM", CultureInfo.GetCultureInfo("en-GB")), first);
 
             string next = Run();
             Assert.Contains("== Fenrilor Film Festival ==", next);
