@@ -49,12 +49,13 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             notificationWebServiceConfiguration = configuration.NotificationServiceConfiguration;
             errorReportWebServiceConfiguration = configuration.ErrorReportWebServiceConfiguration;
 
-            AppWebService = appWebServiceConfiguration.SelectedWebService;
-            NotificationWebService = notificationWebServiceConfiguration.SelectedWebService;
-            ErrorReportWebService = errorReportWebServiceConfiguration.SelectedWebService;
             OnPropertyChanged(nameof(AppWebServiceList));
             OnPropertyChanged(nameof(NotificationWebServiceList));
             OnPropertyChanged(nameof(ErrorReportWebServiceList));
+            // After the lists: a picker drops its selection when its list changes.
+            AppWebService = appWebServiceConfiguration.SelectedWebService;
+            NotificationWebService = notificationWebServiceConfiguration.SelectedWebService;
+            ErrorReportWebService = errorReportWebServiceConfiguration.SelectedWebService;
             OnPropertyChanged(nameof(IsAppWebServiceVisible));
             OnPropertyChanged(nameof(IsNotificationWebServiceVisible));
             OnPropertyChanged(nameof(IsErrorReportWebServiceVisible));
