@@ -5,6 +5,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Skeleton.Mobile.Framework.Data.Http.Tools;
 using Skeleton.Mobile.Framework.Error.Log;
+using Skeleton.Mobile.Fenrilor.Host.App.DependencyServices;
 using Skeleton.Mobile.Fenrilor.Host.Forms;
 using Skeleton.Mobile.Fenrilor.Host.Net;
 using Skeleton.Mobile.Fenrilor.Host.Phone;
@@ -46,22 +47,14 @@ namespace Skeleton.Mobile.Fenrilor.Host
             // to report, and the app ends.
             AppDomain.CurrentDomain.UnhandledException += (sender, e) => Crashed((Exception)e.ExceptionObject);
 
-            bool loaded = false;
-            StartApp(ref loaded);
-            if (!loaded)
-            {
-                Console.WriteLine("The app is not in the build yet: nothing more to start.");
-                Ui.Quit();
-                Ui.Join();
-                return 0;
-            }
+            StartApp();
             Run(Console.In, Console.IsInputRedirected);
             return 0;
         }
 
         /// <summary>
         /// Sets Device.Instance before any shared type loads, then the framework's shared HTTP client's
-        /// handler, the web views' browser, the secure storage's file and the Forms platform.
+        /// handler, the web views' browser, the secure storage's and the reminders' files and the Forms platform.
         /// </summary>
         public static void Start(HostOptions options)
         {
@@ -73,6 +66,7 @@ namespace Skeleton.Mobile.Fenrilor.Host
             HttpClientStorage.MessageHandler = ServerHandler;
             WebBrowser.Instance = new WebBrowser(options.Server);
             SecureStorage.StorageFile = Device.DataFolder.TrimEnd(Path.DirectorySeparatorChar) + ".securestorage.json";
+            Notifications.StorageFile = Device.DataFolder.TrimEnd(Path.DirectorySeparatorChar) + ".reminders.json";
             FormsPlatform.Init(Ui, ServerHandler, Device.DataFolder);
             Platform = new HostPlatform(Ui, (Dialogs)Device.Dialogs, new Xamarin.Forms.Size(Device.DisplayMeasures.DisplayWidthDp, Device.DisplayMeasures.DisplayHeightDp));
         }
@@ -86,11 +80,6 @@ namespace Skeleton.Mobile.Fenrilor.Host
             Ui.Quit();
             Ui.Join();
         }
-
-        /// <summary>
-        /// Loads the app on the UI thread, as the Android head does, and sets loaded.
-        /// </summary>
-        static partial void StartApp(ref bool loaded);
 
         private static void Crashed(Exception exception)
         {

@@ -94,12 +94,12 @@ namespace Fenrilor.Server
                 return Results.Json(new { tickets });
             });
 
-            // The page that signs in to Eventive through the festival's sign-in service: it sends the app back to its
-            // redirect address with a token of the account the server signs in as.
+            // The page that signs in to Eventive through the festival's sign-in service: the sign-in page, whose
+            // account link sends the app back to its redirect address with a token of the account the server signs in as.
             app.MapGet("/auth/fenrilor", (string redirect, string api_key) =>
                 api_key != festival.EventiveApiKey || string.IsNullOrEmpty(redirect)
                     ? Results.BadRequest("Unknown API key or no redirect address.")
-                    : Results.Redirect(redirect + (redirect.Contains('?') ? "&" : "?") + "token=" + data.AccessToken(data.SignInAs)));
+                    : SignInApi.Page(data.SignInAs, redirect + (redirect.Contains('?') ? "&" : "?") + "token=" + data.AccessToken(data.SignInAs)));
         }
 
         private static object Ticket(Festival festival, User user, string eventId, XElement item, XElement screening)

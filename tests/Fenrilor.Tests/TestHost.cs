@@ -26,6 +26,7 @@ namespace Fenrilor.Tests
                 }
                 File.Delete(Program.Device.SettingsFile);
                 File.Delete(Xamarin.Essentials.SecureStorage.StorageFile);
+                File.Delete(Skeleton.Mobile.Fenrilor.Host.App.DependencyServices.Notifications.StorageFile);
             };
             Program.Start(new HostOptions { Data = data });
             return Program.Device;

@@ -16,9 +16,11 @@ namespace Skeleton.Mobile.Fenrilor.Host
 {
     public static partial class Program
     {
-        static partial void StartApp(ref bool loaded)
+        /// <summary>
+        /// Loads the app on the UI thread, as the Android head does.
+        /// </summary>
+        private static void StartApp()
         {
-            loaded = true;
             Platform.PageShown += JsApiPageRenderer.Attach;
             PageReader.PageAddress = JsApiPageRenderer.Address;
             TextScreen.Commands["js"] = JsApiPageRenderer.Command;

@@ -88,7 +88,7 @@ namespace Skeleton.Mobile.Fenrilor.Host.App
         private async Task LoadUrlAsync(string url, int number)
         {
             address = url;
-            var (last, result) = await WebBrowser.Instance.Load(url, next =>
+            var (last, result, _) = await WebBrowser.Instance.Load(url, next =>
             {
                 bool cancel = number != load;
                 if (!cancel)

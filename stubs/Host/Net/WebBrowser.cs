@@ -55,21 +55,21 @@ namespace Skeleton.Mobile.Fenrilor.Host.Net
         }
 
         /// <summary>
-        /// Loads url, asking navigating before each address (true cancels). Gives the last address and how it
-        /// ended: an answer from the server, whatever its status, is a page shown; an address that is not the
-        /// web's, or no answer, is a failure.
+        /// Loads url, asking navigating before each address (true cancels). Gives the last address, how it
+        /// ended and the page shown: an answer from the server, whatever its status, is a page shown; an address
+        /// that is not the web's, or no answer, is a failure.
         /// </summary>
-        public async Task<(string Url, WebNavigationResult Result)> Load(string url, Func<string, bool> navigating)
+        public async Task<(string Url, WebNavigationResult Result, string Html)> Load(string url, Func<string, bool> navigating)
         {
             for (int i = 0; i <= MaxRedirects; i++)
             {
                 if (navigating(url))
                 {
-                    return (url, WebNavigationResult.Cancel);
+                    return (url, WebNavigationResult.Cancel, null);
                 }
                 if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps))
                 {
-                    return (url, WebNavigationResult.Failure);
+                    return (url, WebNavigationResult.Failure, null);
                 }
                 var request = new HttpRequestMessage(HttpMethod.Get, uri);
                 string cookie = cookies.GetCookieHeader(uri);
@@ -84,7 +84,7 @@ namespace Skeleton.Mobile.Fenrilor.Host.Net
                 }
                 catch (HttpRequestException)
                 {
-                    return (url, WebNavigationResult.Failure);
+                    return (url, WebNavigationResult.Failure, null);
                 }
                 using (response)
                 {
@@ -103,12 +103,12 @@ namespace Skeleton.Mobile.Fenrilor.Host.Net
                     }
                     if (!ServerHandler.IsRedirect(response.StatusCode) || response.Headers.Location == null)
                     {
-                        return (url, WebNavigationResult.Success);
+                        return (url, WebNavigationResult.Success, await response.Content.ReadAsStringAsync());
                     }
                     url = new Uri(uri, response.Headers.Location).OriginalString;
                 }
             }
-            return (url, WebNavigationResult.Failure);
+            return (url, WebNavigationResult.Failure, null);
         }
     }
 }

@@ -6,7 +6,9 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using Skeleton.Mobile.Fenrilor.Host.Forms;
 using Skeleton.Mobile.Framework.Controls.Forms.Map;
 using Xamarin.Forms;
@@ -47,6 +49,11 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
         private static readonly ConditionalWeakTable<Element, HashSet<object>> appearedItems = new ConditionalWeakTable<Element, HashSet<object>>();
         private static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
         private static readonly ConditionalWeakTable<ItemsView, object> thresholdCounts = new ConditionalWeakTable<ItemsView, object>();
+        private static readonly Regex WebHidden = new Regex(@"<(head|script|style)\b.*?</\1\s*>|<!--.*?-->", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+        private static readonly Regex WebBlock = new Regex(@"<(?:br|/?(?:p|div|h[1-6]|li|ul|ol|tr|table|form|section|article|header|footer|blockquote))\b[^>]*>", RegexOptions.IgnoreCase);
+        private static readonly Regex WebLink = new Regex(@"<a\b[^>]*?\bhref\s*=\s*(?:""([^""]*)""|'([^']*)')[^>]*>(.*?)</a\s*>", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+        private static readonly Regex WebTag = new Regex("<[^>]*>");
+        private static Dictionary<char, string> glyphKeys;
         private readonly List<Line> lines = new List<Line>();
         private Page page;
         private bool changed;
@@ -104,7 +111,9 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
                     ReadMap(map, indent);
                     return;
                 case WebView webView:
-                    Add(indent, "[web] " + WebViewRenderer.Attach(webView).Address, null);
+                    WebViewRenderer renderer = WebViewRenderer.Attach(webView);
+                    Add(indent, "[web] " + renderer.Address, null);
+                    ReadWebPage(renderer.Html, renderer.Address, indent, renderer.LoadUrl);
                     return;
                 case ListView listView:
                     ReadList(listView, indent);
@@ -403,6 +412,30 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
         }
 
         /// <summary>
+        /// A web page as a reader sees it: its text a line a block, without the head, scripts and styles, and after
+        /// each block its links, which a tap follows as a finger on the link would.
+        /// </summary>
+        private void ReadWebPage(string html, string address, int indent, Action<string> follow)
+        {
+            foreach (string block in WebBlock.Split(WebHidden.Replace(html ?? string.Empty, string.Empty)))
+            {
+                // A block of links alone is read as its links.
+                if (PlainText(WebLink.Replace(block, string.Empty)).Length > 0)
+                {
+                    Add(indent, PlainText(block), null);
+                }
+                foreach (Match link in WebLink.Matches(block))
+                {
+                    string href = WebUtility.HtmlDecode(link.Groups[1].Success ? link.Groups[1].Value : link.Groups[2].Value);
+                    string url = Uri.TryCreate(address, UriKind.Absolute, out Uri page) && Uri.TryCreate(page, href, out Uri target) ? target.AbsoluteUri : href;
+                    Add(indent, $"* link {PlainText(link.Groups[3].Value)} → {url}", () => follow(url));
+                }
+            }
+        }
+
+        private static string PlainText(string html) => Regex.Replace(WebUtility.HtmlDecode(WebTag.Replace(html, string.Empty)), @"\s+", " ").Trim();
+
+        /// <summary>
         /// Typing focuses the field, puts the text in and presses the keyboard's action key, which leaves the field.
         /// </summary>
         private void ReadInput(InputView input, int indent)
@@ -476,9 +509,30 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
         }
 
         /// <summary>
-        /// Icon-font glyphs (private-use characters) are shown as a dot.
+        /// Icon-font glyphs (private-use characters) are shown by the key that the app's resources hold them under,
+        /// or as a dot.
         /// </summary>
-        private static string Icons(string text) => text == null ? null : new string(text.Select(c => c >= '\uE000' && c <= '\uF8FF' ? '•' : c).ToArray());
+        private static string Icons(string text)
+        {
+            if (text == null)
+            {
+                return null;
+            }
+            if (glyphKeys == null && Application.Current != null)
+            {
+                glyphKeys = new Dictionary<char, string>();
+                foreach (KeyValuePair<string, object> resource in Application.Current.Resources)
+                {
+                    if (resource.Value is string glyph && glyph.Length == 1 && IsGlyph(glyph[0]))
+                    {
+                        glyphKeys.TryAdd(glyph[0], resource.Key);
+                    }
+                }
+            }
+            return string.Concat(text.Select(c => !IsGlyph(c) ? c.ToString() : glyphKeys != null && glyphKeys.TryGetValue(c, out string key) ? key : "•"));
+        }
+
+        private static bool IsGlyph(char c) => c >= '\uE000' && c <= '\uF8FF';
 
         private static string Image(ImageSource source)
         {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Skeleton.Mobile.Fenrilor.Host.Forms;
@@ -27,6 +28,14 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
         private static readonly TimeSpan TimerNear = TimeSpan.FromSeconds(1);
         private static readonly TimeSpan MaxWait = TimeSpan.FromSeconds(60);
         private static readonly ConditionalWeakTable<Page, object> watched = new ConditionalWeakTable<Page, object>();
+
+        /// <summary>
+        /// The runtime's timer queues, which hold what Task.Delay and the System.Threading and System.Timers timers
+        /// wait for.
+        /// </summary>
+        private static readonly Type TimerQueue = typeof(Timer).Assembly.GetType("System.Threading.TimerQueue");
+        private static readonly Type TimerQueueTimer = typeof(Timer).Assembly.GetType("System.Threading.TimerQueueTimer");
+        private const BindingFlags Inner = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
         private readonly UiThread ui;
         private readonly HostPlatform platform;
@@ -107,6 +116,12 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
         {
             string[] parts = command.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             string rest = command.Substring(parts[0].Length).Trim();
+            // A dialog is modal: until it is answered, nothing beneath it takes a finger.
+            PendingDialog open = dialogs.Open.LastOrDefault();
+            if (open != null && parts[0] != "answer")
+            {
+                return "The dialog waits for an answer (answer N).\n" + open;
+            }
             switch (parts[0])
             {
                 case "tap":
@@ -208,8 +223,9 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
         }
 
         /// <summary>
-        /// Waits until the UI thread has nothing posted, no web call is waiting, no timer is near and the thread
-        /// pool has been still, for the quiet time together.
+        /// Waits until the UI thread has nothing posted, no web call is waiting, no timer is near (the Forms
+        /// timers, the app's pauses and delayed actions) and the thread pool has been still, for the quiet time
+        /// together.
         /// </summary>
         public void WaitIdle()
         {
@@ -220,12 +236,36 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
             {
                 Thread.Sleep(20);
                 long nowCompleted = ThreadPool.CompletedWorkItemCount;
-                if (!ui.IsIdle || ServerHandler.InFlight > 0 || ui.TimerDueWithin(TimerNear) || ThreadPool.PendingWorkItemCount > 0 || nowCompleted != completed)
+                if (!ui.IsIdle || ServerHandler.InFlight > 0 || ui.TimerDueWithin(TimerNear) || DelayDueWithin(TimerNear) || ThreadPool.PendingWorkItemCount > 0 || nowCompleted != completed)
                 {
                     quiet.Restart();
                 }
                 completed = nowCompleted;
             }
+        }
+
+        /// <summary>
+        /// A timer of the runtime's that fires once (a Task.Delay, a System.Timers timer without AutoReset) fires
+        /// within the time given: the app awaits a pause, or a delayed action waits to run.
+        /// </summary>
+        private static bool DelayDueWithin(TimeSpan time)
+        {
+            long near = (long)TimerQueue.GetProperty("TickCount64", Inner).GetValue(null) + (long)time.TotalMilliseconds;
+            foreach (object queue in (Array)TimerQueue.GetProperty("Instances", Inner).GetValue(null))
+            {
+                using (((Lock)TimerQueue.GetProperty("SharedLock", Inner).GetValue(queue)).EnterScope())
+                {
+                    foreach (object timer in (System.Collections.IEnumerable)TimerQueue.GetMethod("GetTimersForDebugger", Inner).Invoke(queue, null))
+                    {
+                        if ((uint)TimerQueueTimer.GetField("_period", Inner).GetValue(timer) == uint.MaxValue
+                            && (long)TimerQueueTimer.GetField("_startTicks", Inner).GetValue(timer) + (uint)TimerQueueTimer.GetField("_dueTime", Inner).GetValue(timer) <= near)
+                        {
+                            return true;
+                        }
+                    }
+                }
+            }
+            return false;
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 // Stands in for Xamarin.Forms' Android WebViewRenderer and its FormsWebViewClient: the view's source is loaded
-// (through the host's web browser), each address is sent to the view's Navigating handlers before it is loaded,
-// and the end to its Navigated handlers, as the Android client reports them.
+// (through the host's web browser), each address, a followed link's too, is sent to the view's Navigating
+// handlers before it is loaded, and the end to its Navigated handlers, as the Android client reports them.
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -27,6 +27,11 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
         /// </summary>
         public string Address { get; private set; } = "(empty)";
 
+        /// <summary>
+        /// The page shown, or null.
+        /// </summary>
+        public string Html { get; private set; }
+
         public static WebViewRenderer Attach(WebView view)
         {
             if (!renderers.TryGetValue(view, out WebViewRenderer renderer))
@@ -51,6 +56,7 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
         {
             load++;
             Address = baseUrl ?? $"(page of {html?.Length ?? 0} characters)";
+            Html = html;
             if (baseUrl != null && !Navigating(baseUrl))
             {
                 Navigated(baseUrl, WebNavigationResult.Success);
@@ -71,18 +77,21 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
         }
 
         /// <summary>
-        /// A newer load stops this one: it then reports nothing more.
+        /// A newer load stops this one: it then reports nothing more. An address cancelled leaves the page shown.
         /// </summary>
         private async Task LoadUrlAsync(string url, int number)
         {
-            Address = url;
-            var (last, result) = await WebBrowser.Instance.Load(url, next => number != load || Navigating(next));
+            var (last, result, html) = await WebBrowser.Instance.Load(url, next => number != load || Navigating(next));
             // As the Android client, an address after the first that the view cancels (a redirect) ends the load unreported.
             if (number != load || (result == WebNavigationResult.Cancel && last != url))
             {
                 return;
             }
-            Address = last;
+            if (result != WebNavigationResult.Cancel)
+            {
+                Address = last;
+                Html = html;
+            }
             if (result == WebNavigationResult.Success)
             {
                 // As the Android client, the view's source becomes the address shown.

@@ -61,8 +61,8 @@ namespace Fenrilor.Tests.App
             FirstStart();
             List<string> visitor = AppSession.Menu(Run("menu"));
             List<string> entries = visitor.Skip(1).Where(x => x != "Sign in").ToList();
-            string output = Run(entries.SelectMany(x => new[] { "menu", "tap " + (visitor.IndexOf(x) + 1) }).Concat(new[] { "menu", "tap " + (visitor.IndexOf("Sign in") + 1), "menu" }).ToArray());
-            Assert.Equal(entries.Select(x => PageOf[x]).Append("My schedule"), AppSession.Opened(output));
+            string output = Run(entries.SelectMany(x => new[] { "menu", "tap " + (visitor.IndexOf(x) + 1) }).Concat(new[] { "menu", "tap " + (visitor.IndexOf("Sign in") + 1), "tap 3", "menu" }).ToArray());
+            Assert.Equal(entries.Select(x => PageOf[x]).Append("Sign in").Append("My schedule"), AppSession.Opened(output));
 
             List<string> signedIn = AppSession.Menu(output);
             List<string> own = signedIn.Skip(1).Except(visitor).ToList();
@@ -74,7 +74,7 @@ namespace Fenrilor.Tests.App
         public void MenuFollowsTheVisitorsAndTheSignedInUsersMenuData()
         {
             FirstStart();
-            string output = Run("menu", "tap 13", "menu");
+            string output = Run("menu", "tap 13", "tap 3", "menu");
             string[] menus = output.Split("== Menu ==");
 
             Assert.Equal(new[] { "(tap)", "Overview", "Programme", "Films", "Events", "My schedule", "News", "Venues", "Map", "Search", "Tickets and prices", "About the festival", "Sign in", "Eventive account", "Accounts", "Settings", "About the app" }, AppSession.Menu("== Menu ==" + menus[1]));

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
@@ -33,14 +35,16 @@ namespace Fenrilor.Tests.Server
         private static Language Language => SettingsManager.Instance.LoadLanguage();
 
         /// <summary>
-        /// What a web view gets from a page that redirects back to the app: the value of one query parameter.
+        /// What the app gets from the sign-in page when its first link, the account's, is followed back to the app:
+        /// the value of one query parameter.
         /// </summary>
-        private static async Task<string> Redirected(string pathAndQuery, string name)
+        private static async Task<string> SignInLink(string pathAndQuery, string name)
         {
-            using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+            using (var client = new HttpClient())
             {
-                HttpResponseMessage response = await client.GetAsync(new Uri(ServerFixture.Address, pathAndQuery));
-                return HttpUtility.ParseQueryString(response.Headers.Location.Query)[name];
+                string page = await client.GetStringAsync(new Uri(ServerFixture.Address, pathAndQuery));
+                string link = WebUtility.HtmlDecode(Regex.Match(page, "href=\"([^\"]*)\"").Groups[1].Value);
+                return HttpUtility.ParseQueryString(new Uri(link).Query)[name];
             }
         }
 
@@ -56,9 +60,12 @@ namespace Fenrilor.Tests.Server
             return await UserManager.Instance.Login(new OAuthLoginResult { CurrentServiceType = type, Token = token }, false);
         }
 
-        private static async Task<LoginResult> SignInWithSignInPage()
+        /// <summary>
+        /// Signs in as the account that the sign-in page stands for.
+        /// </summary>
+        internal static async Task<LoginResult> SignInWithSignInPage()
         {
-            string code = await Redirected("auth/realms/Festival/protocol/openid-connect/auth?response_type=code&redirect_uri=com.example.festivalapp:/auth", "code");
+            string code = await SignInLink("auth/realms/Festival/protocol/openid-connect/auth?response_type=code&redirect_uri=com.example.festivalapp:/auth", "code");
             return await SignIn(OAuthLoginResult.ServiceType.Fenrilor, code);
         }
 
@@ -235,7 +242,7 @@ namespace Fenrilor.Tests.Server
         [Fact]
         public async Task EventiveSignInWithTheSignInServicesTokenBringsTickets()
         {
-            string token = await Redirected("auth/fenrilor?redirect=com.example.festivalapp:/eventive&api_key=" + BackendConfigurationFactory.EventiveApiKey, "token");
+            string token = await SignInLink("auth/fenrilor?redirect=com.example.festivalapp:/eventive&api_key=" + BackendConfigurationFactory.EventiveApiKey, "token");
 
             Assert.True(await new EventiveManager().Login(token));
 

@@ -1,8 +1,11 @@
 // Stands in for the Android head's notifications (the local reminders scheduled with the alarm manager, and the
-// registration for push news): the scheduled reminders are kept by id for the host's `reminders` command;
-// notifications are allowed, as an app's are on a phone until the person turns them off.
+// registration for push news): the scheduled reminders are kept by id, in a file as the phone keeps its alarms
+// across starts, for the host's `reminders` command; notifications are allowed, as an app's are on a phone until
+// the person turns them off.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using Skeleton.Mobile.Fenrilor.Backend.Configuration;
@@ -14,7 +17,13 @@ namespace Skeleton.Mobile.Fenrilor.Host.App.DependencyServices
 {
     public class Notifications : INotifications
     {
-        private static readonly SortedDictionary<int, Notification> scheduled = new SortedDictionary<int, Notification>();
+        private static readonly object Sync = new object();
+        private static SortedDictionary<int, Notification> scheduled;
+
+        /// <summary>
+        /// The file the scheduled reminders are kept in.
+        /// </summary>
+        public static string StorageFile { get; set; }
 
         public Task<bool> RequestPermission()
         {
@@ -23,9 +32,12 @@ namespace Skeleton.Mobile.Fenrilor.Host.App.DependencyServices
 
         public Task CancelByNotificationId(int notificationId)
         {
-            lock (scheduled)
+            lock (Sync)
             {
-                scheduled.Remove(notificationId);
+                if (Scheduled().Remove(notificationId))
+                {
+                    Save();
+                }
             }
             return Task.CompletedTask;
         }
@@ -35,9 +47,10 @@ namespace Skeleton.Mobile.Fenrilor.Host.App.DependencyServices
         /// </summary>
         public Task Send(Notification notification)
         {
-            lock (scheduled)
+            lock (Sync)
             {
-                scheduled[notification.NotificationId] = notification;
+                Scheduled()[notification.NotificationId] = notification;
+                Save();
             }
             return Task.CompletedTask;
         }
@@ -58,15 +71,25 @@ namespace Skeleton.Mobile.Fenrilor.Host.App.DependencyServices
         /// </summary>
         public static string List()
         {
-            lock (scheduled)
+            lock (Sync)
             {
-                if (scheduled.Count == 0)
+                if (Scheduled().Count == 0)
                 {
                     return "No reminders are scheduled.";
                 }
-                return string.Join("\n", scheduled.Values.Select(n =>
+                return string.Join("\n", Scheduled().Values.Select(n =>
                     $"Reminder {n.NotificationId} at {n.FireDateTime:yyyy-MM-dd HH:mm}: {n.Title} · {n.Message} (--notification {n.MessageType} {n.EntityId} {n.EventType})"));
             }
+        }
+
+        private static SortedDictionary<int, Notification> Scheduled()
+        {
+            return scheduled = scheduled ?? (File.Exists(StorageFile) ? JsonSerializer.Deserialize<SortedDictionary<int, Notification>>(File.ReadAllText(StorageFile)) : new SortedDictionary<int, Notification>());
+        }
+
+        private static void Save()
+        {
+            File.WriteAllText(StorageFile, JsonSerializer.Serialize(scheduled));
         }
     }
 }

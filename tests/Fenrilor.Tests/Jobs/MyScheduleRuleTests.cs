@@ -19,11 +19,11 @@ using Xunit;
 namespace Fenrilor.Tests.Jobs
 {
     /// <summary>
-    /// Issue 10 in the test process: the rules under my schedule, reminders and notes (MyProgramExtensions,
+    /// In the test process: the rules under my schedule, reminders and notes (MyProgramExtensions,
     /// NotificationFactory, the schedule built from the database, the noted details) on the sample festival
     /// downloaded from stubs/Server, run on the host's UI thread with the app made, as on the phone.
     /// </summary>
-    public class Issue10RuleTests
+    public class MyScheduleRuleTests
     {
         /// <summary>
         /// Runs the body on the host's UI thread, where the app lives and its awaits come back.

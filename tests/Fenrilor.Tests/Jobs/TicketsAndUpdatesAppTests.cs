@@ -15,12 +15,12 @@ namespace Fenrilor.Tests.Jobs
     /// stubs/Server on a copy of the sample festival that the test changes first (the festival's days, the app's
     /// versions, the tickets or the content), for the program to be pointed at with --server.
     /// </summary>
-    public sealed class Issue15Server : IDisposable
+    public sealed class TicketsAndUpdatesServer : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "fenrilor-j15-" + Guid.NewGuid().ToString("N"));
         private readonly WebApplication app;
 
-        public Issue15Server(params (string File, string From, string To)[] changes)
+        public TicketsAndUpdatesServer(params (string File, string From, string To)[] changes)
         {
             string data = Path.Combine(folder, "data");
             foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data"), "*", SearchOption.AllDirectories))
@@ -56,10 +56,10 @@ namespace Fenrilor.Tests.Jobs
     }
 
     /// <summary>
-    /// Issue 15 through the program's screen: ticketing by type, the Eventive tickets at start, data updates, the
+    /// Through the program's screen: ticketing by type, the Eventive tickets at start, data updates, the
     /// error report, a tapped notification and the blocking page.
     /// </summary>
-    public class Issue15AppTests : IDisposable
+    public class TicketsAndUpdatesAppTests : IDisposable
     {
         private readonly AppSession session = new AppSession();
 
@@ -92,16 +92,16 @@ namespace Fenrilor.Tests.Jobs
         /// <summary>
         /// Whether a film's page marks its screening at the venue as bought (the ticket mark above the venue).
         /// </summary>
-        private static bool Bought(string screen, string venue) => Regex.IsMatch(screen, @"\) •\n\s*\d+\) " + venue + "\n");
+        private static bool Bought(string screen, string venue) => Regex.IsMatch(screen, @"\) TicketIcon\n\s*\d+\) " + venue + "\n");
 
         [Fact]
         public void TicketsBoughtByUrlEventiveAndLink()
         {
-            using (var server = new Issue15Server(Issue15Server.Later))
+            using (var server = new TicketsAndUpdatesServer(TicketsAndUpdatesServer.Later))
             {
                 Screens(server.Address);
                 // Signed in as jana (who has badges); Glass City sells through the ticket desk (URL ticketing).
-                string glassCity = Screens(server.Address, "menu", "tap 13", "menu", "tap 4", "tap 4")[5];
+                string glassCity = Screens(server.Address, "menu", "tap 13", "tap 3", "menu", "tap 4", "tap 4")[6];
                 string[] s = Screens(server.Address, "menu", "tap 4", "tap 4", "tap " + Below(glassCity, "Grand Cinema", 3), "back", "tap 9");
 
                 Assert.False(Bought(s[3], "Grand Cinema"));
@@ -111,17 +111,17 @@ namespace Fenrilor.Tests.Jobs
 
                 // The Lighthouse Keeper sells through Eventive: first the Eventive sign-in, then the shop's page.
                 string ticket = "tap " + Below(s[6], "Small Hall", 3);
-                s = Screens(server.Address, "menu", "tap 4", "tap 9", ticket, "tap 3", "back", ticket, "js fenrilorApp_orderCompleted {}", "back",
+                s = Screens(server.Address, "menu", "tap 4", "tap 9", ticket, "tap 3", "tap 3", "back", ticket, "js fenrilorApp_orderCompleted {}", "back",
                     "menu", "tap 5", "tap 6", "tap 8");
 
                 Assert.Contains("Sign in to Eventive to buy and see your tickets.", s[4]);
-                Assert.Contains("[Sign out]", s[5]);
-                Assert.False(Bought(s[6], "Small Hall"));
-                Assert.Contains("[web] https://festival.eventive.org/schedule/ev-1002", s[7]);
-                Assert.True(Bought(s[9], "Small Hall"));
+                Assert.Contains("[Sign out]", s[6]);
+                Assert.False(Bought(s[7], "Small Hall"));
+                Assert.Contains("[web] https://festival.eventive.org/schedule/ev-1002", s[8]);
+                Assert.True(Bought(s[10], "Small Hall"));
                 // The talk sells through a link, opened outside the app.
-                Assert.Matches(@"(?s)== Talk with Eva Lind ==.*Small Hall", s[12]);
-                Assert.StartsWith("tap 8\nOpened in another app: https://www.fenrilor.example/tickets/talk", s[13]);
+                Assert.Matches(@"(?s)== Talk with Eva Lind ==.*Small Hall", s[13]);
+                Assert.StartsWith("tap 8\nOpened in another app: https://www.fenrilor.example/tickets/talk", s[14]);
                 // Both bought screenings are in my schedule, as bought (they are on days shown on a tap).
                 using (var database = new SQLite.SQLiteConnection(Path.Combine(session.Data, "Database", "fenrilordb-1.9.db3")))
                 {
@@ -133,14 +133,14 @@ namespace Fenrilor.Tests.Jobs
         [Fact]
         public void EventiveTicketsAtStartMarkTheBoughtScreenings()
         {
-            using (var before = new Issue15Server(Issue15Server.Later))
-            using (var after = new Issue15Server(Issue15Server.Later, ("users.json", "\"ev-1001\", \"ev-1004\"", "\"ev-1001\", \"ev-1002\"")))
+            using (var before = new TicketsAndUpdatesServer(TicketsAndUpdatesServer.Later))
+            using (var after = new TicketsAndUpdatesServer(TicketsAndUpdatesServer.Later, ("users.json", "\"ev-1001\", \"ev-1004\"", "\"ev-1001\", \"ev-1002\"")))
             {
                 Screens(before.Address);
-                string[] s = Screens(before.Address, "menu", "tap 14", "tap 3", "menu", "tap 4", "tap 9");
-                Assert.Contains("[Sign out]", s[3]);
-                Assert.True(Bought(s[6], "Grand Cinema"));
-                Assert.False(Bought(s[6], "Small Hall"));
+                string[] s = Screens(before.Address, "menu", "tap 14", "tap 3", "tap 3", "menu", "tap 4", "tap 9");
+                Assert.Contains("[Sign out]", s[4]);
+                Assert.True(Bought(s[7], "Grand Cinema"));
+                Assert.False(Bought(s[7], "Small Hall"));
 
                 // The next start gets the tickets the server has then.
                 s = Screens(after.Address, "menu", "tap 4", "tap 9");
@@ -152,13 +152,13 @@ namespace Fenrilor.Tests.Jobs
         [Fact]
         public void ChangedPublicDataCustomPagesNewsAndAccountAreDownloaded()
         {
-            using (var before = new Issue15Server())
+            using (var before = new TicketsAndUpdatesServer())
             {
                 Screens(before.Address);
-                Screens(before.Address, "menu", "tap 13");
+                Screens(before.Address, "menu", "tap 13", "tap 3");
             }
             // Started after the first download, so its data is newer.
-            using (var after = new Issue15Server(
+            using (var after = new TicketsAndUpdatesServer(
                 ("schedule.xml", "<MainTitle>Glass City</MainTitle>", "<MainTitle>Glass City Restored</MainTitle>"),
                 ("custompages.json", "\"DateUpdate\": \"2021-10-20T10:00:00\"", "\"DateUpdate\": \"2021-10-28T07:00:00\""),
                 ("pages/11/11.html", "A ticket costs 150 CZK", "A ticket costs 180 CZK"),
@@ -166,13 +166,13 @@ namespace Fenrilor.Tests.Jobs
                 ("pages/24/24.html", string.Empty, "<html><body><h1>Box office opens early</h1></body></html>"),
                 ("accounts/jana.xml", "<HotelName>Hotel Riverside</HotelName>", "<HotelName>Hotel Riverside Annex</HotelName>")))
             {
-                string[] s = Screens(after.Address, "menu", "tap 4", "menu", "tap 21", "menu", "tap 7", "tap 3");
+                string[] s = Screens(after.Address, "menu", "tap 4", "menu", "tap 21", "menu", "tap 7", "tap 3", "menu", "tap 11");
 
                 Assert.Contains("* Glass City Restored · Pierre Dufour", s[2]);
                 Assert.Contains("* Hotel Riverside Annex · ", s[4]);
                 Assert.Contains("3) * Box office opens early · ", s[6]);
-                Assert.Matches(@"== Box office opens early ==\n  1\) \[web\] file://.*/newsCustomPages/en-GB/id24/", s[7]);
-                Assert.Contains("A ticket costs 180 CZK", File.ReadAllText(Path.Combine(session.Data, "custompages", "en-GB", "id11", "11.html")));
+                Assert.Matches(@"== Box office opens early ==\n  1\) \[web\] file://.*/newsCustomPages/en-GB/id24/\n  2\) Box office opens early", s[7]);
+                Assert.Contains("3) A ticket costs 180 CZK; a festival pass costs 900 CZK.", s[9]);
             }
         }
 
@@ -217,7 +217,7 @@ namespace Fenrilor.Tests.Jobs
         public void TappedReminderAndNewsOpenTheirItem()
         {
             Screens(null);
-            Screens(null, "menu", "tap 13");
+            Screens(null, "menu", "tap 13", "tap 3");
             session.Options.AddRange(new[] { "--notification", "EventReminder", "9001", "3" });
             string[] reminder = session.Run("back").Split("\n> ");
             session.Options.AddRange(new[] { "--notification", "News", "2", "-1" });
@@ -231,8 +231,8 @@ namespace Fenrilor.Tests.Jobs
         [Fact]
         public void BlockingPageOffersWhatTheStateAllows()
         {
-            using (var blocking = new Issue15Server(("festival.json", "\"MinVersion\": \"1.0\"", "\"MinVersion\": \"99.0\"")))
-            using (var behind = new Issue15Server(("festival.json", "\"MinVersion\": \"1.0\"", "\"MinVersion\": \"1.0\", \"LatestVersion\": \"99.0\", \"LatestMessage\": \"Version 99 is out.\"")))
+            using (var blocking = new TicketsAndUpdatesServer(("festival.json", "\"MinVersion\": \"1.0\"", "\"MinVersion\": \"99.0\"")))
+            using (var behind = new TicketsAndUpdatesServer(("festival.json", "\"MinVersion\": \"1.0\"", "\"MinVersion\": \"1.0\", \"LatestVersion\": \"99.0\", \"LatestMessage\": \"Version 99 is out.\"")))
             {
                 string[] s = Screens(blocking.Address, "tap 2");
                 Assert.Matches(@"==  ==\n  1\) \* A new version of the app is available. Please update it to go on.\n  2\) \[Update\]\n  3\) \* \d+\.\d+\.\d+$", s[0].TrimEnd());

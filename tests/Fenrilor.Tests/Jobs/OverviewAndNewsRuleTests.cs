@@ -22,11 +22,11 @@ using Xunit;
 namespace Fenrilor.Tests.Jobs
 {
     /// <summary>
-    /// Issue 12 under the screen: the app's overview, custom-page and news-page view models (internal to the app, so
+    /// Under the screen: the app's overview, custom-page and news-page view models (internal to the app, so
     /// made by name) and its menu factory, on the sample festival downloaded from stubs/Server, run on the host's
     /// UI thread with the app made, as on the phone.
     /// </summary>
-    public class Issue12RuleTests
+    public class OverviewAndNewsRuleTests
     {
         private static Dialogs Dialogs => (Dialogs)TestHost.Device.Dialogs;
 

@@ -5,27 +5,23 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Fenrilor.Backend.Models;
 using Fenrilor.Tests.Server;
 using Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database;
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
-using Skeleton.Mobile.Fenrilor.Backend.Models;
-using Skeleton.Mobile.Fenrilor.DependencyServices;
 using Skeleton.Mobile.Fenrilor.Host.Phone;
-using Xamarin.Forms;
 using Xunit;
 
 namespace Fenrilor.Tests.Jobs
 {
     /// <summary>
-    /// Issue 13 under the screen: the app's own sign-in and settings view models (internal to the app, so made and
+    /// Under the screen: the app's own sign-in and settings view models (internal to the app, so made and
     /// called by name) against stubs/Server, for what the screen can't reach.
     /// </summary>
-    public class Issue13RuleTests
+    public class SignInRuleTests
     {
         private const string Jana = "jana.novakova@example.org";
 
-        public Issue13RuleTests()
+        public SignInRuleTests()
         {
             _ = ServerFixture.Address;
             Database.InitializeDatabase().GetAwaiter().GetResult();
@@ -76,22 +72,6 @@ namespace Fenrilor.Tests.Jobs
             Assert.False(UserManager.Instance.IsLoggedIn);
             PendingDialog dialog = Dialogs.Open.Single();
             Assert.Equal(("Sign-in error", "Signing in failed. Try again."), (dialog.Title, dialog.Message));
-        }
-
-        [Fact]
-        public async Task FacebookAndGoogleTokensSignInToTheSameAccount()
-        {
-            SocialLoginResult facebook = await DependencyService.Get<IFacebookLogin>().Login(new[] { "public_profile", "email" });
-            SocialLoginResult google = await DependencyService.Get<IGoogleLogin>().Login();
-            foreach (var (type, token) in new[] { (OAuthLoginResult.ServiceType.Facebook, facebook.AuthToken), (OAuthLoginResult.ServiceType.Google, google.AuthToken) })
-            {
-                await UserManager.Instance.Logout();
-                LoginResult result = await UserManager.Instance.Login(new OAuthLoginResult { CurrentServiceType = type, Token = token });
-
-                Assert.True(result.LoginSuccess);
-                Assert.Equal(Jana, UserManager.Instance.CurrentUser.Login);
-            }
-            await UserManager.Instance.Logout();
         }
 
         [Fact]

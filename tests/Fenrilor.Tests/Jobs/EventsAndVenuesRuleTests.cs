@@ -15,9 +15,9 @@ using Xunit;
 namespace Fenrilor.Tests.Jobs
 {
     /// <summary>
-    /// The rules under issue 11's jobs, through the app's managers and view models in-process.
+    /// The rules under the jobs of events and venues, through the app's managers and view models in-process.
     /// </summary>
-    public class Issue11RuleTests
+    public class EventsAndVenuesRuleTests
     {
         [Fact]
         public async Task CategoryChipFindsItsEventFilterAndAnUnknownCategoryNone()

@@ -6,13 +6,13 @@ using Xunit;
 namespace Fenrilor.Tests.Jobs
 {
     /// <summary>
-    /// One visitor's program (stubs/Host against stubs/Server) for the jobs of issue 12, started once.
+    /// One visitor's program (stubs/Host against stubs/Server) for the jobs of the overview, news and custom pages, started once.
     /// </summary>
-    public class Issue12Session : IDisposable
+    public class OverviewAndNewsSession : IDisposable
     {
         public readonly AppSession Session = new AppSession();
 
-        public Issue12Session()
+        public OverviewAndNewsSession()
         {
             Session.FirstStart();
         }
@@ -24,13 +24,13 @@ namespace Fenrilor.Tests.Jobs
     }
 
     /// <summary>
-    /// Issue 12 through the program's screen: the overview, news, the menu's custom pages and about the app.
+    /// Through the program's screen: the overview, news, the menu's custom pages and about the app.
     /// </summary>
-    public class Issue12AppTests : IClassFixture<Issue12Session>
+    public class OverviewAndNewsAppTests : IClassFixture<OverviewAndNewsSession>
     {
         private readonly AppSession session;
 
-        public Issue12AppTests(Issue12Session fixture)
+        public OverviewAndNewsAppTests(OverviewAndNewsSession fixture)
         {
             session = fixture.Session;
         }
@@ -60,7 +60,7 @@ namespace Fenrilor.Tests.Jobs
                 string[] s = Screens(own.Run("tap 6", "back", "tap 9", "back", "tap 10", "back", "tap 5", "back", "tap 2"));
 
                 Assert.Matches("(?s)== Fenrilor Film Festival ==.*2\\) \\* Sign in.*\\[Eventive\\].*News.*5\\) \\* Extra screening of The Lighthouse Keeper.*6\\) \\* All news"
-                    + ".*Your schedule is empty.*9\\) \\* • · Programme.*10\\) \\* • · Events.*Festival programme.*Go to the festival programme", s[0]);
+                    + ".*Your schedule is empty.*9\\) \\* EventIcon · Programme.*10\\) \\* • · Events.*Festival programme.*Go to the festival programme", s[0]);
                 // The next three programme items, each ending with its time.
                 Assert.Equal(3, Regex.Matches(s[0], @"(?m)^ ?\d+\) \* .* · \d\d:\d\d$").Count);
                 Assert.Contains("== News ==", s[1]);
@@ -74,16 +74,16 @@ namespace Fenrilor.Tests.Jobs
                 Assert.Contains("[web] file://" + own.Data + "/newsCustomPages/en-GB/id22/", s[7]);
 
                 string more = Number(s[0], "Go to the festival programme");
-                string[] t = Screens(own.Run("tap " + more, "menu", "tap 13", "menu", "tap 2", "tap 9", "menu", "tap 2", "tap 2", "menu", "tap 2", "tap 3"));
+                string[] t = Screens(own.Run("tap " + more, "menu", "tap 13", "tap 3", "menu", "tap 2", "tap 9", "menu", "tap 2", "tap 2", "menu", "tap 2", "tap 3"));
                 Assert.Contains("== Festival programme ==", t[1]);
-                Assert.Contains("== My schedule ==", t[3]);
+                Assert.Contains("== My schedule ==", t[4]);
                 // Signed in: the user's name instead of Sign in, no tiles, the first upcoming item of the schedule only.
-                Assert.Matches("(?s)2\\) \\* Jana Nováková\n.*7\\) \\* My schedule · •\n  8\\) \\* [^\n]*\n  9\\) \\* Go to my schedule", t[5]);
-                Assert.DoesNotContain("Your schedule is empty", t[5]);
-                Assert.DoesNotContain("• · Programme", t[5]);
-                Assert.Contains("== My schedule ==", t[6]);
-                Assert.Matches("(?s)== Profile ==.*jana.novakova@example.org", t[9]);
-                Assert.Matches("(?s)== Sign in ==.*Jana Nováková.*Eventive", t[12]);
+                Assert.Matches("(?s)2\\) \\* Jana Nováková\n.*7\\) \\* My schedule · ArrowUpIcon\n  8\\) \\* [^\n]*\n  9\\) \\* Go to my schedule", t[6]);
+                Assert.DoesNotContain("Your schedule is empty", t[6]);
+                Assert.DoesNotContain("EventIcon · Programme", t[6]);
+                Assert.Contains("== My schedule ==", t[7]);
+                Assert.Matches("(?s)== Profile ==.*jana.novakova@example.org", t[10]);
+                Assert.Matches("(?s)== Sign in ==.*Jana Nováková.*Eventive", t[13]);
             }
         }
 
@@ -102,19 +102,24 @@ namespace Fenrilor.Tests.Jobs
             Assert.DoesNotContain("Extra screening", s[5]);
             // A refresh empties the search.
             Assert.Matches("(?s)\\[entry \"\" Search news\\].*Extra screening.*The programme is out", s[6]);
-            Assert.Matches("== Extra screening of The Lighthouse Keeper ==\n  1\\) \\[web\\] file://.*/newsCustomPages/en-GB/id22/", s[7]);
+            Assert.Matches("== Extra screening of The Lighthouse Keeper ==\n  1\\) \\[web\\] file://.*/newsCustomPages/en-GB/id22/\n"
+                + "  2\\) Extra screening\n  3\\) The Lighthouse Keeper runs again on the last day at 20:00 in the Small Hall\\.", s[7]);
         }
 
         [Fact]
         public void CustomPagesOfTheMenuAndAboutTheApp()
         {
-            string[] s = Screens(session.Run("menu", "tap 11", "menu", "tap 12", "menu", "tap 17", "tap 5", "tap 7"));
+            string[] s = Screens(session.Run("menu", "tap 11", "tap 5", "menu", "tap 12", "menu", "tap 17", "tap 5", "tap 7"));
 
-            Assert.Contains("== Tickets and prices ==\n  1) [web] file://" + session.Data + "/custompages/en-GB/id11/", s[2]);
-            Assert.Contains("== About the festival ==\n  1) [web] file://" + session.Data + "/custompages/en-GB/id12/", s[4]);
-            Assert.Matches("(?s)== About the app ==.*Fenrilor\n.*Version\n.*\\d+\\.\\d+\\.\\d+\n.*\\[Send error report\\]", s[6]);
-            Assert.Contains("== Error report ==", s[7]);
-            Assert.Contains("== About the app ==", s[8]);
+            // The page's text, and its link, which a tap follows.
+            Assert.Contains("== Tickets and prices ==\n  1) [web] file://" + session.Data + "/custompages/en-GB/id11/\n  2) Tickets and prices\n"
+                + "  3) A ticket costs 150 CZK; a festival pass costs 900 CZK.\n  4) Buy tickets in the app or at the box office of the Grand Cinema.\n"
+                + "  5) * link Grand Cinema → https://www.fenrilor.example/venues/1", s[2]);
+            Assert.Contains("== Tickets and prices ==\n  1) [web] https://www.fenrilor.example/venues/1", s[3]);
+            Assert.Contains("== About the festival ==\n  1) [web] file://" + session.Data + "/custompages/en-GB/id12/", s[5]);
+            Assert.Matches("(?s)== About the app ==.*Fenrilor\n.*Version\n.*\\d+\\.\\d+\\.\\d+\n.*\\[Send error report\\]", s[7]);
+            Assert.Contains("== Error report ==", s[8]);
+            Assert.Contains("== About the app ==", s[9]);
         }
     }
 }

@@ -11,20 +11,21 @@ using Xunit;
 namespace Fenrilor.Tests.Jobs
 {
     /// <summary>
-    /// One program (stubs/Host against stubs/Server) for the jobs of issue 14: started once, signed in through the
-    /// menu's Sign in (as jana, the guest with badges, hotel, travel, meetings and people here).
+    /// One program (stubs/Host against stubs/Server) for the jobs of a guest's accreditations and stay: started once,
+    /// signed in through the menu's Sign in (as jana, the guest with badges, hotel, travel, meetings and people
+    /// here).
     /// </summary>
-    public class Issue14Session : IDisposable
+    public class GuestSession : IDisposable
     {
         public readonly AppSession Session = new AppSession();
 
         /// <summary>The signed-in menu's titles, the header first.</summary>
         public readonly List<string> Menu;
 
-        public Issue14Session()
+        public GuestSession()
         {
             Session.FirstStart();
-            Menu = AppSession.Menu(Session.Run("menu", "tap 13", "menu"));
+            Menu = AppSession.Menu(Session.Run("menu", "tap 13", "tap 3", "menu"));
             Assert.Equal("Jana Nováková", Menu[0]);
         }
 
@@ -35,14 +36,14 @@ namespace Fenrilor.Tests.Jobs
     }
 
     /// <summary>
-    /// Issue 14 through the program's screen: accreditations, invitation, hotel stays, travel and transfers,
+    /// Through the program's screen: accreditations, invitation, hotel stays, travel and transfers,
     /// meetings, who is here.
     /// </summary>
-    public class Issue14AppTests : IClassFixture<Issue14Session>
+    public class GuestAppTests : IClassFixture<GuestSession>
     {
-        private readonly Issue14Session fixture;
+        private readonly GuestSession fixture;
 
-        public Issue14AppTests(Issue14Session fixture)
+        public GuestAppTests(GuestSession fixture)
         {
             this.fixture = fixture;
         }
@@ -72,12 +73,12 @@ namespace Fenrilor.Tests.Jobs
         /// </summary>
         private string Elsewhere(string entry, params (string File, string From, string To)[] changes)
         {
-            using (var server = new Issue15Server(changes))
+            using (var server = new TicketsAndUpdatesServer(changes))
             using (var session = new AppSession())
             {
                 session.Options.AddRange(new[] { "--server", server.Address });
                 session.FirstStart();
-                return session.Run("menu", "tap 13", "menu", "tap " + (fixture.Menu.IndexOf(entry) + 1)).Split("\n> ")[4];
+                return session.Run("menu", "tap 13", "tap 3", "menu", "tap " + (fixture.Menu.IndexOf(entry) + 1)).Split("\n> ")[5];
             }
         }
 
@@ -98,7 +99,7 @@ namespace Fenrilor.Tests.Jobs
         {
             string[] s = Open("Invitation");
 
-            Assert.Matches(@"== Invitation ==\n  1\) \[web\] \(page of \d+ characters\)", s[2]);
+            Assert.Matches(@"== Invitation ==\n  1\) \[web\] \(page of \d+ characters\)\n  2\) Dear Jana Nováková,\n  3\) we are delighted to invite you to the Fenrilor Film Festival with your film The Lighthouse Keeper\.", s[2]);
             Assert.DoesNotContain("You have no invitation.", s[2]);
 
             // A guest whose invitation has no letter gets the info text instead.
@@ -111,7 +112,7 @@ namespace Fenrilor.Tests.Jobs
         {
             string[] s = Open("Hotel", "tap 1", "tap 1", "answer 2", "tap 1", "answer 1");
 
-            Assert.Matches(@"== Hotel stays ==\n  1\) \* Hotel Riverside · • · Check-in .* · • · Check-out ", s[2]);
+            Assert.Matches(@"== Hotel stays ==\n  1\) \* Hotel Riverside · ClockIcon · Check-in .* · ClockIcon · Check-out ", s[2]);
             Assert.Matches(@"(?s)== Hotel Riverside ==\n  1\) \[toolbar Navigate\].*Jana Nováková.*Double.*Breakfast included\.", s[3]);
             Assert.Contains("Navigate to the venue?", s[4]);
             Assert.DoesNotContain("Navigation: to", s[5]);
@@ -123,9 +124,9 @@ namespace Fenrilor.Tests.Jobs
         {
             string[] s = Open("Travel and transfers", "tap 4", "back", "tap 2", "tap 3");
 
-            Assert.Matches(@"(?s)  1\) \[tab Travel\] \*\n  2\) \[tab Transfers\]\n  3\) \* Plane · • · Paris, CDG .*\n  4\) \* Train · • · Fenrilor, Main Station ", s[2]);
+            Assert.Matches(@"(?s)  1\) \[tab Travel\] \*\n  2\) \[tab Transfers\]\n  3\) \* Plane · PlaneDepartureIcon · Paris, CDG .*\n  4\) \* Train · PlaneDepartureIcon · Fenrilor, Main Station ", s[2]);
             Assert.Matches(@"(?s)== Travel ==\n  1\) Departure - Plane.*FX 1234.*Arrival - Train.*Vienna.*RJ 75", s[3]);
-            Assert.Matches(@"\[tab Transfers\] \*\n  3\) \* Car · • · .* · • · Pick-up: Airport, Terminal 1 · • · Drop-off: Hotel Riverside", s[5]);
+            Assert.Matches(@"\[tab Transfers\] \*\n  3\) \* Car · ClockIcon · .* · MapPinIcon · Pick-up: Airport, Terminal 1 · MapPinIcon · Drop-off: Hotel Riverside", s[5]);
             Assert.Matches(@"(?s)== Car ==.*40 minutes.*Ole Strand.*The driver waits", s[6]);
 
             // Without the permission for transfers their tab is left out.
@@ -153,7 +154,7 @@ namespace Fenrilor.Tests.Jobs
             }
             s = Open("My schedule", open.Append("tap " + meeting).ToArray());
 
-            Assert.Matches(@"\* • · Meeting · • · From .* 11:00 · • · To .* 11:45 · • · Festival Club, table 4", s[s.Length - 2]);
+            Assert.Matches(@"\* MeetingIcon · Meeting · ClockIcon · From .* 11:00 · ClockIcon · To .* 11:45 · MapPinIcon · Festival Club, table 4", s[s.Length - 2]);
             Assert.Matches(@"(?s)== Meeting ==\n  1\) Location\n  2\) Festival Club, table 4\n  3\) Attendees\n  4\) Pierre Dufour, Ole Strand\n  5\) Start\n  6\) .* 11:00.*End\n.*11:45", s.Last());
         }
 

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
-using System.Web;
-using Fenrilor.Backend.Models;
 using Fenrilor.Tests.Server;
 using Skeleton.Mobile.Fenrilor.Backend.DataAccess.Database;
 using Skeleton.Mobile.Fenrilor.Backend.Managers;
@@ -21,10 +18,10 @@ using ZXing.Net.Mobile.Forms;
 namespace Fenrilor.Tests.Jobs
 {
     /// <summary>
-    /// Issue 14 under the screen: what the accreditation's page draws and the text screen doesn't show, the barcode
+    /// Under the screen: what the accreditation's page draws and the text screen doesn't show, the barcode
     /// and the photo; the code type as the barcode view's format.
     /// </summary>
-    public class Issue14RuleTests
+    public class AccreditationRuleTests
     {
         private static IEnumerable<Element> Elements(Element element) =>
             new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Elements));
@@ -33,13 +30,7 @@ namespace Fenrilor.Tests.Jobs
         public async Task AccreditationDetailDrawsTheCodeAsTheFestivalsBarcodeBesideThePhoto()
         {
             await ServerFixture.LoadFestival();
-            using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-            {
-                HttpResponseMessage response = await client.GetAsync(new Uri(ServerFixture.Address, "auth/realms/Festival/protocol/openid-connect/auth?response_type=code&redirect_uri=com.example.festivalapp:/auth"));
-                string code = HttpUtility.ParseQueryString(response.Headers.Location.Query)["code"];
-                UserManager.Instance.CurrentUser = null;
-                Assert.True((await UserManager.Instance.Login(new OAuthLoginResult { CurrentServiceType = OAuthLoginResult.ServiceType.Fenrilor, Token = code }, false)).LoginSuccess);
-            }
+            Assert.True((await ServerCallTests.SignInWithSignInPage()).LoginSuccess);
             Badge badge = (await new BadgeManager().GetBadges()).First();
 
             var done = new TaskCompletionSource<List<Element>>();

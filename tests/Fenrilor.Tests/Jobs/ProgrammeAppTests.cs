@@ -8,13 +8,13 @@ using Xunit;
 namespace Fenrilor.Tests.Jobs
 {
     /// <summary>
-    /// One visitor's program (stubs/Host against stubs/Server) for the jobs of issue 9, started once.
+    /// One visitor's program (stubs/Host against stubs/Server) for the jobs of the programme, films and search, started once.
     /// </summary>
-    public class Issue9Session : IDisposable
+    public class ProgrammeSession : IDisposable
     {
         public readonly AppSession Session = new AppSession();
 
-        public Issue9Session()
+        public ProgrammeSession()
         {
             Session.FirstStart();
         }
@@ -26,17 +26,17 @@ namespace Fenrilor.Tests.Jobs
     }
 
     /// <summary>
-    /// Issue 9 through the program's screen: the festival programme list and table, films, their detail, filters and
+    /// Through the program's screen: the festival programme list and table, films, their detail, filters and
     /// search. The sample festival runs yesterday, today and tomorrow; what today shows depends on the hour, so the
     /// steps use yesterday's and tomorrow's items.
     /// </summary>
-    public class Issue9AppTests : IClassFixture<Issue9Session>
+    public class ProgrammeAppTests : IClassFixture<ProgrammeSession>
     {
         private static readonly CultureInfo English = new CultureInfo("en-GB");
 
         private readonly AppSession session;
 
-        public Issue9AppTests(Issue9Session fixture)
+        public ProgrammeAppTests(ProgrammeSession fixture)
         {
             session = fixture.Session;
         }
@@ -54,30 +54,29 @@ namespace Fenrilor.Tests.Jobs
         [Fact]
         public void ProgrammeListSearchActionsFavouritesAndTable()
         {
-            // The search waits 0.8 s after the last key: the tab tapped again after it shows its result.
-            string[] s = Screens(session, "menu", "tap 3", "type 5 zzzz", "tap 3", "type 5 package", "tap 3", "tap 9", "tap 7", "tap 1", "back",
+            string[] s = Screens(session, "menu", "tap 3", "type 5 zzzz", "type 5 package", "tap 9", "tap 7", "tap 1", "back",
                 "tap 4", "tap 6", "tap 1", "tap 2", "tap 4", "tap 20", "back", "tap 18");
 
             // Grouped by day, the first day opened.
             Assert.Matches("(?s)== Festival programme ==.*Table.*Upcoming.*Past.*Search\\]\n  6\\) \\* \\w+day, [^\n]*\n  7\\) \\* ", s[2]);
             Assert.Contains(Day(1), s[2]);
-            Assert.Contains("No upcoming programme.", s[4]);
-            Assert.Matches("(?s)" + Day(1) + ".*7\\) \\* Short Films Package · • · Grand Cinema · • · 15:00\n.*10\\) \\* •", s[6]);
-            Assert.DoesNotContain("Lighthouse", s[6]);
-            Assert.Contains("Toast: Added to my schedule", s[7] + s[8]);
-            Assert.Contains("== Short Films Package ==", s[8]);
-            Assert.Contains("Toast: Added to favourites", s[9]);
+            Assert.Contains("No upcoming programme.", s[3]);
+            Assert.Matches("(?s)" + Day(1) + ".*7\\) \\* Short Films Package · MapPinIcon · Grand Cinema · ClockIcon · 15:00\n.*8\\) \\* NavigateIcon\n.*9\\) \\* AddScreeningIcon\n.*10\\) \\* BuyIcon", s[4]);
+            Assert.DoesNotContain("Lighthouse", s[4]);
+            Assert.Matches("^tap 9\nToast: Added to my schedule\n(?s).*9\\) \\* RemoveScreeningIcon", s[5]);
+            Assert.Contains("== Short Films Package ==", s[6]);
+            Assert.StartsWith("tap 1\nToast: Added to favourites", s[7]);
             // The past: yesterday, opened, then only its favourite screening.
-            Assert.Matches("(?s)" + Day(-1) + ".*Short Films Package.*16:00.*The Lighthouse Keeper.*18:00", s[12]);
-            Assert.Matches("(?s)" + Day(-1) + " · •\n.*Short Films Package", s[13]);
-            Assert.DoesNotContain("Lighthouse", s[13]);
+            Assert.Matches("(?s)" + Day(-1) + ".*Short Films Package.*16:00.*The Lighthouse Keeper.*18:00", s[10]);
+            Assert.Matches("(?s)" + Day(-1) + " · ArrowUpIcon\n.*Short Films Package", s[11]);
+            Assert.DoesNotContain("Lighthouse", s[11]);
 
             // The table: today first, then tomorrow's venues and items; a cell opens its film, a venue its page.
             string tomorrow = DateTime.Today.AddDays(1).ToString("d MMM", English);
-            Assert.Matches("(?s)" + DateTime.Today.ToString("d MMM", English) + ".*" + tomorrow + ".*Grand Cinema.*Small Hall.*Glass City · 20:00", s[14]);
-            Assert.Matches("(?s)10:00.*21:00.*17\\) \\* Grand Cinema\n.*Small Hall\n.*Festival Club\n.*20\\) \\* Short Films Package · 15:00\n.*The Lighthouse Keeper · 20:00\n.*Sound Design Workshop · 10:00", s[15]);
-            Assert.Matches("(?s)== Short Films Package ==.*Films.*Paper Birds.*Night Tram", s[16]);
-            Assert.Matches("(?s)== Small Hall ==.*River Street 12.*1st floor", s[18]);
+            Assert.Matches("(?s)" + DateTime.Today.ToString("d MMM", English) + ".*" + tomorrow + ".*Grand Cinema.*Small Hall.*Glass City · 20:00", s[12]);
+            Assert.Matches("(?s)10:00.*21:00.*17\\) \\* Grand Cinema\n.*Small Hall\n.*Festival Club\n.*20\\) \\* Short Films Package · 15:00\n.*The Lighthouse Keeper · 20:00\n.*Sound Design Workshop · 10:00", s[13]);
+            Assert.Matches("(?s)== Short Films Package ==.*Films.*Paper Birds.*Night Tram", s[14]);
+            Assert.Matches("(?s)== Small Hall ==.*River Street 12.*1st floor", s[16]);
         }
 
         [Fact]

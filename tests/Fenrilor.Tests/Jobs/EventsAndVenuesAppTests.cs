@@ -5,17 +5,17 @@ using Xunit;
 namespace Fenrilor.Tests.Jobs
 {
     /// <summary>
-    /// One signed-in program (stubs/Host against stubs/Server) for the jobs of issue 11: started once, signed in
-    /// through the menu's Sign in (as jana).
+    /// One signed-in program (stubs/Host against stubs/Server) for the jobs of events and venues: started once,
+    /// signed in through the menu's Sign in (as jana).
     /// </summary>
-    public class Issue11Session : IDisposable
+    public class EventsAndVenuesSession : IDisposable
     {
         public readonly AppSession Session = new AppSession();
 
-        public Issue11Session()
+        public EventsAndVenuesSession()
         {
             Session.FirstStart();
-            Assert.Contains("== My schedule ==", Session.Run("menu", "tap 13"));
+            Assert.Contains("== My schedule ==", Session.Run("menu", "tap 13", "tap 3"));
         }
 
         public void Dispose()
@@ -25,13 +25,13 @@ namespace Fenrilor.Tests.Jobs
     }
 
     /// <summary>
-    /// Issue 11 through the program's screen: public events, own events, venues and the map.
+    /// Through the program's screen: public events, own events, venues and the map.
     /// </summary>
-    public class Issue11AppTests : IClassFixture<Issue11Session>
+    public class EventsAndVenuesAppTests : IClassFixture<EventsAndVenuesSession>
     {
         private readonly AppSession session;
 
-        public Issue11AppTests(Issue11Session fixture)
+        public EventsAndVenuesAppTests(EventsAndVenuesSession fixture)
         {
             session = fixture.Session;
         }
@@ -76,7 +76,7 @@ namespace Fenrilor.Tests.Jobs
             Assert.Contains("== My events ==", s[2]);
             Assert.Equal(breakfastUpcoming, s[2].Contains("Filmmakers' Breakfast"));
             int detail = breakfastUpcoming ? 4 : 3;
-            Assert.Contains("Awards Dinner · • · From ", s[detail - 1]);
+            Assert.Contains("Awards Dinner · ClockIcon · From ", s[detail - 1]);
             Assert.Matches("(?s)== Awards Dinner ==.*21:00 - 23:00.*Grand Cinema.*Dinner for the jury.*Foyer", s[detail]);
             Assert.Equal(breakfastUpcoming, s[detail + 2].Contains("You have no past events."));
         }
@@ -86,8 +86,8 @@ namespace Fenrilor.Tests.Jobs
         {
             string[] s = Screens("menu", "tap 8", "tap 2", "tap 1", "answer 2", "tap 1", "answer 1", "tap 14", "tap 15");
 
-            Assert.Matches("(?s)== Venues ==.*Grand Cinema.*Small Hall · • · River Street 12\n110 00 Fenrilor\nCzech Republic.*Festival Club", s[2]);
-            Assert.Matches("(?s)== Small Hall ==.*1st floor.*120.*Lift available.*Short Films Package · • · Small Hall · • · 16:00", s[3]);
+            Assert.Matches("(?s)== Venues ==.*Grand Cinema.*Small Hall · MapPinIcon · River Street 12\n110 00 Fenrilor\nCzech Republic.*Festival Club", s[2]);
+            Assert.Matches("(?s)== Small Hall ==.*1st floor.*120.*Lift available.*Short Films Package · MapPinIcon · Small Hall · ClockIcon · 16:00", s[3]);
             Assert.Contains("Navigate to the venue?", s[4]);
             Assert.DoesNotContain("Navigation:", s[5]);
             Assert.Contains("Navigation: to Small Hall, River Street, Fenrilor (50.086, 14.4145)", s[7]);

@@ -10,12 +10,12 @@ using Xunit;
 namespace Fenrilor.Tests.Jobs
 {
     /// <summary>
-    /// Issue 15 under the screen: the rules of the update checks and of the Eventive tickets, with the app's own
+    /// Under the screen: the rules of the update checks and of the Eventive tickets, with the app's own
     /// code against stubs/Server.
     /// </summary>
-    public class Issue15RuleTests
+    public class TicketsAndUpdatesRuleTests
     {
-        public Issue15RuleTests()
+        public TicketsAndUpdatesRuleTests()
         {
             _ = ServerFixture.Address;
             Database.InitializeDatabase().GetAwaiter().GetResult();

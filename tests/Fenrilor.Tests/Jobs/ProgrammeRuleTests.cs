@@ -10,10 +10,10 @@ using Xunit;
 namespace Fenrilor.Tests.Jobs
 {
     /// <summary>
-    /// The rules under issue 9's jobs, through the app's managers in-process, on the sample festival from stubs/Server
-    /// (yesterday, today and tomorrow).
+    /// The rules under the jobs of the programme, films and search, through the app's managers in-process, on the
+    /// sample festival from stubs/Server (yesterday, today and tomorrow).
     /// </summary>
-    public class Issue9RuleTests
+    public class ProgrammeRuleTests
     {
         private static async Task LoadSampleFestival()
         {
