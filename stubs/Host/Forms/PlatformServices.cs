@@ -89,16 +89,13 @@ namespace Skeleton.Mobile.Fenrilor.Host.Forms
         /// </summary>
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
-            var timer = new object();
             ui.Post(async _ =>
             {
                 do
                 {
-                    ui.SetTimer(timer, DateTime.UtcNow + interval);
                     await Task.Delay(interval);
                 }
                 while (callback());
-                ui.SetTimer(timer, null);
             }, null);
         }
 

@@ -2,7 +2,6 @@
 // with a SynchronizationContext of its own so that awaits come back to it. It knows when it has nothing to do.
 using System;
 using System.Collections.Concurrent;
-using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 
@@ -11,7 +10,6 @@ namespace Skeleton.Mobile.Fenrilor.Host.Forms
     public class UiThread : SynchronizationContext
     {
         private readonly BlockingCollection<(SendOrPostCallback, object)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
-        private readonly ConcurrentDictionary<object, DateTime> timers = new ConcurrentDictionary<object, DateTime>();
         private readonly Thread thread;
         private int pending;
 
@@ -32,26 +30,6 @@ namespace Skeleton.Mobile.Fenrilor.Host.Forms
         /// Runs on the thread each time it has done all the work posted, as the looper's idle handlers do.
         /// </summary>
         public event Action Drained;
-
-        /// <summary>
-        /// Notes when the timer key calls back next; null when it has stopped.
-        /// </summary>
-        public void SetTimer(object key, DateTime? due)
-        {
-            if (due == null)
-            {
-                timers.TryRemove(key, out _);
-            }
-            else
-            {
-                timers[key] = due.Value;
-            }
-        }
-
-        /// <summary>
-        /// A timer calls back within the time given.
-        /// </summary>
-        public bool TimerDueWithin(TimeSpan time) => timers.Values.Any(due => due <= DateTime.UtcNow + time);
 
         /// <summary>
         /// Work posted after Quit is dropped, as a finished activity's looper drops it.

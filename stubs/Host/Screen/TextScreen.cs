@@ -31,11 +31,18 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
 
         /// <summary>
         /// The runtime's timer queues, which hold what Task.Delay and the System.Threading and System.Timers timers
-        /// wait for.
+        /// wait for, and what their timers tell of when they fire.
         /// </summary>
+        private const BindingFlags Inner = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         private static readonly Type TimerQueue = typeof(Timer).Assembly.GetType("System.Threading.TimerQueue");
         private static readonly Type TimerQueueTimer = typeof(Timer).Assembly.GetType("System.Threading.TimerQueueTimer");
-        private const BindingFlags Inner = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        private static readonly PropertyInfo TickCount = TimerQueue.GetProperty("TickCount64", Inner);
+        private static readonly PropertyInfo Queues = TimerQueue.GetProperty("Instances", Inner);
+        private static readonly PropertyInfo QueueLock = TimerQueue.GetProperty("SharedLock", Inner);
+        private static readonly MethodInfo QueueTimers = TimerQueue.GetMethod("GetTimersForDebugger", Inner);
+        private static readonly FieldInfo Period = TimerQueueTimer.GetField("_period", Inner);
+        private static readonly FieldInfo Start = TimerQueueTimer.GetField("_startTicks", Inner);
+        private static readonly FieldInfo Due = TimerQueueTimer.GetField("_dueTime", Inner);
 
         private readonly UiThread ui;
         private readonly HostPlatform platform;
@@ -224,7 +231,7 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
 
         /// <summary>
         /// Waits until the UI thread has nothing posted, no web call is waiting, no timer is near (the Forms
-        /// timers, the app's pauses and delayed actions) and the thread pool has been still, for the quiet time
+        /// timers, the app's pauses and delayed actions, all waiting in the runtime's timer queues) and the thread pool has been still, for the quiet time
         /// together.
         /// </summary>
         public void WaitIdle()
@@ -236,7 +243,7 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
             {
                 Thread.Sleep(20);
                 long nowCompleted = ThreadPool.CompletedWorkItemCount;
-                if (!ui.IsIdle || ServerHandler.InFlight > 0 || ui.TimerDueWithin(TimerNear) || DelayDueWithin(TimerNear) || ThreadPool.PendingWorkItemCount > 0 || nowCompleted != completed)
+                if (!ui.IsIdle || ServerHandler.InFlight > 0 || DelayDueWithin(TimerNear) || ThreadPool.PendingWorkItemCount > 0 || nowCompleted != completed)
                 {
                     quiet.Restart();
                 }
@@ -245,20 +252,20 @@ namespace Skeleton.Mobile.Fenrilor.Host.Screen
         }
 
         /// <summary>
-        /// A timer of the runtime's that fires once (a Task.Delay, a System.Timers timer without AutoReset) fires
-        /// within the time given: the app awaits a pause, or a delayed action waits to run.
+        /// A timer of the runtime's that fires once (a Task.Delay, a Forms timer's interval, a System.Timers timer
+        /// without AutoReset) fires within the time given: the app awaits a pause or a timer, or a delayed action
+        /// waits to run.
         /// </summary>
         private static bool DelayDueWithin(TimeSpan time)
         {
-            long near = (long)TimerQueue.GetProperty("TickCount64", Inner).GetValue(null) + (long)time.TotalMilliseconds;
-            foreach (object queue in (Array)TimerQueue.GetProperty("Instances", Inner).GetValue(null))
+            long near = (long)TickCount.GetValue(null) + (long)time.TotalMilliseconds;
+            foreach (object queue in (Array)Queues.GetValue(null))
             {
-                using (((Lock)TimerQueue.GetProperty("SharedLock", Inner).GetValue(queue)).EnterScope())
+                using (((Lock)QueueLock.GetValue(queue)).EnterScope())
                 {
-                    foreach (object timer in (System.Collections.IEnumerable)TimerQueue.GetMethod("GetTimersForDebugger", Inner).Invoke(queue, null))
+                    foreach (object timer in (System.Collections.IEnumerable)QueueTimers.Invoke(queue, null))
                     {
-                        if ((uint)TimerQueueTimer.GetField("_period", Inner).GetValue(timer) == uint.MaxValue
-                            && (long)TimerQueueTimer.GetField("_startTicks", Inner).GetValue(timer) + (uint)TimerQueueTimer.GetField("_dueTime", Inner).GetValue(timer) <= near)
+                        if ((uint)Period.GetValue(timer) == uint.MaxValue && (long)Start.GetValue(timer) + (uint)Due.GetValue(timer) <= near)
                         {
                             return true;
                         }
