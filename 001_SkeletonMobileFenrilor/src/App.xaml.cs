@@ -98,6 +98,8 @@ namespace Skeleton.Mobile.Fenrilor
 
         public App(FenrilorNotificationData fenrilorNotificationData)
         {
+            Device.SetFlags(new[] { "Expander_Experimental" });
+
             InitializeComponent();
             InitDynamicStaticResources();
             CheckLanguage();
