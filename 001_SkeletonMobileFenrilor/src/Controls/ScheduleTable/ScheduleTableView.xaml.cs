@@ -626,7 +626,7 @@ namespace Skeleton.Mobile.Fenrilor.Controls.ScheduleTable
                 BindingContext = cellModel.Model,
             };
 
-            var tapGestureRecognizer = new TapGestureRecognizer { Command = CellCommand, CommandParameter = cellModel };
+            var tapGestureRecognizer = new TapGestureRecognizer();
             tapGestureRecognizer.Tapped += ScheduleCell_Tapped;
 
             frame.GestureRecognizers.Add(tapGestureRecognizer);
