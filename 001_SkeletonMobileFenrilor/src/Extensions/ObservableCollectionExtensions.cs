@@ -16,7 +16,9 @@ namespace Skeleton.Mobile.Fenrilor.Extensions
 
             for (int i = 0; i < sortableList.Count; i++)
             {
-                collection.Move(collection.IndexOf(sortableList[i]), i);
+                int j = i;
+                while (!EqualityComparer<T>.Default.Equals(collection[j], sortableList[i])) j++;
+                collection.Move(j, i);
             }
         }
 
