@@ -28,6 +28,10 @@ namespace Skeleton.Mobile.Fenrilor.Modules.Ticketing
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            WebView.Navigating -= WebView_Navigating;
+            WebView.Navigating += WebView_Navigating;
+            WebView.Navigated -= WebView_Navigated;
+            WebView.Navigated += WebView_Navigated;
             // The web view stays hidden behind the spinner until the first successful navigation.
             WebView.IsVisible = false;
             ActivityIndicator.IsVisible = true;
