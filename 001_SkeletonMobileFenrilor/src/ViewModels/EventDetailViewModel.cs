@@ -56,6 +56,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             // Raised here because the item view model changes the model, bypassing this class's
             // setter.
             OnPropertyChanged(nameof(IsInMySchedule));
+            OnPropertyChanged(nameof(ToolbarIconText));
         }
 
         private async Task TicketingClicked()
