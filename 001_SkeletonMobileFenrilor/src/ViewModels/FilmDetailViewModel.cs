@@ -816,9 +816,12 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
                 if (response == true)
                 {
                     ToastNotification.Notify("FilmDetail_AddFavoriteSucceededMessage".LocalizeResx());
-                    // model is read here, so favouriting before loading finishes would throw.
-                    DependencyService.Get<IFirebaseAnalyticsService>()?.LogEvent("Film_AddedToFavorites",
-                        FirebaseAnalyticsParameterName.ItemId, model.SystemId.ToString());
+                    // model is read here, so the event is logged only once loading has set it.
+                    if (model != null)
+                    {
+                        DependencyService.Get<IFirebaseAnalyticsService>()?.LogEvent("Film_AddedToFavorites",
+                            FirebaseAnalyticsParameterName.ItemId, model.SystemId.ToString());
+                    }
                 }
             }
         }
