@@ -172,7 +172,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             // filter must apply it again afterwards, as ActivateFilter does.
             this.IsFilterActive = false;
 
-            this.filteredItems = this.currentFilteredItems = this.allItems;
+            this.filteredItems = this.currentFilteredItems = this.allItems ?? new List<FilmItemViewModel>();
             // The current search text is reapplied so a reload keeps the user's query; with no
             // text this is the same list instance as filteredItems.
             this.currentFilteredItems = this.Search(this.filteredItems);
