@@ -34,7 +34,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
         /// <summary>
         /// Runs without being awaited from the constructor, so Expandable, ShowAccreditationBarCode
         /// and backupCollection are unset until the configuration arrives; Expand before then
-        /// passes a null backupCollection to AddRange.
+        /// does nothing.
         /// </summary>
         public async void LoadData()
         {
@@ -53,6 +53,9 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
         /// </summary>
         public void Expand()
         {
+            if (backupCollection == null)
+                return;
+
             if (!Expanded)
             {
                 AddRange(backupCollection);
