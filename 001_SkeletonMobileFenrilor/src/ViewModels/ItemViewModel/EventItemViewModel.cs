@@ -114,6 +114,8 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
                     OnDeleted(this);
                     await NotificationFactory.DeleteNotificationByEventInfo(Id, Type);
                     IsInMySchedule = false;
+                    OnPropertyChanged(nameof(CalendarIcon));
+                    RefreshIcon();
                     ToastNotification.Notify("RemovedFromSchedule".LocalizeResx());
                 }
             }
@@ -143,6 +145,8 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
                 // item while IsInMySchedule is still false.
                 await NotificationFactory.CreateNotification(this);
                 IsInMySchedule = true;
+                OnPropertyChanged(nameof(CalendarIcon));
+                RefreshIcon();
                 ToastNotification.Notify("AddedToSchedule".LocalizeResx());
             }
         }
