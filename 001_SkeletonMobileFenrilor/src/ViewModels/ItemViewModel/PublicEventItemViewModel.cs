@@ -117,9 +117,8 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
                     // loadingTask.
                     status = loadingTask.Result;
 
-                    // Raised inside the assistant scope, before IsInMySchedule is set below, so
-                    // the icon may still read the old state until IsInMySchedule raises its own
-                    // change.
+                    // Raised inside the assistant scope, after the manager has already reset the
+                    // model's flag; the assistant's end rebuilds the actions.
                     OnPropertyChanged(nameof(CalendarIcon));
                 }
 
@@ -183,6 +182,12 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
                     await manager.SaveMySchedulePublicEvent(model, true);
                     RefreshIcon();
                 }
+
+                OnPropertyChanged(nameof(IsBought));
+                OnPropertyChanged(nameof(IsNotBought));
+                OnPropertyChanged(nameof(IsInMySchedule));
+                OnPropertyChanged(nameof(IsOverlapping));
+                OnPropertyChanged(nameof(IsWhitePhotoOverlayVisible));
             }
 
             return result;
@@ -512,6 +517,8 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
             {
                 model.IsInMyProgram = value;
                 OnPropertyChanged(nameof(IsInMySchedule));
+                OnPropertyChanged(nameof(IsOverlapping));
+                OnPropertyChanged(nameof(IsWhitePhotoOverlayVisible));
             }
         }
 
