@@ -65,7 +65,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
         public bool IsTicketingVisible => false;
 
         /// <inheritdoc />
-        public int Id { get; }
+        public int Id => model.Id;
 
         /// <inheritdoc />
         public ScheduleItemType Type => ScheduleItemType.MyEvent;
