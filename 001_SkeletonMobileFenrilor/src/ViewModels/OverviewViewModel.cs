@@ -662,6 +662,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
                 isExpandedNews = value;
                 IconCodeNews = value ? Application.Current.Resources["ArrowUpIcon"].ToString() : Application.Current.Resources["ArrowDownIcon"].ToString();
                 OnPropertyChanged(nameof(IsExpandedNews));
+                OnPropertyChanged(nameof(IsNewsEmpty));
             }
         }
 
@@ -673,6 +674,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
                 isExpandedMySchedule = value;
                 IconCodeMySchedule = value ? Application.Current.Resources["ArrowUpIcon"].ToString() : Application.Current.Resources["ArrowDownIcon"].ToString();
                 OnPropertyChanged(nameof(IsExpandedMySchedule));
+                OnPropertyChanged(nameof(IsMyScheduleEmpty));
             }
         }
 
@@ -684,6 +686,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
                 isExpandedFestivalProgram = value;
                 IconCodeFestivalProgram = value ? Application.Current.Resources["ArrowUpIcon"].ToString() : Application.Current.Resources["ArrowDownIcon"].ToString();
                 OnPropertyChanged(nameof(IsExpandedFestivalProgram));
+                OnPropertyChanged(nameof(IsFestivalProgramEmpty));
             }
         }
 
