@@ -195,9 +195,10 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels {
         /// Metoda pro přípravu xových prvků
         /// </summary>
         private void GenerateXItems(List<ProgramCellItem> items) {
-            // The axis runs from the earliest cell start to the latest cell end in whole-hour
-            // steps; items must be non-empty or Min throws.
+            // The axis runs from the whole hour of the earliest cell start to the latest cell end
+            // in whole-hour steps; items must be non-empty or Min throws.
             DateTime maximSystemTime = items.Min(x => x.StartTime);
+            maximSystemTime = maximSystemTime.AddTicks(-(maximSystemTime.Ticks % TimeSpan.TicksPerHour));
             DateTime longnessEnd = items.Max(y => y.EndTime);
 
             for (var systemTime = maximSystemTime; systemTime <= longnessEnd; systemTime = systemTime.AddHours(1)) {
