@@ -80,12 +80,11 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
 
         protected override async Task<bool> LoadDataInternal()
         {
-            await CheckIfFavorite();
-
-            ErrorLog.Instance.StartAddRecord(ErrorTypes.Error, $"Going to open PublicEventDetailPage. Id = {this.model.SystemId}.");
+            ErrorLog.Instance.StartAddRecord(ErrorTypes.Error, $"Going to open PublicEventDetailPage. Id = {this.model?.SystemId}.");
 
             if (this.model != null)
             {
+                await CheckIfFavorite();
                 SetDisplayData();
                 Ticketing = await TicketingFactory.GetTicketing(this.model, null);
                 CreateItemActions();
