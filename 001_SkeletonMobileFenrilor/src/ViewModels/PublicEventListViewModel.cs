@@ -362,7 +362,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             IsFilterActive = false;            
             // Both lists are reset to the full set, so any category filter is dropped on every
             // reload, while the current search text is reapplied by Search below.
-            currentFilteredItems = filteredItems = allItems;
+            currentFilteredItems = filteredItems = allItems ?? new List<PublicEventItemViewModel>();
             currentFilteredItems = Search(filteredItems);
             showedFilteredItems = currentFilteredItems.Take(BatchSize).ToList();
             if (Items == null)
@@ -525,7 +525,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
         public async Task RefreshOverlapping()
         {           
             // recheck all for current overlaps           
-            foreach (var item in Items)
+            foreach (var item in (allItems ?? new List<PublicEventItemViewModel>()).Union(Items))
             {
                 item.CouldOverlap = await MyProgramExtensions.CouldOverlap(item, this);
             }            
