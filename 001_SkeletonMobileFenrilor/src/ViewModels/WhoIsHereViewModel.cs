@@ -148,6 +148,9 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
                 searchText = value;
                 OnPropertyChanged("SearchText");
 
+                if (allItems == null)
+                    return;
+
                 if (!String.IsNullOrEmpty(value))
                 {
                     filteredItems = Search(allItems);
