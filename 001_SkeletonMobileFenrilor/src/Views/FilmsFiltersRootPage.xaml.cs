@@ -64,8 +64,10 @@ namespace Skeleton.Mobile.Fenrilor.Views
 
             var genresViewModel = new StringItemFilterViewModel(viewModel.Genres, Backend.Models.StringFilterType.Genre);
             genresViewModel.GenreChanged += Genre_GenreChanged;
-            var genrePage = new StringItemFilterPage();
-            BindingContext = genresViewModel;
+            var genrePage = new StringItemFilterPage
+            {
+                BindingContext = genresViewModel
+            };
 
             var countriesViewModel = new StringItemFilterViewModel(viewModel.Countries, Backend.Models.StringFilterType.Country);
             countriesViewModel.CountryChanged += Country_CountryChanged;
