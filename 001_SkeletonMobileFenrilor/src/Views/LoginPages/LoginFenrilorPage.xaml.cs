@@ -119,7 +119,17 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
 
                     success = await (BindingContext as LoginFenrilorViewModel).FenrilorLogin(uri.Query);
 
-                    // After a sign-in code has been handed over, the web session is signed out so
+                    if (success != true)
+                    {
+                        DependencyService.Get<IWebViewCleaner>().ClearSession();
+                        webView.Source = new UrlWebViewSource()
+                        {
+                            Url = (GetLoginUrl()),
+                        };
+                        return;
+                    }
+
+                    // After a sign-in has succeeded, the web session is signed out so
                     // the next visit shows an empty sign-in page. The logout redirect comes back
                     // through this handler.
                     WebViewLogout();
@@ -178,7 +188,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
 
                 success = false;
             }
-            else if (logoutCalled)
+            else if (logoutCalled && !e.Url.Equals(GetLogoutUrl()))
             {
                 await AfterLogout();
             }
