@@ -12,7 +12,7 @@ using Skeleton.Mobile.Framework.Error.Log;
 
 namespace Skeleton.Mobile.Fenrilor.Droid.Notifications
 {
-    [BroadcastReceiver(Enabled = true, Exported = true, Label = "Notifications Broadcast Receiver")]
+    [BroadcastReceiver(Enabled = true, Exported = false, Label = "Notifications Broadcast Receiver")]
     public class AlarmBroadcastReceiver : BroadcastReceiver
     {
         public override void OnReceive(Context context, Intent intent)
@@ -101,7 +101,7 @@ namespace Skeleton.Mobile.Fenrilor.Droid.Notifications
             intent.PutExtra(ChannelIdKey, channelId);
 
             return PendingIntent.GetBroadcast(Android.App.Application.Context, id, intent,
-                GetPendingIntentFlags());
+                GetPendingIntentFlags() | PendingIntentFlags.UpdateCurrent);
         }
 
         public static PendingIntent GetNotificationPendingIntent(int id)
