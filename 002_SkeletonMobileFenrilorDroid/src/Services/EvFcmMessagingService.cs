@@ -14,7 +14,7 @@ using Skeleton.Mobile.Framework.Error.Log;
 
 namespace Skeleton.Mobile.Fenrilor.Droid.Services
 {
-    [Service(Exported = true)]
+    [Service(Exported = false)]
     [IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
     public class EvFcmMessagingService : FcmMessagingService<FenrilorNotificationData>
     {
