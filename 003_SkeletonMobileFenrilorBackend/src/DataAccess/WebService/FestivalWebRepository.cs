@@ -38,7 +38,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.DataAccess.WebService
             // DateTime.MinValue means "never loaded" and drops the Date parameter, asking for the
             // full data set.
             WSResult ret = await SendGetRequest<WSResult>("FestivalPublic",
-                "?Key=" + festivalKey + "&Lang=" + lang.Code + (lastLoaded == DateTime.MinValue ? string.Empty : "&Date=" + lastLoaded.ToString("o")));
+                "?Key=" + festivalKey + "&Lang=" + lang.Code + (lastLoaded == DateTime.MinValue ? string.Empty : "&Date=" + Uri.EscapeDataString(lastLoaded.ToString("o"))));
             ErrorLog.Instance.StartAddRecord(ErrorTypes.App, ret?.ToString(), string.Empty, "FestivalWebRepository.FestivalPublic finished");
             return ret;
         }
@@ -66,7 +66,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.DataAccess.WebService
             if (lastLoadedCustomPages.HasValue && lastLoadedCustomPages.Value != DateTime.MinValue)
             {
                 ret = await SendGetRequest<List<CustomPageResult>>("custompage",
-                "?Key=" + festivalKey + "&Lang=" + lang.Code + "&DateUpdate=" + lastLoadedCustomPages.Value.ToString("o"));
+                "?Key=" + festivalKey + "&Lang=" + lang.Code + "&DateUpdate=" + Uri.EscapeDataString(lastLoadedCustomPages.Value.ToString("o")));
             }
             else
             {
@@ -99,7 +99,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.DataAccess.WebService
             if (lastLoadedNews.HasValue && lastLoadedNews.Value != DateTime.MinValue)
             {
                 ret = await SendGetRequest<List<NewsResult>>("news",
-                    "?Key=" + festivalKey + "&DateUpdate=" + lastLoadedNews.Value.ToString("o") + "&Lang=" + lang.Code);
+                    "?Key=" + festivalKey + "&DateUpdate=" + Uri.EscapeDataString(lastLoadedNews.Value.ToString("o")) + "&Lang=" + lang.Code);
             }
             else
             {
