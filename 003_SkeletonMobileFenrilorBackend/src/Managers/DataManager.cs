@@ -440,6 +440,8 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
                 }
                 // Settings are cleared as well, which also resets DataInitialized to false.
                 Device.Instance.Settings.ClearSettings();
+                DataManager.accountData = null;
+                DataManager.scheduleData = null;
             }
             finally
             {
