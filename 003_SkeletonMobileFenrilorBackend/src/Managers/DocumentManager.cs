@@ -56,9 +56,14 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
                     requestedDocumentUrl = sizedUrl;
                 }
 
-                // The cache key is the final URL, so each size of one document gets its own row
-                // and file.
-                DocumentData databaseDocument = documentDatabase.GetItem(requestedDocumentUrl);
+                // The cache key is the final URL, plus the size when that size has no marker of its
+                // own, so each size of one document gets its own row and file.
+                string cacheKey = requestedDocumentUrl;
+                if (sizedUrl != null && size != DocumentSize.Tiny && size != DocumentSize.Small && size != DocumentSize.Normal)
+                {
+                    cacheKey += "#" + size;
+                }
+                DocumentData databaseDocument = documentDatabase.GetItem(cacheKey);
                 byte[] result;
                 if (databaseDocument != null)
                 {
@@ -97,7 +102,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
                 {
                     DocumentData newdocument = new DocumentData
                     {
-                        DocumentUrl = requestedDocumentUrl,
+                        DocumentUrl = cacheKey,
                         Hash = requiredDocument.Hash,
                         Guid = Guid.NewGuid().ToString()
                     };
