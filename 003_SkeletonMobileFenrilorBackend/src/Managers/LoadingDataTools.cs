@@ -212,8 +212,8 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 				List<MySchedulePublicEvent> tmpMyProgram = myProgram.Where(x => x.PublicEventId == publicEvent.SystemId
 															 && (x.UserId == UserManager.Instance.CurrentUser?.Id ||
 															 x.UserId == null)).ToList();
-				// A null entry is added when no category has a matching display name; the OrderBy
-				// below then throws on it.
+				// A category name with no matching display name gets a placeholder with a
+				// transparent colour, so the OrderBy below sees no null entry.
 				List<Category> tmpCategoryList = new List<Category>();
 				foreach (string category in publicEvent.Categories)
 				{
@@ -221,7 +221,8 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 					// transparent colour, so the event still lists its names.
 					if (categoryList?.Count > 0)
 					{
-						tmpCategoryList.Add(categoryList.SingleOrDefault(x => x.DisplayName == category));
+						tmpCategoryList.Add(categoryList.SingleOrDefault(x => x.DisplayName == category)
+							?? new Category { DisplayName = category, Color = new PortableColor("#00000000") });
 					}
 					else
 					{
