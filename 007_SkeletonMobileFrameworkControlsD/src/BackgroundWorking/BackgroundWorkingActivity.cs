@@ -214,8 +214,13 @@ namespace Skeleton.Mobile.Framework.Controls.Droid.BackgroundWorking
                 }
                 else
                 {
-                    // A completed report moves on to the next one in the sequence.
-                    this.ChangeCurrentProgress();
+                    // A completed report moves on to the next one in the sequence, but only if it
+                    // is still the current report of the running sequence.
+                    var reports = this.progressReports;
+                    if (reports != null && currentReport >= 0 && currentReport < reports.Length && ReferenceEquals(reports[currentReport], sender))
+                    {
+                        this.ChangeCurrentProgress();
+                    }
                 }
             });
         }
