@@ -75,13 +75,16 @@ namespace Skeleton.Mobile.Framework.Controls.Forms.Droid.Map.Renderers
 			base.OnElementChanged(e);
 
 			var formMap = e.NewElement as SkeletonMap;
-			// NewElement is cast and used without a null check, so this assumes a SkeletonMap is
-			// always being attached.
-			await pinManager.SetElement(formMap);
-			circleManager.SetElement(formMap);
-			polylineManager.SetElement(formMap);
-			formMap.SetControl(this);
-			this.UpdateShowToolbar(formMap);
+			// NewElement is null when the renderer is detached; the collections keep the old
+			// element until Dispose.
+			if (formMap != null)
+			{
+				await pinManager.SetElement(formMap);
+				circleManager.SetElement(formMap);
+				polylineManager.SetElement(formMap);
+				formMap.SetControl(this);
+				this.UpdateShowToolbar(formMap);
+			}
 
 			// Detaches from the previous native map so clicks are not handled twice when
 			// OnMapReady subscribes again.
