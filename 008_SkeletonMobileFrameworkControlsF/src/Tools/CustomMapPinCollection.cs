@@ -192,12 +192,12 @@ namespace Skeleton.Mobile.Framework.Controls.Forms.Droid.Map.Tools
                     return;
                 }
 
-                var addedPins = e.NewItems?.ConvertToList<CustomMapPin>()?.ToArray();
-                // Adds run before removals; for a Replace action, both lists are filled and each
-                // is applied.
-                await AddPins(addedPins);
                 var deletedPins = e.OldItems?.ConvertToList<CustomMapPin>()?.ToArray();
+                // Removals run before adds; for a Replace action, both lists are filled and each
+                // is applied.
                 RemovePins(deletedPins);
+                var addedPins = e.NewItems?.ConvertToList<CustomMapPin>()?.ToArray();
+                await AddPins(addedPins);
             }
             finally
             {
@@ -212,6 +212,11 @@ namespace Skeleton.Mobile.Framework.Controls.Forms.Droid.Map.Tools
                 marker.Remove();
             }
             nativeMarkers = new List<Marker>();
+            foreach (var cachedPin in mapMarkersCache.Keys)
+                cachedPin.PropertyChanged -= Pin_PropertyChanged;
+            mapMarkersCache.Clear();
+            foreach (var clusterItem in nativeClusterItems)
+                clusterItem.MapPin.PropertyChanged -= Pin_PropertyChanged;
             if (clusterManager != null)
             {
                 foreach (var clusterItem in nativeClusterItems)
@@ -240,6 +245,7 @@ namespace Skeleton.Mobile.Framework.Controls.Forms.Droid.Map.Tools
                         }
                         catch (ArgumentException) { }
                     }
+                    pin.PropertyChanged -= Pin_PropertyChanged;
                     pin.PropertyChanged += Pin_PropertyChanged;
                     if (pin.IsClustered)
                     {
@@ -258,7 +264,7 @@ namespace Skeleton.Mobile.Framework.Controls.Forms.Droid.Map.Tools
                         if (nativeMap != null)
                             CreateMarker(markerOptions, pin);
                         else
-                            mapMarkersCache.Add(pin, markerOptions);
+                            mapMarkersCache[pin] = markerOptions;
                     }
 
                     // The re-cluster runs only when the pin asks for it, so a batch can trigger
