@@ -126,7 +126,7 @@ namespace Skeleton.Mobile.Framework.Controls.Forms.Droid.Map.Tools
 
 					// Checked again after the await because another call may have cached the same
 					// path meanwhile; Add would throw on a duplicate key.
-					if (!bitmaps.ContainsKey(path))
+					if (bmp != null && !bitmaps.ContainsKey(path))
 					{
 						bitmaps.Add(path, bmp);
 					}
@@ -156,7 +156,7 @@ namespace Skeleton.Mobile.Framework.Controls.Forms.Droid.Map.Tools
 				{
 					var bmp = await BitmapFactory.DecodeByteArrayAsync(imageData, 0, imageData.Length);
 
-					if (!bitmaps.ContainsKey(key))
+					if (bmp != null && !bitmaps.ContainsKey(key))
 					{
 						bitmaps.Add(key, bmp);
 					}
