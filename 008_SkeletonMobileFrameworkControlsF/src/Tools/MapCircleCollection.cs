@@ -96,12 +96,13 @@ namespace Skeleton.Mobile.Framework.Controls.Forms.Droid.Map.Tools
 				return;
 			}
 
-			// Additions run before removals, so a Replace briefly shows both circles.
-			var addedCircles = e.NewItems?.ConvertToList<MapCircle>()?.ToArray();
-			AddCircles(addedCircles);
-
+			// Removals run before additions, so a circle moved or replaced by itself is redrawn,
+			// not lost.
 			var deletedCircles = e.OldItems?.ConvertToList<MapCircle>()?.ToArray();
 			RemoveCircles(deletedCircles);
+
+			var addedCircles = e.NewItems?.ConvertToList<MapCircle>()?.ToArray();
+			AddCircles(addedCircles);
 		}
 
 		private void ResetCircles()
@@ -112,6 +113,8 @@ namespace Skeleton.Mobile.Framework.Controls.Forms.Droid.Map.Tools
 			}
 
 			nativeCircles = new List<Circle>();
+
+			mapCircleCache.Clear();
 
 			AddCircles(element?.Circles?.ToArray());
 		}
