@@ -98,10 +98,10 @@ namespace Skeleton.Mobile.Framework.Controls.Forms.Droid.Map.Tools
             }
 
             var addedPolylines = e.NewItems?.ConvertToList<Skeleton.Mobile.Framework.Controls.Forms.Map.Models.Polyline>()?.ToArray();
-            // Adds are applied before removals, as for pins.
-            AddPolylines(addedPolylines);
+            // Removals are applied before adds.
             var deletedPolylines = e.OldItems?.ConvertToList<Skeleton.Mobile.Framework.Controls.Forms.Map.Models.Polyline>()?.ToArray();
             RemovePolylines(deletedPolylines);
+            AddPolylines(addedPolylines);
         }
 
         private void ResetPolylines()
@@ -111,6 +111,7 @@ namespace Skeleton.Mobile.Framework.Controls.Forms.Droid.Map.Tools
                 polyline.Remove();
             }
             nativePolylines = new List<Polyline>();
+            mapPolylineCache.Clear();
             // A reset supplies no OldItems, so the native lines are dropped and the list is
             // rebuilt from the model.
             AddPolylines(element.Polylines?.ToArray());
