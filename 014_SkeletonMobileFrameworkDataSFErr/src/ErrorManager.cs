@@ -82,6 +82,8 @@ namespace Skeleton.Mobile.Framework.Data.SF.ErrorReport
                 if (!string.IsNullOrEmpty(databaseName))
                 {
                     error.BackupFile = await Device.Device.Instance.SQLiteManager.LoadDatabaseFile(databaseName);
+                    if (error.BackupFile != null && error.BackupFile.Length > maxSize.Value)
+                        error.BackupFile = null;
                     if (error.BackupFile != null)
                         maxSize -= error.BackupFile.Length;
                 }
