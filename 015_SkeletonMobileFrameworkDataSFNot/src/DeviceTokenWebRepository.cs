@@ -110,7 +110,7 @@ namespace Skeleton.Mobile.Framework.Data.SF.Notification
             string logMessage = $"ClientID {userId}; DeviceID {tokenId}; UserId {userId}";
             await ErrorLog.Instance.AddRecord(ErrorTypes.Debug, logMessage, "DeviceTokenWebRepository - UnsubscribeDevice called");
             // The hash key name is the same string as the SOAP action "UnregisterClient".
-            await soapManager.SendRequest<UnregisterClientInput>(
+            var result = await soapManager.SendRequest<UnregisterClientInput>(
                 "UnregisterClient",
                 new UnregisterClientInput
                 {
@@ -120,6 +120,11 @@ namespace Skeleton.Mobile.Framework.Data.SF.Notification
                     ID_MobileApplication = applicationId
                 },
                 cancellationToken);
+
+            if (result?.Exception != null)
+            {
+                throw result.Exception;
+            }
         }
 
         /// <summary>
