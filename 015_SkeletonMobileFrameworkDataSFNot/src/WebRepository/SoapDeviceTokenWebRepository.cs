@@ -37,7 +37,9 @@ namespace Skeleton.Mobile.Framework.Data.SF.Notification.WebRepository
             UnregisterClientInput input, CancellationToken cancellationToken)
         {
             SoapManager manager = new SoapManager(WebServiceURL, XmlNamespace, SoapManager.SoapVersion.Soap12, "IApplicationWebservice");
-            await manager.SendRequest<UnregisterClientInput>("UnregisterClient", input, cancellationToken);
+            ServiceResult<UnregisterClientInput> serviceResult = await manager.SendRequest<UnregisterClientInput>("UnregisterClient", input, cancellationToken);
+            if (serviceResult?.Exception != null)
+                throw serviceResult.Exception;
         }
 
 
