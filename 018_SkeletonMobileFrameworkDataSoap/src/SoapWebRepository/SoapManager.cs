@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -23,6 +24,8 @@ namespace Skeleton.Mobile.Framework.Data.Soap.SoapWebRepository
     public class SoapManager
     {
         private const byte MaxRecursiveCount = 3;
+
+        private static readonly ConcurrentDictionary<Tuple<Type, string, string>, XmlSerializer> RootedSerializers = new ConcurrentDictionary<Tuple<Type, string, string>, XmlSerializer>();
 
         private SoapVersion soapVersion;
         private int secondsTimeout;
@@ -298,7 +301,7 @@ namespace Skeleton.Mobile.Framework.Data.Soap.SoapWebRepository
                 IsNullable = !typeof(T).IsValueType,
                 Namespace = XmlNamespace
             };
-            XmlSerializer serializer = new XmlSerializer(typeof(T), root);
+            XmlSerializer serializer = RootedSerializers.GetOrAdd(Tuple.Create(typeof(T), root.ElementName, root.Namespace), key => new XmlSerializer(typeof(T), root));
             try
             {
                 // Only a failed cast returns default; serializer errors propagate to the caller's
@@ -320,7 +323,7 @@ namespace Skeleton.Mobile.Framework.Data.Soap.SoapWebRepository
                 IsNullable = true,
                 Namespace = soapNamespace.NamespaceName
             };
-            XmlSerializer serializer = new XmlSerializer(typeof(Fault), root);
+            XmlSerializer serializer = RootedSerializers.GetOrAdd(Tuple.Create(typeof(Fault), root.ElementName, root.Namespace), key => new XmlSerializer(typeof(Fault), root));
             // The fault element is looked up in the current SOAP namespace, so a version mismatch
             // makes result null here.
             Fault fault = serializer.Deserialize(result.CreateReader()) as Fault;
