@@ -37,7 +37,7 @@ namespace Skeleton.Mobile.Framework.Data.SQLitePCL.Tools
       {
         item.Value.Dispose();
       }
-      connections = null;
+      connections.Clear();
     }
 
     private SQLiteConnection CreateDatabaseConnection(string databaseName)
