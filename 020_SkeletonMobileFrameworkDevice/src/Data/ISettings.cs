@@ -82,7 +82,7 @@ namespace Skeleton.Mobile.Framework.Device.Data
             {
                 // When the key is missing, the formatted default is parsed back, so the default
                 // comes back through a string round trip.
-                return DateTime.ParseExact(GetVariable(key, DateTimeToString(defaultValue)), DateTimeFormat, CultureInfo.InvariantCulture);
+                return DateTime.ParseExact(GetVariable(key, DateTimeToString(defaultValue)), DateTimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
             }
             catch (Exception)
             {
