@@ -383,7 +383,7 @@ namespace Skeleton.Mobile.Framework.Device
                     }
                 }
 
-                return Activator.CreateInstance(typeTool.AsType());
+                return Activator.CreateInstance(typeTool.AsType(), parameters);
             }
             else
             {
