@@ -143,7 +143,7 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Tools
 
 			if (isSingleton && dialog != null && dialog.IsShowing)
 			{
-				dialog.Hide();
+				dialog.Cancel();
 			}
 
 			var taskCompletionSource = new TaskCompletionSource<DialogResult>();
@@ -188,8 +188,12 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Tools
                                       .Create();
                 dialog.CancelEvent += cancel;
                 ShowDialog(dialog, buttonTextColor);
-                // Stays pending until a button or cancel completes the source; with no builder the
-                // method returns NoResult at once.
+                if (!dialog.IsShowing)
+                {
+                    taskCompletionSource.TrySetResult(DialogResult.NoResult);
+                }
+                // Stays pending until a button or cancel completes the source; with no builder or a
+                // failed show the method returns NoResult at once.
                 result = await taskCompletionSource.Task;
             }
 
@@ -276,7 +280,18 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Tools
 
 			EntryDialogResult result = null;
 
-			AlertDialog.Builder builder = CreateBuilder(context);
+			Context con = context;
+
+			if (context is Skeleton.Mobile.Framework.Device.Droid.Applications.ActivityTrackerApplication app)
+			{
+				Activity addContext = app.CurrentActivity;
+				if (addContext != null)
+				{
+					con = addContext;
+				}
+			}
+
+			AlertDialog.Builder builder = CreateBuilder(con);
 
             if (builder != null)
             {
@@ -295,8 +310,12 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Tools
                 };
 
                 ShowDialog(dialog, buttonTextColor);
+                if (!dialog.IsShowing)
+                {
+                    taskCompletionSource.TrySetResult(null);
+                }
 
-                // Returns null when no builder could be created.
+                // Returns null when no builder could be created or the dialog could not be shown.
                 result = await taskCompletionSource.Task;
             }
 
@@ -358,7 +377,18 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Tools
 
             TaskCompletionSource<T> taskCompletionSource = new TaskCompletionSource<T>();
 
-            AlertDialog.Builder builder = new AlertDialog.Builder(context);
+            Context con = context;
+
+            if (context is Skeleton.Mobile.Framework.Device.Droid.Applications.ActivityTrackerApplication app)
+            {
+                Activity addContext = app.CurrentActivity;
+                if (addContext != null)
+                {
+                    con = addContext;
+                }
+            }
+
+            AlertDialog.Builder builder = new AlertDialog.Builder(con);
             builder.SetTitle(title);
 
 			builder.SetNegativeButton(cancel, (sender, args) =>
@@ -383,7 +413,15 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Tools
                 taskCompletionSource.TrySetResult(null);
             };
 
-            alertDialog.Show();
+            try
+            {
+                alertDialog.Show();
+            }
+            catch (Exception ex)
+            {
+                ErrorLog.Instance.StartAddExceptionRecord(false, ex);
+                return null;
+            }
 
             if (buttonTextColor != null)
             {
@@ -419,7 +457,12 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Tools
 			intent.SetType("text/plain");
 			intent.PutExtra(Android.Content.Intent.ExtraText, textToShare);
 			// The chooser title is fixed and not localised.
-			context.StartActivity(Intent.CreateChooser(intent, "Share with"));
+			var chooser = Intent.CreateChooser(intent, "Share with");
+			if (!(context is Activity))
+			{
+				chooser.AddFlags(ActivityFlags.NewTask);
+			}
+			context.StartActivity(chooser);
 		}
 
 
