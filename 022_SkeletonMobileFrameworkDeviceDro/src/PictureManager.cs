@@ -257,11 +257,12 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Picture
 
             if (scalingLogic == AbsPictureManager.ScalingLogic.Fit && decodedBitmap.Width <= width && decodedBitmap.Height <= height)
             {
-                // This path returns raw pixel bytes, not an encoded image, unlike the
-                // PerformResize path.
-                var b = ByteBuffer.Allocate(decodedBitmap.ByteCount);
-                decodedBitmap.CopyPixelsToBuffer(b);
-                return b.ToArray<byte>();
+                // This path encodes the decoded bitmap without scaling, in the requested format.
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    decodedBitmap.Compress(pictureFormat == AbsPictureManager.PictureFormat.Png ? Bitmap.CompressFormat.Png : Bitmap.CompressFormat.Jpeg, compressionQuality, ms);
+                    return ms.ToArray();
+                }
             }
 
             var rotation = pictureFormat == AbsPictureManager.PictureFormat.Jpeg ? ConvertOrientation(GetExifOrientation(path)) : 0f;
@@ -400,8 +401,8 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Picture
             // Obtaining Exif orientation with file input and only using it to get EXIF orientation seems unessesary
             var manager = Device.Instance.GetInternalFileManager(exifTempName);
             // ExifInterface here reads from a path, so the bytes are first written to a temporary
-            // file. The WriteBytes task is not awaited before reading.
-            manager.WriteBytes(data);
+            // file. The WriteBytes task is completed before reading.
+            Task.Run(() => manager.WriteBytes(data)).GetAwaiter().GetResult();
             var orientation = new ExifInterface(manager.AbsolutePath).GetAttributeInt(ExifInterface.TagOrientation, (int)Orientation.Normal);
             manager.Delete();
 
