@@ -390,6 +390,10 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             {
                 this.searchText = value;
                 this.OnPropertyChanged();
+                if (this.filteredItems == null)
+                {
+                    return;
+                }
                 // Search runs over filteredItems, not the current subset, so shortening or
                 // changing the text widens the results again.
                 if (!string.IsNullOrEmpty(value))

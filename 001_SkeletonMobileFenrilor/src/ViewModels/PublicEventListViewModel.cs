@@ -75,6 +75,9 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
                 searchText = value;                
                 OnPropertyChanged();
 
+                if (filteredItems == null)
+                    return;
+
                 if (!String.IsNullOrEmpty(value))
                 {
                     // Searching always starts from filteredItems, so a search narrows the active
