@@ -165,10 +165,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
 
         #endregion
 
-        /// <summary>
-        /// Never assigned, so it always reads 0.
-        /// </summary>
-        public int Id { get; }
+        public int Id => itemViewModel.Id;
 
         public ScheduleItemType Type => ScheduleItemType.Event;
 
