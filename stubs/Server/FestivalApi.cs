@@ -170,7 +170,7 @@ namespace Fenrilor.Server
         }
 
         private static DateTime? ParseDate(string date) =>
-            DateTime.TryParse(date?.Replace(' ', '+'), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out DateTime value) ? value : null;
+            DateTime.TryParse(date, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out DateTime value) ? value : null;
 
         /// <summary>
         /// The account behind a sign-in: a code from the sign-in page (Fenrilor), a token from its token endpoint

@@ -140,8 +140,7 @@ namespace Fenrilor.Server
         /// <summary>True when the app's last download (its Date, sent back as the "o" format) is older than this data.</summary>
         public bool IsChanged(string date)
         {
-            // The app does not escape the date, so a "+" of its offset arrives as a space.
-            return !DateTime.TryParse(date?.Replace(' ', '+'), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out DateTime loaded)
+            return !DateTime.TryParse(date, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out DateTime loaded)
                 || loaded < Version;
         }
 

@@ -54,7 +54,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.DataAccess.WebService
             string festivalKey = BackendConfigurationFactory.FestivalKey;
             DateTime lastLoaded = SettingsManager.Instance.LoadLastLoadedPrivateData();
             // Date is empty for "never loaded", which leaves a trailing "&" in the query below.
-            string date = lastLoaded == DateTime.MinValue ? string.Empty : "&Date=" + lastLoaded.ToString("o");
+            string date = lastLoaded == DateTime.MinValue ? string.Empty : "&Date=" + Uri.EscapeDataString(lastLoaded.ToString("o"));
             // The user name is logged but not the password.
             ErrorLog.Instance.StartAddRecord(ErrorTypes.App,
                 $"methodUrl: FestivalUserLogin; UserName = {login}, LastLoaded={date}, Lang={language.Code}",
