@@ -45,20 +45,23 @@ namespace Skeleton.Mobile.Fenrilor.Host.Phone
         }
 
         /// <summary>
-        /// Empty button texts give no button. isSingleton closes the last dialog shown if it is still open.
+        /// Empty button texts give no button. isSingleton cancels the last dialog shown if it is still open,
+        /// as a back press would.
         /// </summary>
         public PendingDialog Show(string title, string message, bool isSingleton, Action<int> answered, params string[] buttons)
         {
             var dialog = new PendingDialog(title, message, buttons.Where(b => !string.IsNullOrEmpty(b)).ToArray(), answered);
+            PendingDialog replaced = null;
             lock (open)
             {
-                if (isSingleton && last != null)
+                if (isSingleton && last != null && open.Remove(last))
                 {
-                    open.Remove(last);
+                    replaced = last;
                 }
                 open.Add(dialog);
                 last = dialog;
             }
+            replaced?.Answered(-1);
             return dialog;
         }
 
