@@ -68,9 +68,10 @@ namespace Fenrilor.Tests.Backend
 </Schedule>";
 
         /// <summary>
-        /// Writes the schedule as the file of the current language and makes the next read load it.
+        /// Writes the schedule (the test festival, or the one given) as the file of the current language and makes the
+        /// next read load it.
         /// </summary>
-        public static async Task LoadSchedule()
+        public static async Task LoadSchedule(string scheduleXml = ScheduleXml)
         {
             Device device = TestHost.Device;
             await Database.InitializeDatabase();
@@ -80,7 +81,7 @@ namespace Fenrilor.Tests.Backend
             {
                 await file.Delete();
             }
-            await file.CreateAndWriteBytes(Encoding.UTF8.GetBytes(ScheduleXml));
+            await file.CreateAndWriteBytes(Encoding.UTF8.GetBytes(scheduleXml));
             await DataManager.ForceScheduleDataRefresh();
         }
     }

@@ -40,6 +40,10 @@ namespace Fenrilor.Tests.Backend
             Assert.Equal("Test Festival", configuration.FestivalName);
             Assert.Equal(60, configuration.PublicUpdateTimeout.TotalMinutes);
             Assert.IsType<EventiveTicketingType>(await new TicketingManager().GetTicketingType(1));
+
+            // An event's category that the festival's list lacks gets no colour; the events still load.
+            await BackendTestData.LoadSchedule(BackendTestData.ScheduleXml.Replace("<string>Talk</string>", "<string>Talk</string><string>Jazz</string>"));
+            Assert.Equal(new[] { "Jazz #00000000", "Talk #FF00FF00" }, (await new EventManager().GetPublicEvents()).Single().CategoriesData.Select(x => x.DisplayName + " " + x.Color));
         }
 
         [Fact]

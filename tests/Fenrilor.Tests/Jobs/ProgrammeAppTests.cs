@@ -77,6 +77,15 @@ namespace Fenrilor.Tests.Jobs
             Assert.Matches("(?s)10:00.*21:00.*17\\) \\* Grand Cinema\n.*Small Hall\n.*Festival Club\n.*20\\) \\* Short Films Package · 15:00\n.*The Lighthouse Keeper · 20:00\n.*Sound Design Workshop · 10:00", s[13]);
             Assert.Matches("(?s)== Short Films Package ==.*Films.*Paper Birds.*Night Tram", s[14]);
             Assert.Matches("(?s)== Small Hall ==.*River Street 12.*1st floor", s[16]);
+
+            // A day whose first item starts mid-hour keeps the hour in which its last item ends (20:00 to 21:37).
+            using (var server = new TicketsAndUpdatesServer(("schedule.xml", "T10:00:00</Start><End>2021-10-30T12:00:00", "T10:45:00</Start><End>2021-10-30T12:45:00")))
+            using (var later = new AppSession())
+            {
+                later.Options.AddRange(new[] { "--server", server.Address });
+                later.FirstStart();
+                Assert.Matches("(?s)10:00.*20:00\n.*21:00\n.*Grand Cinema.*Sound Design Workshop · 10:45", Screens(later, "menu", "tap 3", "tap 2", "tap 4")[4]);
+            }
         }
 
         [Fact]
