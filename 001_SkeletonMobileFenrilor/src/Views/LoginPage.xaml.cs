@@ -32,7 +32,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
             // it is still running, so the progress view is shown again until it ends.
             if(Device.RuntimePlatform == Device.Android && facebookLoginRunning)
             {
-                SetUnfuckendBackgroundWorking(start:true);
+                ShowProgress(start:true);
             }
             webView.Navigating += WebView_Navigating;
             webView.Navigated += WebView_Navigated;
@@ -65,7 +65,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
 
         #pragma warning disable IDE1006 // Naming Styles
         #pragma warning disable IDE0060 // Remove unused parameter
-        void SetUnfuckendBackgroundWorking(bool start)
+        void ShowProgress(bool start)
         {
             content.IsVisible = !start;
             progressBar.IsVisible = start;
@@ -108,7 +108,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
             {
                 if(uri.LocalPath.Contains("auth"))
                 {
-					SetUnfuckendBackgroundWorking(start:true);
+					ShowProgress(start:true);
                     // Whatever the result, the web session is logged out afterwards so the browser
                     // keeps no cookie from this sign-in.
                     bool? loginSuccess = await (BindingContext as LoginViewModel).FenrilorLogin(uri.Query);
@@ -126,7 +126,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
             }
             else if(uri.Host.Contains("facebook"))
             {
-                SetUnfuckendBackgroundWorking(start:true);
+                ShowProgress(start:true);
                 // The flag stops a second Facebook sign-in from starting while one is awaited,
                 // since the provider page can raise Navigating more than once.
                 if(!facebookLoginRunning)
@@ -146,7 +146,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
             }
             else if(uri.Host.Contains("accounts.google.com"))
             {
-                SetUnfuckendBackgroundWorking(start:true);
+                ShowProgress(start:true);
                 bool? loginSuccess = await (BindingContext as LoginViewModel).GoogleLogin();
 
                 if(loginSuccess == null || loginSuccess == false)
@@ -165,7 +165,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
             }
             else if(uri.AbsoluteUri.Equals(GetLoginUrl()))
             {
-                SetUnfuckendBackgroundWorking(start:false);
+                ShowProgress(start:false);
             }
         }
 
@@ -197,7 +197,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
                 await ErrorLog.Instance.AddRecord(ErrorTypes.INF, "Cleared session in WebView after logging in.");
             }
             await (Application.Current.MainPage as RootPage).RedirectToHomePage();
-            SetUnfuckendBackgroundWorking(false);
+            ShowProgress(false);
         }
 
         protected override void OnDisappearing()
@@ -206,7 +206,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
 
             if(Device.RuntimePlatform == Device.Android && facebookLoginRunning == true)
             {
-                SetUnfuckendBackgroundWorking(start:false);
+                ShowProgress(start:false);
             }
             // The handlers are removed here because OnAppearing adds them each time; without this
             // they would run more than once per navigation.

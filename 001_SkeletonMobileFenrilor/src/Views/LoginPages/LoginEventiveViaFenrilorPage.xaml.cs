@@ -36,7 +36,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             // half-finished page is not visible.
             if (Device.RuntimePlatform == Device.Android && facebookLoginRunning)
             {
-                SetUnfuckendBackgroundWorking(true);
+                ShowProgress(true);
             }
 
             // These handlers are attached here and detached in OnDisappearing, so repeated
@@ -72,7 +72,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             webView.IsVisible = e.Result == WebNavigationResult.Success;
         }
 
-        private void SetUnfuckendBackgroundWorking(bool start)
+        private void ShowProgress(bool start)
         {
             content.IsVisible = !start;
             progressBar.IsVisible = start;
@@ -116,14 +116,14 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             {
                 if (uri.LocalPath.Contains("fenrilor_login"))
                 {
-                    SetUnfuckendBackgroundWorking(true);
+                    ShowProgress(true);
 
                     loginResult = await (BindingContext as LoginEventiveViaFenrilorViewModel).FenrilorLogin(uri.Query);
                     await AfterLogout();
                 }
                 else if (uri.LocalPath.Contains("auth"))
                 {
-                    SetUnfuckendBackgroundWorking(true);
+                    ShowProgress(true);
 
                     loginResult = await (BindingContext as LoginFenrilorViewModel).FenrilorLogin(uri.Query);
                     WebViewLogout();
@@ -140,7 +140,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             }
             else if (uri.Host.Contains("facebook"))
             {
-                SetUnfuckendBackgroundWorking(true);
+                ShowProgress(true);
 
                 // Navigating can fire several times for Facebook URLs. This flag lets only one
                 // native Facebook login run at a time.
@@ -160,7 +160,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             }
             else if (uri.Host.Contains("accounts.google.com"))
             {
-                SetUnfuckendBackgroundWorking(true);
+                ShowProgress(true);
 
                 loginResult = await (BindingContext as LoginFenrilorViewModel).GoogleLogin();
                 if (!loginResult.HasValue || !loginResult.Value)
@@ -181,7 +181,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             }
             else if(uri.AbsoluteUri.Equals(GetLoginUrl()))
             {
-                SetUnfuckendBackgroundWorking(false);
+                ShowProgress(false);
             }
         }
 
@@ -229,7 +229,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
                 await Task.Delay(200);
                 await RootPage.RootNavigationPage.PopAsync();
             }
-            SetUnfuckendBackgroundWorking(false);
+            ShowProgress(false);
         }
 
         protected override void OnDisappearing()
@@ -238,7 +238,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
 
             if (Device.RuntimePlatform == Device.Android && facebookLoginRunning)
             {
-                SetUnfuckendBackgroundWorking(false);
+                ShowProgress(false);
             }
 
             webView.Navigating -= WebView_Navigating;

@@ -36,7 +36,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             // shown again while that login is still running.
             if (Device.RuntimePlatform == Device.Android && facebookLoginRunning)
             {
-                SetUnfuckendBackgroundWorking(true);
+                ShowProgress(true);
             }
 
             // Handlers are attached here and detached in OnDisappearing, so they stay attached
@@ -72,7 +72,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             webView.IsVisible = (e.Result == WebNavigationResult.Success);
         }
 
-        private void SetUnfuckendBackgroundWorking(bool start)
+        private void ShowProgress(bool start)
         {
             content.IsVisible = !start;
             progressBar.IsVisible = start;
@@ -115,7 +115,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             {
                 if (uri.LocalPath.Contains("auth"))
                 {
-                    SetUnfuckendBackgroundWorking(true);
+                    ShowProgress(true);
 
                     success = await (BindingContext as LoginFenrilorViewModel).FenrilorLogin(uri.Query);
 
@@ -147,7 +147,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             }
             else if (uri.Host.Contains("facebook"))
             {
-                SetUnfuckendBackgroundWorking(true);
+                ShowProgress(true);
 
                 // Stops a second Facebook navigation from starting another login while one is
                 // still awaited.
@@ -170,7 +170,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             }
             else if (uri.Host.Contains("accounts.google.com"))
             {
-                SetUnfuckendBackgroundWorking(true);
+                ShowProgress(true);
                 success = await (BindingContext as LoginFenrilorViewModel).GoogleLogin();
 
                 //is success is true than There is no needed return back to login site
@@ -194,7 +194,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             }
             else if (uri.AbsoluteUri.Equals(GetLoginUrl()))
             {
-                SetUnfuckendBackgroundWorking(false);
+                ShowProgress(false);
             }
         }
 
@@ -238,7 +238,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
                 await RootPage.RootNavigationPage.PopAsync();
             }
 
-            SetUnfuckendBackgroundWorking(false);
+            ShowProgress(false);
         }
 
         protected override void OnDisappearing()
@@ -247,7 +247,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
 
             if (Device.RuntimePlatform == Device.Android && facebookLoginRunning)
             {
-                SetUnfuckendBackgroundWorking(false);
+                ShowProgress(false);
             }
 
             webView.Navigating -= WebView_Navigating;
