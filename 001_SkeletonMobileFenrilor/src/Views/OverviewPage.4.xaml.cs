@@ -15,7 +15,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
 		private void InitExpanderTemplates()
 		{
 			MyProgramExpander.ContentTemplate = new DataTemplate(CreateOverviewTemplateContent);
-			FestivalProgramExpander.ContentTemplate = new DataTemplate(new br(this).LoadDataTemplate);
+			FestivalProgramExpander.ContentTemplate = new DataTemplate(new FestivalProgramTemplate(this).LoadDataTemplate);
 		}
 
 		private View CreateOverviewTemplateContent()

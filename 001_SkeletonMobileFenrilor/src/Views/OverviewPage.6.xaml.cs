@@ -8,14 +8,14 @@ namespace Skeleton.Mobile.Fenrilor.Views
 {
     public partial class OverviewPage : FenrilorPage
     {
-        private sealed partial class br
+        private sealed partial class FestivalProgramTemplate
         {
             /// <summary>
             /// The elements whose resources are searched before the application's: the page.
             /// </summary>
             private readonly object[] parentValues;
 
-            public br(OverviewPage page)
+            public FestivalProgramTemplate(OverviewPage page)
             {
                 parentValues = new object[] { page };
             }
