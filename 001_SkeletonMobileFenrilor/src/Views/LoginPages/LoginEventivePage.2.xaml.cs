@@ -20,8 +20,8 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
         /// </summary>
         private void InitializeComponent()
         {
-            var sv = new ScrollView();
-            var sl = new StackLayout();
+            var scrollView = new ScrollView();
+            var rootLayout = new StackLayout();
 
             var userNameEntryView = new Entry();
             var passwordEntryView = new Entry();
@@ -49,25 +49,25 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             logoImage.Source = ImageSource.FromFile("eventive_logo.png");
             logoImage.Margin = (Thickness) Application.Current.Resources["DefaultMargin"];
             logoImage.VerticalOptions = LayoutOptions.Center;
-            sl.Children.Add(logoImage);
+            rootLayout.Children.Add(logoImage);
 
-            var loginEvenitiveInfoTextLabel = new HyperLinkLabel();
-            loginEvenitiveInfoTextLabel.HorizontalTextAlignment = TextAlignment.Center;
-            loginEvenitiveInfoTextLabel.SetBinding(Label.TextProperty, "InfoText");
-            loginEvenitiveInfoTextLabel.TextColor = (Color) Application.Current.Resources["PrimaryBackgroundTextColor"];
-            loginEvenitiveInfoTextLabel.Margin = (Thickness) Application.Current.Resources["DefaultMargin"];
-            sl.Children.Add(loginEvenitiveInfoTextLabel);
+            var infoTextLabel = new HyperLinkLabel();
+            infoTextLabel.HorizontalTextAlignment = TextAlignment.Center;
+            infoTextLabel.SetBinding(Label.TextProperty, "InfoText");
+            infoTextLabel.TextColor = (Color) Application.Current.Resources["PrimaryBackgroundTextColor"];
+            infoTextLabel.Margin = (Thickness) Application.Current.Resources["DefaultMargin"];
+            rootLayout.Children.Add(infoTextLabel);
 
-            var evenivelLoggedIn = new StackLayout();
-            evenivelLoggedIn.SetBinding(IsVisibleProperty, "IsEventiveLoggedIn");
-            evenivelLoggedIn.Margin = (Thickness) Application.Current.Resources["DefaultMargin"];
-            evenivelLoggedIn.Orientation = StackOrientation.Horizontal;
-            evenivelLoggedIn.HorizontalOptions = LayoutOptions.FillAndExpand;
-            evenivelLoggedIn.VerticalOptions = LayoutOptions.Center;
+            var loggedInLayout = new StackLayout();
+            loggedInLayout.SetBinding(IsVisibleProperty, "IsEventiveLoggedIn");
+            loggedInLayout.Margin = (Thickness) Application.Current.Resources["DefaultMargin"];
+            loggedInLayout.Orientation = StackOrientation.Horizontal;
+            loggedInLayout.HorizontalOptions = LayoutOptions.FillAndExpand;
+            loggedInLayout.VerticalOptions = LayoutOptions.Center;
 
-            var evenivelLoggedInLeft = new StackLayout();
-            evenivelLoggedInLeft.Orientation = StackOrientation.Vertical;
-            evenivelLoggedInLeft.VerticalOptions = LayoutOptions.Center;
+            var loggedInDetails = new StackLayout();
+            loggedInDetails.Orientation = StackOrientation.Vertical;
+            loggedInDetails.VerticalOptions = LayoutOptions.Center;
 
             var eventiveUsername = new Label();
             eventiveUsername.SetBinding(Label.TextProperty, "EventiveUsername");
@@ -75,7 +75,7 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             eventiveUsername.HorizontalOptions = LayoutOptions.FillAndExpand;
             eventiveUsername.FontSize = (double) Application.Current.Resources["TitleFontSize"];
             eventiveUsername.TextColor = (Color) Application.Current.Resources["SecondaryBackgroundHighlitedTextColor"];
-            evenivelLoggedInLeft.Children.Add(eventiveUsername);
+            loggedInDetails.Children.Add(eventiveUsername);
 
             var eventiveEmail = new Label();
             eventiveEmail.SetBinding(Label.TextProperty, "EventiveEmail");
@@ -83,19 +83,19 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             eventiveEmail.HorizontalOptions = LayoutOptions.FillAndExpand;
             eventiveEmail.FontSize = (double) Application.Current.Resources["TitleFontSize"];
             eventiveEmail.TextColor = (Color) Application.Current.Resources["SecondaryBackgroundHighlitedTextColor"];
-            evenivelLoggedInLeft.Children.Add(eventiveEmail);
+            loggedInDetails.Children.Add(eventiveEmail);
 
-            evenivelLoggedIn.Children.Add(evenivelLoggedInLeft);
-            sl.Children.Add(evenivelLoggedIn);
+            loggedInLayout.Children.Add(loggedInDetails);
+            rootLayout.Children.Add(loggedInLayout);
 
-            var loginEvenivelLogoutButton = new Button();
-            loginEvenivelLogoutButton.SetBinding(IsVisibleProperty, "IsEventiveLoggedIn");
-            loginEvenivelLogoutButton.Text = Translate("LoginEventive_Logout");
-            loginEvenivelLogoutButton.TextColor = (Color) Application.Current.Resources["PrimaryTextColor"];
-            loginEvenivelLogoutButton.BackgroundColor = (Color) Application.Current.Resources["PrimaryColor"];
-            loginEvenivelLogoutButton.VerticalOptions = LayoutOptions.Center;
-            loginEvenivelLogoutButton.SetBinding(Button.CommandProperty, "LoginLogoutCommand");
-            sl.Children.Add(loginEvenivelLogoutButton);
+            var logoutButton = new Button();
+            logoutButton.SetBinding(IsVisibleProperty, "IsEventiveLoggedIn");
+            logoutButton.Text = Translate("LoginEventive_Logout");
+            logoutButton.TextColor = (Color) Application.Current.Resources["PrimaryTextColor"];
+            logoutButton.BackgroundColor = (Color) Application.Current.Resources["PrimaryColor"];
+            logoutButton.VerticalOptions = LayoutOptions.Center;
+            logoutButton.SetBinding(Button.CommandProperty, "LoginLogoutCommand");
+            rootLayout.Children.Add(logoutButton);
 
             var eventiveCredentialsFrame = new Frame();
             eventiveCredentialsFrame.IsVisible = false;
@@ -110,13 +110,13 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             userNameGrid.Margin = new Thickness(0, (double) Application.Current.Resources["DefaultMarginHalfValue"], 0, 0);
             userNameGrid.RowDefinitions.Add(new RowDefinition {Height = GridLength.Auto});
 
-            var gridBGBoxView = new BoxView();
-            Grid.SetRow(gridBGBoxView, 0);
-            gridBGBoxView.Margin = new Thickness(0);
-            gridBGBoxView.HorizontalOptions = LayoutOptions.FillAndExpand;
-            gridBGBoxView.VerticalOptions = LayoutOptions.FillAndExpand;
-            gridBGBoxView.BackgroundColor = (Color) Application.Current.Resources["SecondaryBackgroundColor"];
-            userNameGrid.Children.Add(gridBGBoxView);
+            var userNameBackground = new BoxView();
+            Grid.SetRow(userNameBackground, 0);
+            userNameBackground.Margin = new Thickness(0);
+            userNameBackground.HorizontalOptions = LayoutOptions.FillAndExpand;
+            userNameBackground.VerticalOptions = LayoutOptions.FillAndExpand;
+            userNameBackground.BackgroundColor = (Color) Application.Current.Resources["SecondaryBackgroundColor"];
+            userNameGrid.Children.Add(userNameBackground);
 
             Grid.SetRow(userNameEntryView, 0);
             userNameEntryView.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -162,13 +162,13 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
                 (double) Application.Current.Resources["DefaultMarginHalfValue"]);
             passwordGrid.RowDefinitions.Add(new RowDefinition {Height = GridLength.Auto});
 
-            var gridBGBoxView2 = new BoxView();
-            Grid.SetRow(gridBGBoxView2, 0);
-            gridBGBoxView2.Margin = new Thickness(0);
-            gridBGBoxView2.HorizontalOptions = LayoutOptions.FillAndExpand;
-            gridBGBoxView2.VerticalOptions = LayoutOptions.FillAndExpand;
-            gridBGBoxView2.BackgroundColor = (Color) Application.Current.Resources["SecondaryBackgroundColor"];
-            passwordGrid.Children.Add(gridBGBoxView2);
+            var passwordBackground = new BoxView();
+            Grid.SetRow(passwordBackground, 0);
+            passwordBackground.Margin = new Thickness(0);
+            passwordBackground.HorizontalOptions = LayoutOptions.FillAndExpand;
+            passwordBackground.VerticalOptions = LayoutOptions.FillAndExpand;
+            passwordBackground.BackgroundColor = (Color) Application.Current.Resources["SecondaryBackgroundColor"];
+            passwordGrid.Children.Add(passwordBackground);
 
             Grid.SetRow(passwordEntryView, 0);
             passwordEntryView.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -206,31 +206,31 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             passwordGrid.Children.Add(passwordEntryView);
             eventiveCredentialsStack.Children.Add(passwordGrid);
 
-            var loginEvenivebtn = new Button();
-            loginEvenivebtn.Text = Translate("LoginEventive_Login");
-            loginEvenivebtn.TextColor = (Color) Application.Current.Resources["PrimaryTextColor"];
-            loginEvenivebtn.BackgroundColor = (Color) Application.Current.Resources["PrimaryColor"];
-            loginEvenivebtn.VerticalOptions = LayoutOptions.Center;
-            loginEvenivebtn.SetBinding(Button.CommandProperty, "LoginLogoutCommand");
-            eventiveCredentialsStack.Children.Add(loginEvenivebtn);
+            var loginButton = new Button();
+            loginButton.Text = Translate("LoginEventive_Login");
+            loginButton.TextColor = (Color) Application.Current.Resources["PrimaryTextColor"];
+            loginButton.BackgroundColor = (Color) Application.Current.Resources["PrimaryColor"];
+            loginButton.VerticalOptions = LayoutOptions.Center;
+            loginButton.SetBinding(Button.CommandProperty, "LoginLogoutCommand");
+            eventiveCredentialsStack.Children.Add(loginButton);
 
             eventiveCredentialsFrame.Content = eventiveCredentialsStack;
-            sl.Children.Add(eventiveCredentialsFrame);
+            rootLayout.Children.Add(eventiveCredentialsFrame);
 
-            var evenivelLoggedIn2Frame = new Frame();
-            evenivelLoggedIn2Frame.SetBinding(IsVisibleProperty, "IsNotEventiveLoggedIn");
-            evenivelLoggedIn2Frame.Margin = (Thickness) Application.Current.Resources["DefaultMarginHalf"];
-            evenivelLoggedIn2Frame.Padding = (Thickness) Application.Current.Resources["DefaultMargin"];
-            evenivelLoggedIn2Frame.BackgroundColor = (Color) Application.Current.Resources["SecondaryBackgroundColor"];
+            var fenrilorLoginFrame = new Frame();
+            fenrilorLoginFrame.SetBinding(IsVisibleProperty, "IsNotEventiveLoggedIn");
+            fenrilorLoginFrame.Margin = (Thickness) Application.Current.Resources["DefaultMarginHalf"];
+            fenrilorLoginFrame.Padding = (Thickness) Application.Current.Resources["DefaultMargin"];
+            fenrilorLoginFrame.BackgroundColor = (Color) Application.Current.Resources["SecondaryBackgroundColor"];
 
-            var evenivelLoggedIn2 = new StackLayout();
+            var fenrilorLoginStack = new StackLayout();
 
             var fenrilorTitleLabel = new HyperLinkLabel();
             fenrilorTitleLabel.Text = Translate("LoginEventive_FenrilorTitle");
             fenrilorTitleLabel.TextColor = (Color) Application.Current.Resources["PrimaryBackgroundTextColor"];
             fenrilorTitleLabel.HorizontalTextAlignment = TextAlignment.Center;
             fenrilorTitleLabel.Margin = (Thickness) Application.Current.Resources["DefaultMargin"];
-            evenivelLoggedIn2.Children.Add(fenrilorTitleLabel);
+            fenrilorLoginStack.Children.Add(fenrilorTitleLabel);
 
             var loginFenrilorButton = new Button();
             loginFenrilorButton.Text = Translate("LoginEventive_LoginFenrilor");
@@ -238,13 +238,13 @@ namespace Skeleton.Mobile.Fenrilor.Views.LoginPages
             loginFenrilorButton.BackgroundColor = (Color) Application.Current.Resources["PrimaryColor"];
             loginFenrilorButton.VerticalOptions = LayoutOptions.Center;
             loginFenrilorButton.SetBinding(Button.CommandProperty, "LoginFenrilorCommand");
-            evenivelLoggedIn2.Children.Add(loginFenrilorButton);
+            fenrilorLoginStack.Children.Add(loginFenrilorButton);
 
-            evenivelLoggedIn2Frame.Content = evenivelLoggedIn2;
-            sl.Children.Add(evenivelLoggedIn2Frame);
+            fenrilorLoginFrame.Content = fenrilorLoginStack;
+            rootLayout.Children.Add(fenrilorLoginFrame);
 
-            sv.Content = sl;
-            Content = sv;
+            scrollView.Content = rootLayout;
+            Content = scrollView;
         }
 
         /// <summary>
