@@ -165,11 +165,11 @@ namespace Skeleton.Mobile.Fenrilor.Views
                     // below.
                     if(Device.RuntimePlatform == Device.iOS)
                     {
-                        frame.Margin = new Thickness() { Left = (double)Application.Current.Resources["DefaultMarginHalfValue"], Top = (double)10, Right = 4, Bottom = 10 };
+                        frame.Margin = new Thickness() { Left = (double)Application.Current.Resources["DefaultMarginHalfValue"], Top = 10, Right = 4, Bottom = 10 };
                     }
                     else
                     {
-                        frame.Margin = new Thickness() { Left = (double)Application.Current.Resources["DefaultMarginHalfValue"], Top = (double)2, Right = 4, Bottom = 4 };
+                        frame.Margin = new Thickness() { Left = (double)Application.Current.Resources["DefaultMarginHalfValue"], Top = 2, Right = 4, Bottom = 4 };
                     }
                     
 

@@ -32,17 +32,17 @@ namespace Skeleton.Mobile.Fenrilor.Views
             // the toolbar stays empty.
             if (hotelStayViewModel.ShowNavigation)
             {
-                ToolbarItem lToolItem = new ToolbarItem
+                ToolbarItem navigateToolbarItem = new ToolbarItem
                 {
                     Text = "VenueDetail_Navigate".LocalizeResx(),
                     IconImageSource = ToolbarFontImageSourceFactory.GetAwesomeSolidIcon("\uf124")
                 };
-                lToolItem.Clicked += (sender, e) =>
+                navigateToolbarItem.Clicked += (sender, e) =>
                 {
                     hotelStayViewModel.NavigateClick();
                 };
 
-                ToolbarItems.Add(lToolItem);
+                ToolbarItems.Add(navigateToolbarItem);
             }
 
             // The null-conditional call skips logging when no analytics service is registered, so

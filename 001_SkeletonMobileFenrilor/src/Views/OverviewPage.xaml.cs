@@ -102,12 +102,12 @@ namespace Skeleton.Mobile.Fenrilor.Views
 		}
 		private async void NewsItemTapped(object sender, EventArgs e)
 		{
-			Xamarin.Forms.TappedEventArgs t = e as Xamarin.Forms.TappedEventArgs;
+			Xamarin.Forms.TappedEventArgs tapArgs = e as Xamarin.Forms.TappedEventArgs;
 
 			// Taps without a news item parameter are ignored.
-			if (t != null)
+			if (tapArgs != null)
 			{
-				NewsItemViewModel newsItem = t.Parameter as NewsItemViewModel;
+				NewsItemViewModel newsItem = tapArgs.Parameter as NewsItemViewModel;
 				if (newsItem != null)
 				{
 					await viewModel.GoToDetail(newsItem.CustomPageId, newsItem.Title);

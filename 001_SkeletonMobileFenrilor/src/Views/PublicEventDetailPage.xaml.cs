@@ -129,7 +129,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
 
                     // iOS frames get larger vertical margins than the other platforms, presumably
                     // so their shadows are not clipped.
-                    if (Device.RuntimePlatform == "iOS")
+                    if (Device.RuntimePlatform == Device.iOS)
                     {
                         frameCategory.Margin = new Thickness()
                         {

@@ -31,10 +31,10 @@ namespace Skeleton.Mobile.Fenrilor.Views
         /// </summary>
         public static NavigationPage RootNavigationPage { get; protected set; }
 
-        public static async Task<RootPage> GetRootPage(NavigationBundle nb = null)
+        public static async Task<RootPage> GetRootPage(NavigationBundle navigationBundle = null)
         {
             RootPage rootPage = new RootPage();
-            await rootPage.InitRootPage(nb);
+            await rootPage.InitRootPage(navigationBundle);
             return rootPage;
         }
 
@@ -58,7 +58,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
             }
         }
 
-        private async Task InitRootPage(NavigationBundle nb)
+        private async Task InitRootPage(NavigationBundle navigationBundle)
         {
             if (menuInitTask != null)
             {
@@ -82,9 +82,9 @@ namespace Skeleton.Mobile.Fenrilor.Views
             configuration = await DataManager.GetConfiguration();
             LoggedInHomePageId = configuration.LoggedHomepageId;
 
-            if (nb != null)
+            if (navigationBundle != null)
             {
-                ProcessNavigationBundle(nb);
+                ProcessNavigationBundle(navigationBundle);
             }
             else
             {
@@ -112,17 +112,17 @@ namespace Skeleton.Mobile.Fenrilor.Views
             }
         }
 
-        private void ProcessNavigationBundle(NavigationBundle nb)
+        private void ProcessNavigationBundle(NavigationBundle navigationBundle)
         {
-            // nb.Type is compared against the navigation constants above. Any other value
+            // navigationBundle.Type is compared against the navigation constants above. Any other value
             // navigates nowhere, so Detail stays as it was.
-            switch (nb.Type)
+            switch (navigationBundle.Type)
             {
                 case MyScheduleNavigation:
-                    GoToPage(new MyScheduleListRootPage(nb.Bundle), MenuItemType.MySchedule);
+                    GoToPage(new MyScheduleListRootPage(navigationBundle.Bundle), MenuItemType.MySchedule);
                     return;
                 case NewsNavigation:
-                    GoToPage(new NewsListPage(nb.Bundle), MenuItemType.News);
+                    GoToPage(new NewsListPage(navigationBundle.Bundle), MenuItemType.News);
                     return;
                 case SettingsNavigation:
                     GoToPage(new SettingsPage(), MenuItemType.Settings);

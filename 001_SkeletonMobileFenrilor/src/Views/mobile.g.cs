@@ -82,7 +82,7 @@ namespace Skeleton.Mobile.Fenrilor.Views
         private async void SearchBar_TextChanged(object sender, global::Xamarin.Forms.TextChangedEventArgs e)
         {
             await global::System.Threading.Tasks.Task.Yield();
-            if (global::Xamarin.Forms.Device.RuntimePlatform == "iOS")
+            if (global::Xamarin.Forms.Device.RuntimePlatform == global::Xamarin.Forms.Device.iOS)
             {
                 long localTimeStamp = this.searchTimeStamp = global::System.DateTime.Now.Ticks;
                 await global::System.Threading.Tasks.Task.Delay(500);

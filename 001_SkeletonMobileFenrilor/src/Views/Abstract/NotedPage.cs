@@ -41,15 +41,15 @@ namespace Skeleton.Mobile.Fenrilor.Views.Abstract
             };
             cancelNoteItem.Clicked += CancelNoteEdit;
 
-            var confirnNoteItem = new Xamarin.Forms.ToolbarItem
+            var confirmNoteItem = new Xamarin.Forms.ToolbarItem
             {
                 Text = "Confirm".LocalizeResx(),
                 IconImageSource = ToolbarFontImageSourceFactory.GetAwesomeSolidIcon("\uf00c"),
                 Order = Xamarin.Forms.ToolbarItemOrder.Primary,
             };
-            confirnNoteItem.Clicked += ConfirmNoteEdit;
+            confirmNoteItem.Clicked += ConfirmNoteEdit;
             noteToolBar.Add(cancelNoteItem);
-            noteToolBar.Add(confirnNoteItem);
+            noteToolBar.Add(confirmNoteItem);
 
         }
 
