@@ -30,7 +30,7 @@ namespace Skeleton.Mobile.Fenrilor
         public static bool IsRunningLollipopOrOlder()
         {
             // API level 22 or lower counts as Lollipop or older.
-            if (Device.RuntimePlatform == "Android" && Framework.Device.Device.Instance.CurrentDeviceManager.SdkInt <= 22)
+            if (Device.RuntimePlatform == Device.Android && Framework.Device.Device.Instance.CurrentDeviceManager.SdkInt <= 22)
             {
                 return true;
             }

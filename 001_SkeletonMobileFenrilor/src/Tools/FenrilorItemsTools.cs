@@ -73,14 +73,14 @@ namespace Skeleton.Mobile.Fenrilor.Tools
 
                 if (upcoming != true)
                 {
-                    var momentOfPerceptionScreenings = onlyFavorites ? await screeningManager.GetFavoriteScreenings(false) : await screeningManager.GetScreenings(false);
-                    if (momentOfPerceptionScreenings != null)
+                    var pastScreenings = onlyFavorites ? await screeningManager.GetFavoriteScreenings(false) : await screeningManager.GetScreenings(false);
+                    if (pastScreenings != null)
                     {
                         var screeningsItems = await ProgramItemsFactory.CreateUngroupedProgram(
                             viewModel,
                             new FenrilorProgramConfig()
                             {
-                                Data = momentOfPerceptionScreenings,
+                                Data = pastScreenings,
                                 IsUpcoming = false,
                                 IsInMixedSchedule = false,
                                 NavigateClick = navigateClick,
@@ -105,21 +105,19 @@ namespace Skeleton.Mobile.Fenrilor.Tools
                         // in the order the manager returned them.
                         foreach (var ev in upcomingPublicEvents)
                         {
-                            var eventItem = await PublicEventItemViewModel.CreatePublicEventItemViewModel(ev, true, true, false);
-                            all.Add(eventItem);
+                            all.Add(await PublicEventItemViewModel.CreatePublicEventItemViewModel(ev, true, true, false));
                         }
                     }
                 }
 
                 if (upcoming != true)
                 {
-                    var momentOfPerceptionPublicEvents = onlyFavorites ? await eventManager.GetFavoritePublicEvents(false) : await eventManager.GetPublicEvents(false);
-                    if (momentOfPerceptionPublicEvents != null)
+                    var pastPublicEvents = onlyFavorites ? await eventManager.GetFavoritePublicEvents(false) : await eventManager.GetPublicEvents(false);
+                    if (pastPublicEvents != null)
                     {
-                        foreach (var ev in momentOfPerceptionPublicEvents)
+                        foreach (var ev in pastPublicEvents)
                         {
-                            var eventItem = await PublicEventItemViewModel.CreatePublicEventItemViewModel(ev, false, true, false);
-                            all.Add(eventItem);
+                            all.Add(await PublicEventItemViewModel.CreatePublicEventItemViewModel(ev, false, true, false));
                         }
                     }
                 }
@@ -165,14 +163,14 @@ namespace Skeleton.Mobile.Fenrilor.Tools
 
                 if (upcoming != true)
                 {
-                    var momentOfPerceptionScreenings = await screeningManager.GetScreeningsInVenue(venueId, false);
-                    if (momentOfPerceptionScreenings != null)
+                    var pastScreenings = await screeningManager.GetScreeningsInVenue(venueId, false);
+                    if (pastScreenings != null)
                     {
                         var screeningsItems = await ProgramItemsFactory.CreateUngroupedProgram(
                             viewModel,
                             new FenrilorProgramConfig()
                             {
-                                Data = momentOfPerceptionScreenings,
+                                Data = pastScreenings,
                                 IsUpcoming = false,
                                 IsInMixedSchedule = false,
                                 NavigateClick = navigateClick,
@@ -193,21 +191,19 @@ namespace Skeleton.Mobile.Fenrilor.Tools
                     {
                         foreach (var ev in upcomingPublicEvents)
                         {
-                            var eventItem = await PublicEventItemViewModel.CreatePublicEventItemViewModel(ev, true, true, false);
-                            all.Add(eventItem);
+                            all.Add(await PublicEventItemViewModel.CreatePublicEventItemViewModel(ev, true, true, false));
                         }
                     }
                 }
 
                 if (upcoming != true)
                 {
-                    var momentOfPerceptionPublicEvents = await eventManager.GetPublicEventsInVenue(venueId, false);
-                    if (momentOfPerceptionPublicEvents != null)
+                    var pastPublicEvents = await eventManager.GetPublicEventsInVenue(venueId, false);
+                    if (pastPublicEvents != null)
                     {
-                        foreach (var ev in momentOfPerceptionPublicEvents)
+                        foreach (var ev in pastPublicEvents)
                         {
-                            var eventItem = await PublicEventItemViewModel.CreatePublicEventItemViewModel(ev, false, true, false);
-                            all.Add(eventItem);
+                            all.Add(await PublicEventItemViewModel.CreatePublicEventItemViewModel(ev, false, true, false));
                         }
                     }
                 }
@@ -242,10 +238,10 @@ namespace Skeleton.Mobile.Fenrilor.Tools
                     }
                 }
 
-                var momentOfPerceptionTravels = await travelManager.GetTravels(false);
-                if (momentOfPerceptionTravels != null)
+                var pastTravels = await travelManager.GetTravels(false);
+                if (pastTravels != null)
                 {
-                    foreach (var tr in momentOfPerceptionTravels)
+                    foreach (var tr in pastTravels)
                     {
                         all.Add(new TravelItemViewModel(tr.Inbound, tr.Id, isUpcoming: false, isInMixedSchedule: true));
                         all.Add(new TravelItemViewModel(tr.Outbound, tr.Id, isUpcoming: false, isInMixedSchedule: true));
@@ -266,10 +262,10 @@ namespace Skeleton.Mobile.Fenrilor.Tools
                         all.Add(new TransferItemViewModel(t, isUpcoming: true, isInMixedSchedule: true));
                 }
 
-                var momentOfPerceptionTransfers = await travelManager.GetTransfers(false);
-                if (momentOfPerceptionTransfers != null)
+                var pastTransfers = await travelManager.GetTransfers(false);
+                if (pastTransfers != null)
                 {
-                    foreach (var t in momentOfPerceptionTransfers)
+                    foreach (var t in pastTransfers)
                         all.Add(new TransferItemViewModel(t, isUpcoming: false, isInMixedSchedule: true));
                 }
             }
@@ -285,10 +281,10 @@ namespace Skeleton.Mobile.Fenrilor.Tools
                         all.Add(new HotelStayItemViewModel(s, isUpcoming: true, isInMixedSchedule: true));
                 }
 
-                var momentOfPerceptionStays = await hotelStayManager.GetHotelStays(false);
-                if (momentOfPerceptionStays != null)
+                var pastStays = await hotelStayManager.GetHotelStays(false);
+                if (pastStays != null)
                 {
-                    foreach (var s in momentOfPerceptionStays)
+                    foreach (var s in pastStays)
                         all.Add(new HotelStayItemViewModel(s, isUpcoming: false, isInMixedSchedule: true));
                 }
             }
@@ -304,18 +300,16 @@ namespace Skeleton.Mobile.Fenrilor.Tools
                         // The guest's own events are built with MyEventItemViewModel, not
                         // PublicEventItemViewModel, so they use a different item type from the
                         // public events.
-                        var item = await MyEventItemViewModel.CreateMyEventItemViewModel(ev, true);
-                        all.Add(item);
+                        all.Add(await MyEventItemViewModel.CreateMyEventItemViewModel(ev, true));
                     }
                 }
 
-                var momentOfPerceptionMyPublicEvents = await eventManager.GetMyEvents(false);
-                if (momentOfPerceptionMyPublicEvents != null)
+                var pastMyPublicEvents = await eventManager.GetMyEvents(false);
+                if (pastMyPublicEvents != null)
                 {
-                    foreach (var ev in momentOfPerceptionMyPublicEvents)
+                    foreach (var ev in pastMyPublicEvents)
                     {
-                        var item = await MyEventItemViewModel.CreateMyEventItemViewModel(ev, false);
-                        all.Add(item);
+                        all.Add(await MyEventItemViewModel.CreateMyEventItemViewModel(ev, false));
                     }
                 }
             }

@@ -72,13 +72,13 @@ namespace Skeleton.Mobile.Fenrilor.Tools
                     // are ignored. For example, from 09:00, 14:30 and an undated entry, 14:30 is
                     // used. If no entry has a date, DateTime.MinValue is passed on.
                     System.DateTime latestDate = DateTime.MinValue;
-                    foreach (var cr in checkResult)
+                    foreach (var newsResult in checkResult)
                     {
-                        if (cr.DateUpdate.HasValue)
+                        if (newsResult.DateUpdate.HasValue)
                         {
-                            if (cr.DateUpdate.Value > latestDate)
+                            if (newsResult.DateUpdate.Value > latestDate)
                             {
-                                latestDate = cr.DateUpdate.Value;
+                                latestDate = newsResult.DateUpdate.Value;
                             }
                         }
                     }

@@ -21,9 +21,9 @@ namespace Skeleton.Mobile.Fenrilor.Tools
 
         private static FlowDirection ChangeLayoutDirection(bool leftToRight)
         {
-            var cfm = DependencyService.Get<ILayoutDirection>();
+            var layoutDirection = DependencyService.Get<ILayoutDirection>();
             // The platform layout is switched before the matching FlowDirection is returned.
-            cfm.SetLayoutDirection(leftToRight);
+            layoutDirection.SetLayoutDirection(leftToRight);
             if (!leftToRight)
                 return FlowDirection.RightToLeft;
             return FlowDirection.LeftToRight;

@@ -44,16 +44,16 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
                 // either set arrived.
                 if (outputUpcoming != null)
                 {
-                    var upcomingIVM = new List<EventItemViewModel>();
+                    var upcomingItems = new List<EventItemViewModel>();
 
                     foreach (var item in outputUpcoming)
                     {
-                        upcomingIVM.Add(await EventItemViewModel.CreateEventItemViewModel(item, true));
+                        upcomingItems.Add(await EventItemViewModel.CreateEventItemViewModel(item, true));
                     }
 
                     // Groups by the start's Date only, so two events on the same day share a
                     // group; group order follows the order the manager returned them.
-                    var upcomingGroup = upcomingIVM.GroupBy(x => x.Event.Start.Date);
+                    var upcomingGroup = upcomingItems.GroupBy(x => x.Event.Start.Date);
 
                     foreach (var group in upcomingGroup)
                     {
@@ -65,16 +65,16 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
 
                 if (outputPast != null)
                 {
-                    var upcomingIVM = new List<EventItemViewModel>();
+                    var pastItems = new List<EventItemViewModel>();
 
                     foreach (var item in outputPast)
                     {
                         // Past items are created with the second argument false, upcoming ones with
                         // true.
-                        upcomingIVM.Add(await EventItemViewModel.CreateEventItemViewModel(item, false));
+                        pastItems.Add(await EventItemViewModel.CreateEventItemViewModel(item, false));
                     }
 
-                    var pastGroup = upcomingIVM.GroupBy(x => x.Event.Start.Date);
+                    var pastGroup = pastItems.GroupBy(x => x.Event.Start.Date);
 
                     foreach (var group in pastGroup)
                     {

@@ -33,8 +33,8 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             using (new ManagerAssistant(this, manager, String.Empty, showDialogAfterError: false, startPageBackgroundWorking: false))
             {
                 // A null filter is passed, so the list holds all of the guest's stays.
-                List<HotelStay> transfers = await manager.GetHotelStays(null);
-                Items = LoadItems(transfers);
+                List<HotelStay> stays = await manager.GetHotelStays(null);
+                Items = LoadItems(stays);
             }
 
             // Background work is switched off only after the using block ends and the assistant is
@@ -48,20 +48,20 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
         /// <summary>
         /// Lista elemek betöltése
         /// </summary>
-        /// <param name="transfers">Szállás lista</param>
+        /// <param name="stays">Szállás lista</param>
         /// <returns>Lista elem viewmodel listája</returns>
-        private List<HotelStayItemViewModel> LoadItems(List<HotelStay> transfers)
+        private List<HotelStayItemViewModel> LoadItems(List<HotelStay> stays)
         {
             List<HotelStayItemViewModel> items = new List<HotelStayItemViewModel>();
             
             // A null result from the manager gives an empty list, which still counts as a
             // successful load.
-            if (transfers != null)
+            if (stays != null)
             {
-                foreach (HotelStay transfer in transfers)
+                foreach (HotelStay stay in stays)
                 {
                     // As in the manager, a stay is upcoming until its check-in.
-                    HotelStayItemViewModel itemModel = new HotelStayItemViewModel(transfer, transfer.CheckIn >= DateTime.Now);
+                    HotelStayItemViewModel itemModel = new HotelStayItemViewModel(stay, stay.CheckIn >= DateTime.Now);
                     items.Add(itemModel);
                 }
             }

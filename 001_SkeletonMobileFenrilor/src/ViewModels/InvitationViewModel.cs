@@ -83,9 +83,9 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
                 // styles and so overrides them.
                 switch (Xamarin.Forms.Device.RuntimePlatform)
                 {
-                    case "Android":
+                    case Xamarin.Forms.Device.Android:
                         return "body {font-family:\"Droid Sans\";font-size: 85%;color: #6c6c6a;}";
-                    case "iOS":
+                    case Xamarin.Forms.Device.iOS:
                         return "body {font: -apple-system-body;font-size: 90%;} html {-webkit-text-size-adjust: none;}";
                     default:
                         return "body {font-family:\"Arial\";font-size: 85%;}";

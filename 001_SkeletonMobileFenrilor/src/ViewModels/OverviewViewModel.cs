@@ -239,12 +239,12 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             if (item.Screening.VenueModel?.Location != null)
             {
                 var sep = ", ";
-                var addres = string.Join(sep, new List<string> { item.Screening.VenueModel.DisplayName, item.Screening.VenueModel.Address?.Street, item.Screening.VenueModel.Address?.City }
+                var destination = string.Join(sep, new List<string> { item.Screening.VenueModel.DisplayName, item.Screening.VenueModel.Address?.Street, item.Screening.VenueModel.Address?.City }
                                                                              .Where(x => !string.IsNullOrEmpty(x)));
 
-                var dlg = await Framework.Device.Device.Instance.Dialogs.ShowDialog("Navigation", $"Navigate to venue {item.Screening.VenueModel.DisplayName}?", "Yes", "No");
-                if (dlg == Framework.Device.Tools.DialogResult.FirstButton)
-                    await GpsNavigationHelper.NavigateToVenue(item.Screening.VenueModel.Location, addres);
+                var answer = await Framework.Device.Device.Instance.Dialogs.ShowDialog("Navigation", $"Navigate to venue {item.Screening.VenueModel.DisplayName}?", "Yes", "No");
+                if (answer == Framework.Device.Tools.DialogResult.FirstButton)
+                    await GpsNavigationHelper.NavigateToVenue(item.Screening.VenueModel.Location, destination);
             }
         }
 
@@ -451,8 +451,8 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
                 else if (item is TravelItemViewModel travelItem)
                     travelItem.StartLoadNote();
 
-                else if (item is HotelStayItemViewModel hotlelStayItem)
-                    hotlelStayItem.StartLoadNote();
+                else if (item is HotelStayItemViewModel hotelStayItem)
+                    hotelStayItem.StartLoadNote();
 
                 else if (item is MeetingItemViewModel meetingItem)
                     meetingItem.StartLoadNote();
@@ -806,14 +806,14 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
         public bool IsNotLoggedIn
         {
             get => !UserManager.Instance.IsLoggedIn &&
-                    (LoginConfig.IsTimeToShowLogin || Device.RuntimePlatform != "iOS");
+                    (LoginConfig.IsTimeToShowLogin || Device.RuntimePlatform != Device.iOS);
         }
 
         public bool IsEventiveLoggedIn { get => UserManager.Instance.IsEventiveLoggedIn; }
         public bool IsNotEventiveLoggedIn
         {
             get => !UserManager.Instance.IsEventiveLoggedIn &&
-                    (LoginConfig.IsTimeToShowLogin || Device.RuntimePlatform != "iOS");
+                    (LoginConfig.IsTimeToShowLogin || Device.RuntimePlatform != Device.iOS);
         }
 
         public ImageSource UserPhoto

@@ -350,18 +350,18 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
 
         private bool ProgramItemContainsText(IScheduleItemViewModel item, string searchText)
         {
-            if (item is AbsProgramItemViewModel prog)
+            if (item is AbsProgramItemViewModel programItem)
             {
                 // Matching is case-insensitive under the current culture. Directors and Actors may
                 // be null; a null there yields a failed match rather than an error.
-                return prog.DisplayName.IndexOf(searchText, System.StringComparison.CurrentCultureIgnoreCase) >= 0
-                            || prog.Directors?.IndexOf(searchText, System.StringComparison.CurrentCultureIgnoreCase) >= 0
-                            || prog.Actors?.IndexOf(searchText, System.StringComparison.CurrentCultureIgnoreCase) >= 0;
+                return programItem.DisplayName.IndexOf(searchText, System.StringComparison.CurrentCultureIgnoreCase) >= 0
+                            || programItem.Directors?.IndexOf(searchText, System.StringComparison.CurrentCultureIgnoreCase) >= 0
+                            || programItem.Actors?.IndexOf(searchText, System.StringComparison.CurrentCultureIgnoreCase) >= 0;
             }
-            else if (item is PublicEventItemViewModel eve)
+            else if (item is PublicEventItemViewModel publicEvent)
             {
-                return eve.Title.IndexOf(searchText, System.StringComparison.CurrentCultureIgnoreCase) >= 0
-                        || eve.Description?.IndexOf(searchText, System.StringComparison.CurrentCultureIgnoreCase) >= 0;
+                return publicEvent.Title.IndexOf(searchText, System.StringComparison.CurrentCultureIgnoreCase) >= 0
+                        || publicEvent.Description?.IndexOf(searchText, System.StringComparison.CurrentCultureIgnoreCase) >= 0;
             }
             else
             {

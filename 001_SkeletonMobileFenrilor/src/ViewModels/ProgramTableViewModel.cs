@@ -197,11 +197,11 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels {
         private void GenerateXItems(List<ProgramCellItem> items) {
             // The axis runs from the whole hour of the earliest cell start to the latest cell end
             // in whole-hour steps; items must be non-empty or Min throws.
-            DateTime maximSystemTime = items.Min(x => x.StartTime);
-            maximSystemTime = maximSystemTime.AddTicks(-(maximSystemTime.Ticks % TimeSpan.TicksPerHour));
-            DateTime longnessEnd = items.Max(y => y.EndTime);
+            DateTime axisStart = items.Min(x => x.StartTime);
+            axisStart = axisStart.AddTicks(-(axisStart.Ticks % TimeSpan.TicksPerHour));
+            DateTime axisEnd = items.Max(y => y.EndTime);
 
-            for (var systemTime = maximSystemTime; systemTime <= longnessEnd; systemTime = systemTime.AddHours(1)) {
+            for (var systemTime = axisStart; systemTime <= axisEnd; systemTime = systemTime.AddHours(1)) {
                 // Only the hour of each step is kept, placed on today's date, so the time axis
                 // carries hours rather than the festival date; an axis crossing midnight repeats
                 // hour values in ascending order (e.g. 22, 23, 0, 1).
@@ -246,13 +246,13 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels {
         /// </summary>
         /// <param name="days"></param>
         private int GetIndexOfFirstOncomingDay(List<DateTime> days) {
-            DateTime systemTime = DateTime.Now;
+            DateTime now = DateTime.Now;
             for (int i = 0; i < days.Count; i++) {
                 if (i <= days.Count - 2) {
                     // Days are compared with the current time including its clock part, so today's
                     // date counts as earlier than now; returns the first day after now, e.g. days
                     // 10, 12, 14 with now on the 11th gives index 1.
-                    if (days[i] < systemTime && days[i + 1] > systemTime) {
+                    if (days[i] < now && days[i + 1] > now) {
                         return i + 1;
                     }
                 }

@@ -337,24 +337,23 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             await Task.Yield();
 
             // load public events data
-            List<PublicEvent> publicEventsM;
+            List<PublicEvent> publicEvents;
             if (IsFavoriteActive)
             {
-                publicEventsM = await LoadFavoriteData();
+                publicEvents = await LoadFavoriteData();
             }
             else
             {                
-                publicEventsM = await LoadAllData();
+                publicEvents = await LoadAllData();
             }            
 
             // The result is false when no events came back or their item view models could not be
             // built; LoadDataInternal then skips the preset filter.
             bool value;
             // if we did not get any events we simply finish and set value to false
-            if (publicEventsM != null)
+            if (publicEvents != null)
             {
-                var tmp = await LoadItems(publicEventsM);
-                allItems = tmp;
+                allItems = await LoadItems(publicEvents);
                 value = allItems != null;
             }
             else

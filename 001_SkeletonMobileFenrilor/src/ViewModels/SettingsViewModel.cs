@@ -69,7 +69,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             this.selectedPushNotificationNews = this.PushNotificationNews.SingleOrDefault(item => item.ID == pushNotificationNews);
         }
 
-        #region Bindigs
+        #region Bindings
 
         /// <summary>
         /// List of possible languages
@@ -362,21 +362,21 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
 
             // The steps run one after another and are awaited, so each refresh reads the language
             // saved just before in the setter.
-            ChangeLanguageResult result1 = await this.UpdateAndRefreshPublicData();
+            ChangeLanguageResult publicDataResult = await this.UpdateAndRefreshPublicData();
             SettingsManager.Instance.ClearCustomPagesCheckedAndLoaded();
-            ChangeLanguageResult result2 = await this.UpdateAndRefreshCustomPages();
+            ChangeLanguageResult customPagesResult = await this.UpdateAndRefreshCustomPages();
             SettingsManager.Instance.ClearPrivateDataCheckedAndLoaded();
             // Stays Undefined when nobody is signed in, so the account data never triggers a
             // dialog.
-            ChangeLanguageResult result3 = ChangeLanguageResult.Undefined;
+            ChangeLanguageResult privateDataResult = ChangeLanguageResult.Undefined;
             if (UserManager.Instance.CurrentUser != null)
             {
-                result3 = await this.UpdateAndRefreshPrivateData();
+                privateDataResult = await this.UpdateAndRefreshPrivateData();
             }
             SettingsManager.Instance.ClearNewsCheckedAndLoaded();
-            ChangeLanguageResult result4 = await UpdateAndRefreshNews();
+            ChangeLanguageResult newsResult = await UpdateAndRefreshNews();
             SettingsManager.Instance.ClearNewsCustomPagesCheckedAndLoaded();
-            ChangeLanguageResult result5 = await UpdateAndRefreshNewsCustomPages();
+            ChangeLanguageResult newsCustomPagesResult = await UpdateAndRefreshNewsCustomPages();
 
             this.SetBackgroundWorking(false);
 
@@ -388,15 +388,15 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             // failed request. A failed request wins over custom pages or news falling back. Custom
             // pages and news raise a dialog only for OfflineLastSaved, so their OfflineRequested
             // results stay silent.
-            if (result1 == ChangeLanguageResult.OfflineLastSaved || result3 == ChangeLanguageResult.OfflineLastSaved)
+            if (publicDataResult == ChangeLanguageResult.OfflineLastSaved || privateDataResult == ChangeLanguageResult.OfflineLastSaved)
             {
                 Skeleton.Mobile.Framework.Device.Device.Instance.Dialogs.ShowDialog("Settings_LanguageDialogTitle".LocalizeResx(), "Settings_LanguageDialogOfflineLastSaved".LocalizeResx());
             }
-            else if (result1 == ChangeLanguageResult.OfflineRequested || result3 == ChangeLanguageResult.OfflineRequested)
+            else if (publicDataResult == ChangeLanguageResult.OfflineRequested || privateDataResult == ChangeLanguageResult.OfflineRequested)
             {
                 Skeleton.Mobile.Framework.Device.Device.Instance.Dialogs.ShowDialog("Settings_LanguageDialogTitle".LocalizeResx(), "Settings_LanguageDialogOffline".LocalizeResx());
             }
-            else if (result2 == ChangeLanguageResult.OfflineLastSaved || result4 == ChangeLanguageResult.OfflineLastSaved || result5 == ChangeLanguageResult.OfflineLastSaved)
+            else if (customPagesResult == ChangeLanguageResult.OfflineLastSaved || newsResult == ChangeLanguageResult.OfflineLastSaved || newsCustomPagesResult == ChangeLanguageResult.OfflineLastSaved)
             {
                 Skeleton.Mobile.Framework.Device.Device.Instance.Dialogs.ShowDialog("Settings_LanguageDialogTitle".LocalizeResx(), "Settings_LanguageDialogCustomPages".LocalizeResx());
             }

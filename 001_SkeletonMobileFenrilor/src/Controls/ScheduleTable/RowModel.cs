@@ -62,7 +62,7 @@ namespace Skeleton.Mobile.Fenrilor.Controls.ScheduleTable
             {
                 // One entry per parallel slot holding the last end minute used in that slot, -1
                 // meaning the slot is free.
-                var max = Enumerable.Repeat(-1, MaxOwerlaping).ToArray();
+                var slotEnds = Enumerable.Repeat(-1, MaxOwerlaping).ToArray();
 
                 // The second OrderBy replaces the first ordering, so cells end up sorted by
                 // StartIndex only; because OrderBy is stable, longer cells come first among cells
@@ -76,22 +76,22 @@ namespace Skeleton.Mobile.Fenrilor.Controls.ScheduleTable
                     // the hour with the highest peak is kept on the cell.
                     for (var j = Cells[i].StartIndex * 60; j <= Cells[i].EndIndex * 60; j += 60)
                     {
-                        var tmp = new int[60];
-                        Array.Copy(Owerlapings, j, tmp, 0, 60);
+                        var hourCounts = new int[60];
+                        Array.Copy(Owerlapings, j, hourCounts, 0, 60);
 
-                        if (Cells[i].Owerlaping.Max() < tmp.Max())
-                            Cells[i].Owerlaping = tmp;
+                        if (Cells[i].Owerlaping.Max() < hourCounts.Max())
+                            Cells[i].Owerlaping = hourCounts;
                     }
 
-                    for (var j = 0; j < max.Length; j++)
+                    for (var j = 0; j < slotEnds.Length; j++)
                     {
                         // Greedy first fit: a cell goes into the first slot whose previous
                         // occupant ended before this cell starts; a cell that fits in no slot
                         // keeps GridOrder 0.
-                        if (max[j] < Cells[i].StartMinuteIndex)
+                        if (slotEnds[j] < Cells[i].StartMinuteIndex)
                         {
                             Cells[i].GridOrder = j;
-                            max[j] = Cells[i].EndMinuteIndex;
+                            slotEnds[j] = Cells[i].EndMinuteIndex;
                             break;
                         }
                     }

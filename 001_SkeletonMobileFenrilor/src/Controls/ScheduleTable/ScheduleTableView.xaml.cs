@@ -607,10 +607,10 @@ namespace Skeleton.Mobile.Fenrilor.Controls.ScheduleTable
 
             // This is the visible width after trimming. For example, Length 2, width 94 and
             // margins 0.25 and 0.25 give 188 - 47 = 141.
-            double widthCorection = cellModel.Length * DataCellWidth - (DataCellWidth * cellModel.LeftMargin + DataCellWidth * cellModel.RightMargin);
+            double visibleWidth = cellModel.Length * DataCellWidth - (DataCellWidth * cellModel.LeftMargin + DataCellWidth * cellModel.RightMargin);
             // A positive difference means the trimmed frame would be narrower than the minimum,
             // which equals the data cell height.
-            double difference = MinimumDataCellWidth - widthCorection;
+            double difference = MinimumDataCellWidth - visibleWidth;
 
             var frame = new Frame
             {
@@ -707,7 +707,7 @@ namespace Skeleton.Mobile.Fenrilor.Controls.ScheduleTable
             if (difference <= -MinimumDataCellWidth || cellModel.Model.Icon == null)
             {
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-                var label1 = new Label
+                var nameLabel = new Label
                 {
                     Text = cellModel.Model.DisplayName,
                     FontAttributes = FontAttributes.Bold,
@@ -719,11 +719,11 @@ namespace Skeleton.Mobile.Fenrilor.Controls.ScheduleTable
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                 };
 
-                grid.Children.Add(label1);
-                Grid.SetRow(label1, 0);
-                Grid.SetColumn(label1, column);
+                grid.Children.Add(nameLabel);
+                Grid.SetRow(nameLabel, 0);
+                Grid.SetColumn(nameLabel, column);
 
-                var label2 = new Label
+                var descriptionLabel = new Label
                 {
                     Text = cellModel.Model.Description,
                     FontSize = FontSize,
@@ -734,9 +734,9 @@ namespace Skeleton.Mobile.Fenrilor.Controls.ScheduleTable
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                 };
 
-                grid.Children.Add(label2);
-                Grid.SetRow(label2, 1);
-                Grid.SetColumn(label2, column);
+                grid.Children.Add(descriptionLabel);
+                Grid.SetRow(descriptionLabel, 1);
+                Grid.SetColumn(descriptionLabel, column);
                 column++;
             }
 

@@ -43,10 +43,10 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
                 if (Type == EventType.Film)
                 {
                     // Only reached when Type is Film, so the model is expected to be a Film here;
-                    // otherwise fm is null and the next line throws.
-                    Film fm = model as Film;
-                    if (fm.Directors?.Count > 0)
-                        return string.Join(", ", fm.Directors);
+                    // otherwise film is null and the next line throws.
+                    Film film = model as Film;
+                    if (film.Directors?.Count > 0)
+                        return string.Join(", ", film.Directors);
                     else
                         return null;
                 }
@@ -61,9 +61,9 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
             {
                 if (Type == EventType.Film)
                 {
-                    Film fm = model as Film;
-                    if (fm.Actors?.Count > 0)
-                        return string.Join(", ", fm.Actors);
+                    Film film = model as Film;
+                    if (film.Actors?.Count > 0)
+                        return string.Join(", ", film.Actors);
                     else
                         return null;
                 }
@@ -88,7 +88,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
         public Color[] Sections => colors;
         #endregion
 
-        #region Pars
+        #region Fields
         private FenrilorItem model;
         private FilmManager filmManager;
         #endregion
@@ -136,9 +136,9 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
                 {
                     // Sections are fetched again on every iteration; an id with no matching
                     // section leaves its slot at the default colour.
-                    Section sec = (await new SectionManager().GetSections()).FirstOrDefault(a => a.Id == ids[i]);
-                    if (sec is not null)
-                        colors[i] = ColorExtension.GetColorFromPortableColor(sec.Color);
+                    Section section = (await new SectionManager().GetSections()).FirstOrDefault(a => a.Id == ids[i]);
+                    if (section is not null)
+                        colors[i] = ColorExtension.GetColorFromPortableColor(section.Color);
                 }
                 OnPropertyChanged(nameof(Sections));
             }

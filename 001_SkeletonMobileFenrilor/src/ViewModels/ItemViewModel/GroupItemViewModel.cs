@@ -110,11 +110,10 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
         private string FormatName(DateTime date)
         {
             // The culture comes from the application language, not the device culture.
-            var cult = Skeleton.Mobile.Framework.Device.Device.Instance.LanguageManager.GetApplicationLanguage();
+            var culture = Skeleton.Mobile.Framework.Device.Device.Instance.LanguageManager.GetApplicationLanguage();
             // The format pattern is itself a localized resource, so the weekday name and its
             // position follow the language.
-            var name = date.ToString("Common_DateFormatWithDayName".LocalizeResx(), cult);
-            return name;
+            return date.ToString("Common_DateFormatWithDayName".LocalizeResx(), culture);
         }
         
 

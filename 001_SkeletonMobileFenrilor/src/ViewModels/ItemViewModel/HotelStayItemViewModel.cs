@@ -93,7 +93,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
 
 
 
-        #region Pars
+        #region Fields
         private HotelStay model;
         #endregion
         public HotelStayItemViewModel(HotelStay model, bool isUpcoming, bool isInMixedSchedule = false)

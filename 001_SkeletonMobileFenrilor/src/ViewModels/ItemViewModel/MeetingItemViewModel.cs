@@ -83,7 +83,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
 
 
 
-        #region Pars
+        #region Fields
         private Meeting model;
         #endregion
         public MeetingItemViewModel(Meeting model, bool isUpcoming, bool isInMixedSchedule = false)

@@ -15,7 +15,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
     /// </summary>
     public class MyEventItemViewModel : BackgroundViewModel, IScheduleItemViewModel
     {
-        #region Pars
+        #region Fields
 
         private static string DateFormat = "Common_DateTimeFormat".LocalizeResx();
         #endregion
@@ -111,7 +111,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
 
         public bool IsOverlapping => IsInMySchedule && CouldOverlap;
         #endregion
-        #region Pars
+        #region Fields
         private MyEvent model;
         #endregion
 
@@ -121,8 +121,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
         /// </summary>
         public static async Task<MyEventItemViewModel> CreateMyEventItemViewModel(MyEvent model, bool isUpcoming, bool isInMixedSchedule = false)
         {
-            MyEventItemViewModel itemViewModel =  new MyEventItemViewModel(model, isUpcoming, isInMixedSchedule);
-            return itemViewModel;
+            return new MyEventItemViewModel(model, isUpcoming, isInMixedSchedule);
         }
 
         private MyEventItemViewModel(MyEvent model, bool isUpcoming, bool isInMixedSchedule)

@@ -39,7 +39,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
 
         #endregion
 
-        #region Pars
+        #region Fields
         private News model;
         #endregion
 

@@ -572,28 +572,28 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel
 
         private async Task NavigateCommand_Execute()
         {
-            var event1 = this.model;
+            var publicEvent = this.model;
 
-            if (event1?.VenueModel?.Location != null)
+            if (publicEvent?.VenueModel?.Location != null)
             {
                 // Separator for the joined target name; empty or null parts are dropped, so a
                 // venue "Hall" with city "Brno" and no street becomes "Hall, Brno".
-                var venueName = ", ";
+                var separator = ", ";
                 var targetName = string.Join(
-                    venueName,
+                    separator,
                     new List<string>()
                         {
-                                event1.VenueModel.DisplayName,
-                                event1.VenueModel.Address?.Street,
-                                event1.VenueModel.Address?.City
+                                publicEvent.VenueModel.DisplayName,
+                                publicEvent.VenueModel.Address?.Street,
+                                publicEvent.VenueModel.Address?.City
                         }.Where(x => !string.IsNullOrEmpty(x)));
 
-                var task = await Skeleton.Mobile.Framework.Device.Device.Instance.Dialogs.ShowDialog("Venue_NavigateTitle".LocalizeResx(), "Venue_NavigateToVenue".LocalizeResx(), "Yes".LocalizeResx(), "No".LocalizeResx());
+                var answer = await Skeleton.Mobile.Framework.Device.Device.Instance.Dialogs.ShowDialog("Venue_NavigateTitle".LocalizeResx(), "Venue_NavigateToVenue".LocalizeResx(), "Yes".LocalizeResx(), "No".LocalizeResx());
                 // Navigation starts only when the user confirms the dialog.
-                if (task == DialogResult.OK)
+                if (answer == DialogResult.OK)
                 {
                     await GpsNavigationHelper.NavigateToVenue(
-                        event1.VenueModel.Location,
+                        publicEvent.VenueModel.Location,
                         targetName);
                 }
             }

@@ -145,9 +145,7 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels.LoginViewModels
 
             // Unlike the social logins, this one passes false as the last argument to
             // LoginAssistant.Login.
-            bool loginSuccess = await LoginAssistant.Login(loginFenrilorResult, this, "Fenrilor", false);
-
-            return loginSuccess;
+            return await LoginAssistant.Login(loginFenrilorResult, this, "Fenrilor", false);
         }
     }
 }
