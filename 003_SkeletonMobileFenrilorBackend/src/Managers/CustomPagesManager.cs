@@ -117,7 +117,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 
                 foreach (var entry in fileEntries)
                 {
-                    var newFielPath = Path.Combine(customPagePath, entry.FullName);
+                    var newFilePath = Path.Combine(customPagePath, entry.FullName);
                     // Resolving the entry name against the root folds any ".." segments. An entry
                     // that lands outside this page's folder aborts the whole extraction.
                     var targetFullPath = Path.GetFullPath(Path.Combine(extractRoot, entry.FullName));
@@ -129,7 +129,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
                     using (var stream = new MemoryStream())
                     {
                         entry.Open().CopyTo(stream);
-                        await Device.Instance.GetInternalFileManager(newFielPath).CreateAndWriteBytes(stream.ToArray());
+                        await Device.Instance.GetInternalFileManager(newFilePath).CreateAndWriteBytes(stream.ToArray());
                     }
                 }
                 await ErrorLog.Instance.AddRecord(Framework.Error.Log.ErrorTypes.Information, $"CustomPage ID = {lang.Code}/id{id}", $"CustomPage directory extracted and saved", false);
@@ -209,8 +209,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
                 Language lang = SettingsManager.Instance.LoadLanguage();
                 // A trailing "/" is appended so relative page resources can be resolved against
                 // this folder.
-                var basePath = Device.Instance.GetInternalFileManager(Path.Combine(CustomPagesFolder, lang.Code, $"id{id.ToString()}", "")).AbsolutePath + "/";
-                return basePath;
+                return Device.Instance.GetInternalFileManager(Path.Combine(CustomPagesFolder, lang.Code, $"id{id.ToString()}", "")).AbsolutePath + "/";
             }
             finally
             {

@@ -391,8 +391,8 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
                         {
                             // The listing returns paths, so only the last segment is compared with
                             // the skip rules.
-                            var splited = file.Split(Path.DirectorySeparatorChar);
-                            var fileTitle = splited[splited.Length - 1];
+                            var pathParts = file.Split(Path.DirectorySeparatorChar);
+                            var fileTitle = pathParts[pathParts.Length - 1];
 
                             // Entries whose names start with a dot and the "logs" entry are kept.
                             // Because of this check, only directories are protected by these
@@ -418,10 +418,10 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
                     // The list is taken again so that it no longer holds the directories deleted
                     // above. The file pass has no skip rules, so every remaining plain file is
                     // deleted.
-                    var files2 = await rootDirectory.DirectoryList();
-                    if (files2 != null)
+                    var remainingFiles = await rootDirectory.DirectoryList();
+                    if (remainingFiles != null)
                     {
-                        foreach (string file in files2)
+                        foreach (string file in remainingFiles)
                         {
                             AbsInternalFileManager fileManager = Device.Instance.GetInternalFileManager(file);
                             if (fileManager.Exists())

@@ -37,13 +37,13 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 
         public async Task<bool> UpdatePrivateData(string url, DateTime lastUpdateTime)
         {
-            FileWebRepository FWRep = new FileWebRepository("");
+            FileWebRepository fileRepository = new FileWebRepository("");
 
             try
             {
                 // The private URL is expected to already contain a query string, hence "&". The
                 // ticks make each request URL unique so no cached copy is returned.
-                var data = await FWRep.GetFileFromUrl(url + $"&Version={DateTime.Now.Ticks}", new System.Threading.CancellationToken(), 15000);
+                var data = await fileRepository.GetFileFromUrl(url + $"&Version={DateTime.Now.Ticks}", new System.Threading.CancellationToken(), 15000);
                 // The file is stored only if it deserializes into the account model, so a broken
                 // download never replaces saved data.
                 if (await IsXmlValid<Models.Account>(data))
@@ -71,12 +71,12 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 
         public async Task<bool> UpdatePublicData(string url, DateTime lastUpdateTime)
         {
-            FileWebRepository FWRep = new FileWebRepository("");
+            FileWebRepository fileRepository = new FileWebRepository("");
 
             try
             {
                 // The public URL has no query string of its own, hence "?".
-                var data = await FWRep.GetFileFromUrl(url + $"?Version={DateTime.Now.Ticks}", new System.Threading.CancellationToken(), 15000);
+                var data = await fileRepository.GetFileFromUrl(url + $"?Version={DateTime.Now.Ticks}", new System.Threading.CancellationToken(), 15000);
                 if (await IsXmlValid<Models.Schedule>(data))
                 {
                     await DataManager.SaveNewPublicData(data);
@@ -112,7 +112,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
                 {
                     System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(T));
                     await ErrorLog.Instance.AddRecord(ErrorTypes.Info, "Type:T", "IsXmlValid - Begin");
-                    T returnedXml = (T)serializer.Deserialize(memoryStream);
+                    _ = (T)serializer.Deserialize(memoryStream);
                     await ErrorLog.Instance.AddRecord(ErrorTypes.Info, "Type:T", "IsXmlValid - End");
                 }
                 return true;
@@ -140,11 +140,11 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 
         public async Task<WSResult> CheckForUpdatePublicData()
         {
-            DataAccess.WebService.FestivalWebRepository FWRep = new DataAccess.WebService.FestivalWebRepository();
+            DataAccess.WebService.FestivalWebRepository festivalRepository = new DataAccess.WebService.FestivalWebRepository();
 
             try
             {
-                WSResult result = await FWRep.FestivalPublic();
+                WSResult result = await festivalRepository.FestivalPublic();
                 // When the service reports a change, the checked time is left alone until
                 // UpdatePublicData succeeds.
                 if (result != null && result.IsChange == false)

@@ -210,8 +210,8 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
                 {
                     // Local tickets missing from the download are deleted, so an empty downloaded
                     // list clears every stored ticket.
-                    var todelTickets = dbTickets.Where(x => !tickets.Exists(y => y.TicketId == x.TicketId)).ToList();
-                    await database.DeleteTickets(todelTickets);
+                    var obsoleteTickets = dbTickets.Where(x => !tickets.Exists(y => y.TicketId == x.TicketId)).ToList();
+                    await database.DeleteTickets(obsoleteTickets);
                 }
 
                 //! update tickets

@@ -122,9 +122,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 
 				// SingleOrDefault throws if two films share this screening id; that exception is
 				// handled below and turns into null.
-				var item = data.Films.Where(film => film.Screenings.Count(screening => screening.Id == screeningId) > 0).SingleOrDefault();
-
-				return item;
+				return data.Films.Where(film => film.Screenings.Count(screening => screening.Id == screeningId) > 0).SingleOrDefault();
 			}
 			catch (Exception ex)
 			{

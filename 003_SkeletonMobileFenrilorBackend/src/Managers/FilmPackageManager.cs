@@ -87,9 +87,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 				var data = await DataManager.GetData();
 
 				// Returns null when no package holds a screening with this id.
-				var item = data.FilmPackages.Where(film => film.Screenings.Count(screening => screening.Id == screeningId) > 0).SingleOrDefault();
-
-				return item;
+				return data.FilmPackages.Where(film => film.Screenings.Count(screening => screening.Id == screeningId) > 0).SingleOrDefault();
 			}
 			catch (Exception ex)
 			{

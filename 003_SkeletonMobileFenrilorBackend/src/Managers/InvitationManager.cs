@@ -16,9 +16,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 			{
 				var account = await DataManager.GetAccount();
 
-				var invitation = account.Invitation;
-
-				return invitation;
+				return account.Invitation;
 			}
 			catch (Exception ex)
 			{

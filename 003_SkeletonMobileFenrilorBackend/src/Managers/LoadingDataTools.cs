@@ -140,7 +140,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 					screening.EventType = EventType.Film;
 					// Items saved with no user id count for every user, including when nobody is
 					// signed in and CurrentUser is null.
-					List<MyProgramItem> tmpMyProgram = myProgram.Where(x => x.ScreeningId == screening.Id && x.EventType
+					List<MyProgramItem> matchingItems = myProgram.Where(x => x.ScreeningId == screening.Id && x.EventType
 						== EventType.Film && x.EventId == film.SystemId && (x.UserId ==
 						UserManager.Instance.CurrentUser?.Id || x.UserId == null)).ToList();
 
@@ -148,10 +148,10 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 					// does not keep a stale bought flag.
 					screening.IsBought = false;
 
-					if (tmpMyProgram.Count > 0)
+					if (matchingItems.Count > 0)
 					{
 						screening.IsInMyProgram = true;
-						foreach (MyProgramItem item in tmpMyProgram)
+						foreach (MyProgramItem item in matchingItems)
 						{
 							if (item.IsBought)
 							{
@@ -209,7 +209,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 			foreach (PublicEvent publicEvent in eventList)
 			{
 				// Public events are matched only by event id and user; they carry no screening id.
-				List<MySchedulePublicEvent> tmpMyProgram = myProgram.Where(x => x.PublicEventId == publicEvent.SystemId
+				List<MySchedulePublicEvent> matchingItems = myProgram.Where(x => x.PublicEventId == publicEvent.SystemId
 															 && (x.UserId == UserManager.Instance.CurrentUser?.Id ||
 															 x.UserId == null)).ToList();
 				// A category name with no matching display name gets a placeholder with a
@@ -232,10 +232,10 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 
 				publicEvent.CategoriesData = tmpCategoryList.OrderBy(y => y.DisplayName).ToList();
 				publicEvent.IsBought = false;
-				if (tmpMyProgram.Count > 0)
+				if (matchingItems.Count > 0)
 				{
 					publicEvent.IsInMyProgram = true;
-					foreach (MySchedulePublicEvent item in tmpMyProgram)
+					foreach (MySchedulePublicEvent item in matchingItems)
 					{
 						if (item.IsBought)
 						{
@@ -290,15 +290,15 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 					screening.EventType = EventType.FilmPackage;
 					// Matches only FilmPackage items, so a film and a package sharing a system id
 					// do not mark each other.
-					List<MyProgramItem> tmpMyProgram = myProgram.Where(x => x.ScreeningId == screening.Id && x.EventType
+					List<MyProgramItem> matchingItems = myProgram.Where(x => x.ScreeningId == screening.Id && x.EventType
 						== EventType.FilmPackage && x.EventId == filmPackage.SystemId && (x.UserId ==
 						UserManager.Instance.CurrentUser?.Id || x.UserId == null)).ToList();
 					screening.IsBought = false;
 
-					if (tmpMyProgram.Count > 0)
+					if (matchingItems.Count > 0)
 					{
 						screening.IsInMyProgram = true;
-						foreach (MyProgramItem item in tmpMyProgram)
+						foreach (MyProgramItem item in matchingItems)
 						{
 							if (item.IsBought)
 							{

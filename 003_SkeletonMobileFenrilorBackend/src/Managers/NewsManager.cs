@@ -301,8 +301,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
         public async Task<byte[]> GetNewsPhoto(int documentId, string documentHash, int sizePx, CancellationToken token)
         {
             CachingDocumentManager cachingDocumentManager = new CachingDocumentManager(sizePx);
-            var file = await cachingDocumentManager.GetNewsDocument(documentId, documentHash, token);
-            return file;
+            return await cachingDocumentManager.GetNewsDocument(documentId, documentHash, token);
         }
 
         public int DefaultPictureSize

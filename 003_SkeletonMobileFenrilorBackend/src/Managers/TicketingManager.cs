@@ -15,8 +15,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
 				var data = await DataManager.GetData();
 				// SingleOrDefault gives null when no ID matches, but throws when two match, so
 				// duplicate IDs also end in null.
-				var ticketingType = data.Ticketings.SingleOrDefault(a => a.ID == id);
-				return ticketingType;
+				return data.Ticketings.SingleOrDefault(a => a.ID == id);
 			}
 			catch (Exception error)
 			{

@@ -37,7 +37,7 @@ namespace Skeleton.Mobile.Fenrilor.Backend.Managers
                     // The GPS list keeps the source order and is not sorted by Order; only the
                     // full list is sorted.
                     if (withGps)
-                        return output.Where(x => (object)x.Location != null).ToList();
+                        return output.Where(x => x.Location != null).ToList();
 
                     return output.OrderBy(x => x.Order).ToList();
                 });

@@ -53,11 +53,10 @@ namespace Skeleton.Mobile.Fenrilor.Backend.DataAccess.FenrilorWebService
 
             try
             {
-                var xmlSr = new XmlSerializer(typeof(account));
-                using (TextReader txtR = new StringReader(result))
+                var serializer = new XmlSerializer(typeof(account));
+                using (TextReader reader = new StringReader(result))
                 {
-                    var obj = (account)xmlSr.Deserialize(txtR);
-                    return obj;
+                    return (account)serializer.Deserialize(reader);
                 }
             }
             catch (System.Exception)

@@ -17,9 +17,9 @@ namespace Skeleton.Mobile.Fenrilor.Backend.DataAccess.InternalStorage
             foreach (var file in files)
             {
                 var newFileName = file.Replace(FestivalDataAssetsFolder, "").Replace(".", "/");
-                var di = newFileName.LastIndexOf('/');
+                var lastSlash = newFileName.LastIndexOf('/');
 
-                await CopyFileIfNotExist(CheckCustomPagePath(newFileName.Remove(di, 1).Insert(di, ".")), file);
+                await CopyFileIfNotExist(CheckCustomPagePath(newFileName.Remove(lastSlash, 1).Insert(lastSlash, ".")), file);
             }
         }
 
