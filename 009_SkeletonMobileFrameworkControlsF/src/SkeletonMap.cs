@@ -47,10 +47,10 @@ namespace Skeleton.Mobile.Framework.Controls.Forms.Map
         /// Connect native circle to abstract circle
         /// </summary>
         /// <param name="id"></param>
-        /// <param name="pin"></param>
-        public static void ConnectNativeCircleToAbstractCircle(string id, MapCircle pin)
+        /// <param name="circle"></param>
+        public static void ConnectNativeCircleToAbstractCircle(string id, MapCircle circle)
         {
-            pin.NativeId = id;
+            circle.NativeId = id;
         }
 
         /// <summary>

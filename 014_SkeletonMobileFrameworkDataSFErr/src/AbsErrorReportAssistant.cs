@@ -20,8 +20,7 @@ namespace Skeleton.Mobile.Framework.Data.SF.ErrorReport
         /// </summary>
         public bool CheckErrorReport(string databaseName = "", EventHandler cancelHandler = null)
         {
-            var tmp = new ErrorManager();
-            var report = tmp.CheckFatalError(appID, appVersion);
+            var report = new ErrorManager().CheckFatalError(appID, appVersion);
 
             if (report != null)
             {

@@ -105,9 +105,7 @@ namespace Skeleton.Mobile.Framework.Data.SF.WebApi.WebRepositories
                 return null;
             }
 
-            Document document = new Document() { Content = result };
-
-            return document;
+            return new Document() { Content = result };
         }
     }
 }

@@ -459,18 +459,18 @@ namespace Skeleton.Mobile.Framework.Controls.Assistant
 
             response = response.StripHtml();
 
-            string[] linesAll = response.Split('\n');
-            List<string> linesL = new List<string>(linesAll.Length);
+            string[] lines = response.Split('\n');
+            List<string> nonEmptyLines = new List<string>(lines.Length);
 
-            for (int i = 0; i < linesAll.Length; i++)
+            for (int i = 0; i < lines.Length; i++)
             {
-                string line = linesAll[i].Trim();
+                string line = lines[i].Trim();
 
                 // Blank and whitespace-only lines are dropped so the first real line can serve as
                 // the title.
                 if (!string.IsNullOrWhiteSpace(line))
                 {
-                    linesL.Add(line);
+                    nonEmptyLines.Add(line);
                 }
             }
 
@@ -479,9 +479,9 @@ namespace Skeleton.Mobile.Framework.Controls.Assistant
             // A title is taken only when there are at least two lines, so one line stays the
             // message. Example: "503", "Down", "Retry later" gives title "503" and message
             // "Down\r\nRetry later".
-            if (linesL.Count > 1)
+            if (nonEmptyLines.Count > 1)
             {
-                title = linesL[nextIndex++];
+                title = nonEmptyLines[nextIndex++];
             }
             else
             {
@@ -489,7 +489,7 @@ namespace Skeleton.Mobile.Framework.Controls.Assistant
             }
 
             // With no lines left this gives an empty message and the default title.
-            message = string.Join("\r\n", linesL.ToArray(), nextIndex, linesL.Count - nextIndex);
+            message = string.Join("\r\n", nonEmptyLines.ToArray(), nextIndex, nonEmptyLines.Count - nextIndex);
         }
 
         /// <summary>

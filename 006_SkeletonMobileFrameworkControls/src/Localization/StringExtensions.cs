@@ -19,10 +19,7 @@ namespace Skeleton.Mobile.Framework.Controls.Localization
         {
             // Marked obsolete with error set to true, so any call fails to compile; the body only
             // shows which assembly and resource base name the lookup was bound to.
-            var inst = Device.Device.Instance.LanguageManager;
-            var res = inst.LocaliceResx(key, typeof(StringExtensions).GetTypeInfo().Assembly, "Skeleton.Mobile.Framework.Controls.Resources.AppResources");
-
-            return res;
+            return Device.Device.Instance.LanguageManager.LocaliceResx(key, typeof(StringExtensions).GetTypeInfo().Assembly, "Skeleton.Mobile.Framework.Controls.Resources.AppResources");
         }
 
         #endregion

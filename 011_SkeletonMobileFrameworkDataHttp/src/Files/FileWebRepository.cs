@@ -44,11 +44,11 @@ namespace Skeleton.Mobile.Framework.Data.Http.Files
         if (data != null)
         {
           // create path
-          string tragetPath = this.GetPath(newFileName);
+          string targetPath = this.GetPath(newFileName);
 
           // save retrieved file to storage
-          await this.SaveFile(tragetPath, data);
-          return tragetPath;
+          await this.SaveFile(targetPath, data);
+          return targetPath;
         }
         else
         {

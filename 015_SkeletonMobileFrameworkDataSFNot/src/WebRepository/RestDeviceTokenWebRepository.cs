@@ -76,8 +76,7 @@ namespace Skeleton.Mobile.Framework.Data.SF.Notification.WebRepository
 
             // Values are concatenated without URL encoding. With no parameters the query is just
             // "?".
-            var result = await rest.SendGetRequest("/Message/All", "?"+string.Join("&", getUrl));
-            return result;
+            return await rest.SendGetRequest("/Message/All", "?"+string.Join("&", getUrl));
         }
     }
 }

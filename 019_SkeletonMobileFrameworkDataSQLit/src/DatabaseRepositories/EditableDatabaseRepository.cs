@@ -89,9 +89,9 @@ namespace Skeleton.Mobile.Framework.Data.SQLitePCL.DatabaseRepositories
         {
             // Opens a transaction only when none is active, so a caller's outer transaction is
             // joined rather than committed early.
-            var transaction = !Connection.IsInTransaction;
+            var ownsTransaction = !Connection.IsInTransaction;
 
-            if (transaction)
+            if (ownsTransaction)
                 Connection.BeginTransaction();
 
             // Count and ElementAt re-enumerate a lazy sequence on each pass; a list or array
@@ -103,15 +103,15 @@ namespace Skeleton.Mobile.Framework.Data.SQLitePCL.DatabaseRepositories
 
             // If an insert throws, no commit or rollback happens here; the caller should call
             // RevertTransactionIfExist.
-            if (transaction)
+            if (ownsTransaction)
                 Connection.Commit();
         }
 
         public virtual void InsertOrUpdateItems(IEnumerable<T> items)
         {
-            var transaction = !Connection.IsInTransaction;
+            var ownsTransaction = !Connection.IsInTransaction;
 
-            if (transaction)
+            if (ownsTransaction)
                 Connection.BeginTransaction();
 
             foreach (var item in items)
@@ -119,15 +119,15 @@ namespace Skeleton.Mobile.Framework.Data.SQLitePCL.DatabaseRepositories
                 InsertOrUpdate(item);
             }
 
-            if (transaction)
+            if (ownsTransaction)
                 Connection.Commit();
         }
 
         public virtual void InsertOrUpdate(T item)
         {
-            var transaction = !Connection.IsInTransaction;
+            var ownsTransaction = !Connection.IsInTransaction;
 
-            if (transaction)
+            if (ownsTransaction)
                 Connection.BeginTransaction();
 
             ErrorLog.Instance.StartAddRecord(ErrorTypes.INFO_MESAGE, "InsertOrReplace " + item.ToString(), false);
@@ -137,15 +137,15 @@ namespace Skeleton.Mobile.Framework.Data.SQLitePCL.DatabaseRepositories
             if (Connection.InsertOrReplace(item) == 0)
                 throw new UpdateFailedException(typeof(T).FullName);
 
-            if (transaction)
+            if (ownsTransaction)
                 Connection.Commit();
         }
 
         public virtual void UpdateItems(IEnumerable<T> items)
         {
-            var transaction = !Connection.IsInTransaction;
+            var ownsTransaction = !Connection.IsInTransaction;
 
-            if (transaction)
+            if (ownsTransaction)
                 Connection.BeginTransaction();
 
             foreach (var item in items)
@@ -153,15 +153,15 @@ namespace Skeleton.Mobile.Framework.Data.SQLitePCL.DatabaseRepositories
                 UpdateItem(item);
             }
 
-            if (transaction)
+            if (ownsTransaction)
                 Connection.Commit();
         }
 
         public virtual void DeleteItems(IEnumerable<T> items)
         {
-            var transaction = !Connection.IsInTransaction;
+            var ownsTransaction = !Connection.IsInTransaction;
 
-            if (transaction)
+            if (ownsTransaction)
                 Connection.BeginTransaction();
 
             foreach (var item in items)
@@ -169,7 +169,7 @@ namespace Skeleton.Mobile.Framework.Data.SQLitePCL.DatabaseRepositories
                 DeleteItem(item);
             }
 
-            if (transaction)
+            if (ownsTransaction)
                 Connection.Commit();
         }
 
@@ -181,23 +181,22 @@ namespace Skeleton.Mobile.Framework.Data.SQLitePCL.DatabaseRepositories
         }
 
         /// <summary>
-        /// Type is a method type parameter that names the table, unrelated to T and shadowing
-        /// System.Type.
+        /// TItem is a method type parameter that names the table, unrelated to T.
         /// </summary>
-        public virtual void DeleteItems<Type>(int[] itemIDs)
+        public virtual void DeleteItems<TItem>(int[] itemIDs)
         {
-            var transaction = !Connection.IsInTransaction;
+            var ownsTransaction = !Connection.IsInTransaction;
 
-            if (transaction)
+            if (ownsTransaction)
                 Connection.BeginTransaction();
 
-            foreach (var it in itemIDs)
+            foreach (var itemId in itemIDs)
             {
                 // Deletes by primary key; a missing ID deletes nothing and throws nothing.
-                Connection.Delete<Type>(it);
+                Connection.Delete<TItem>(itemId);
             }
 
-            if (transaction)
+            if (ownsTransaction)
                 Connection.Commit();
         }
 
@@ -220,8 +219,7 @@ namespace Skeleton.Mobile.Framework.Data.SQLitePCL.DatabaseRepositories
         {
             // Returns the rowid of the latest insert on this shared connection, whichever
             // repository made it.
-            var cmd = "SELECT last_insert_rowid()";
-            return Connection.CreateCommand(cmd).ExecuteScalar<int>();
+            return Connection.CreateCommand("SELECT last_insert_rowid()").ExecuteScalar<int>();
         }
 
         public virtual T GetItem(int ID)

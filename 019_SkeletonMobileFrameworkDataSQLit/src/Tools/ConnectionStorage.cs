@@ -49,10 +49,10 @@ namespace Skeleton.Mobile.Framework.Data.SQLitePCL.Tools
 
         private SQLiteConnection CreateDatabaseConnection(string databaseName)
         {
-            bool isSucess;
-            string path = Device.Device.Instance.SQLiteManager.GetDatabaseAbsolutePath(databaseName, out isSucess);
+            bool exists;
+            string path = Device.Device.Instance.SQLiteManager.GetDatabaseAbsolutePath(databaseName, out exists);
 
-            if (isSucess)
+            if (exists)
             {
                 Device.Device.Instance.DebugLog.AddMessage(string.Format("Open database on path: {0}", path));
                 // FullMutex lets the one shared connection be used from several threads; the final
