@@ -43,7 +43,7 @@ namespace Skeleton.Mobile.Fenrilor.Droid
 
             Instance = this;
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 // The private static status bar height in FormsAppCompatActivity is zeroed through
                 // reflection; if the field is not found the step is skipped.
@@ -123,7 +123,7 @@ namespace Skeleton.Mobile.Fenrilor.Droid
             base.OnActivityResult(requestCode, resultCode, data);
             // Request code 9001 is handled as a Google sign-in result; every other code goes to
             // the Facebook callback manager.
-            if (requestCode == 9001)
+            if (requestCode == GoogleManager.GoogleLoginResultCode)
             {
                 var authResult = Auth.GoogleSignInApi.GetSignInResultFromIntent(data);
                 GoogleManager.Instance.HandleAuthResult(authResult);

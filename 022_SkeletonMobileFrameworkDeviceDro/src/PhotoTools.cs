@@ -59,12 +59,12 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Picture
             matrix.PostRotate(rotate);
             var bitmap = Bitmap.CreateBitmap(BitmapFactory.DecodeFile(file.AbsolutePath));
 
-            var tmp = Bitmap.CreateBitmap(bitmap, 0, 0, bitmap.Width, bitmap.Height, matrix, true);
+            var rotatedBitmap = Bitmap.CreateBitmap(bitmap, 0, 0, bitmap.Width, bitmap.Height, matrix, true);
 
             // FileMode.Create truncates the original file. The bitmap must already be fully
             // decoded before this line runs.
             var outputStream = new FileStream(file.AbsolutePath, FileMode.Create);
-            tmp.Compress(Bitmap.CompressFormat.Jpeg, 80, outputStream);
+            rotatedBitmap.Compress(Bitmap.CompressFormat.Jpeg, 80, outputStream);
             outputStream.Close();
         }
 
@@ -160,8 +160,8 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Picture
                 else
                 {
                     int srcRectHeight = (int)(srcWidth / dstAspect);
-                    int scrRectTop = (int)(srcHeight - srcRectHeight) / 2;
-                    return new Rect(0, scrRectTop, srcWidth, scrRectTop + srcRectHeight);
+                    int srcRectTop = (int)(srcHeight - srcRectHeight) / 2;
+                    return new Rect(0, srcRectTop, srcWidth, srcRectTop + srcRectHeight);
                 }
             }
             else

@@ -89,7 +89,7 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Picture
                 Uri photoUri = FileProvider.GetUriForFile(activity, activity.PackageName, new Java.IO.File(imagePath));
                 // Below API 21, the URI permission is passed through ClipData so the camera app
                 // can receive the write grant.
-                if ((int)Build.VERSION.SdkInt < 21)
+                if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
                 {
                     var clip = ClipData.NewUri(context.ContentResolver, "", photoUri);
                     takePictureIntent.ClipData = clip;
@@ -226,7 +226,7 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Picture
 
         public override bool SavePictureToGalleryNeedsStoragePermissions()
         {
-            return (int)Build.VERSION.SdkInt < (int)BuildVersionCodes.Q;
+            return Build.VERSION.SdkInt < BuildVersionCodes.Q;
         }
 
         public override byte[] ResizePicture(byte[] data, int width, int height,
@@ -243,9 +243,7 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Picture
 
             // EXIF is read only for JPEG. Other formats are never rotated.
             var rotation = pictureFormat == AbsPictureManager.PictureFormat.Jpeg ? ConvertOrientation(GetExifOrientation(data)) : 0f;
-            var final = PerformResize(decodedBitmap, rotation, width, height, scalingLogic, compressionQuality, pictureFormat);
-
-            return final;
+            return PerformResize(decodedBitmap, rotation, width, height, scalingLogic, compressionQuality, pictureFormat);
         }
 
         public override byte[] ResizePicture(string path, int width, int height,
@@ -266,9 +264,7 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Picture
             }
 
             var rotation = pictureFormat == AbsPictureManager.PictureFormat.Jpeg ? ConvertOrientation(GetExifOrientation(path)) : 0f;
-            var final = PerformResize(decodedBitmap, rotation, width, height, scalingLogic, compressionQuality, pictureFormat);
-
-            return final; 
+            return PerformResize(decodedBitmap, rotation, width, height, scalingLogic, compressionQuality, pictureFormat);
         }
 
         public override byte[] RemoveTransparency(byte[] data)
@@ -286,7 +282,6 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Picture
         #region Utils
         private byte[] PerformResize(Bitmap unscaled, float rotation, int width, int height, AbsPictureManager.ScalingLogic scalingLogic, int compressionQuality, AbsPictureManager.PictureFormat pictureFormat)
         {
-            byte[] final;
             Bitmap scaled = PhotoTools.CreateScaledBitmap(unscaled, width, height, scalingLogic, rotation);
 
             using (MemoryStream ms = new MemoryStream())
@@ -302,10 +297,8 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Picture
                         break;
                 }
 
-                final = ms.ToArray();
+                return ms.ToArray();
             }
-
-            return final;
         }
 
         private async Task<Uri> GetUriFromGallery()

@@ -12,7 +12,7 @@ namespace Skeleton.Mobile.Fenrilor.Droid.DependencyServices
         public double GetEntryMargin()
         {
             // API 21 and above get a margin of 10; older versions get 0.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 return 10;
             return 0;
         }

@@ -19,7 +19,7 @@ namespace Skeleton.Mobile.Fenrilor.Droid.Effects
                 {
                     // NestedScrollingEnabled exists only from API 21; older devices keep the
                     // default.
-                    if ((int)Build.VERSION.SdkInt >= 21)
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                     {
                         listView.NestedScrollingEnabled = false;
                     }

@@ -124,9 +124,9 @@ namespace Skeleton.Mobile.Fenrilor.Droid.Notifications
 
         public static long GetEpochMills(DateTime sendTime)
         {
-            var nofityTimeUtc = sendTime.ToUniversalTime();
+            var notifyTimeUtc = sendTime.ToUniversalTime();
             var epochDifferenceSecs = (new DateTime(1970, 1, 1) - DateTime.MinValue).TotalSeconds;
-            return (nofityTimeUtc.AddSeconds(-epochDifferenceSecs).Ticks / TimeSpan.TicksPerMillisecond);
+            return (notifyTimeUtc.AddSeconds(-epochDifferenceSecs).Ticks / TimeSpan.TicksPerMillisecond);
         }
 
         public static System.Threading.Tasks.Task ScheduleNotification(

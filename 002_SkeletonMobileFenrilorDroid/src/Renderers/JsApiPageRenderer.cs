@@ -165,10 +165,10 @@ namespace Skeleton.Mobile.Fenrilor.Droid.Renderers
 
             if (nativeView != null)
             {
-                var msw = MeasureSpec.MakeMeasureSpec(r - l, MeasureSpecMode.Exactly);
-                var msh = MeasureSpec.MakeMeasureSpec(b - t, MeasureSpecMode.Exactly);
+                var widthSpec = MeasureSpec.MakeMeasureSpec(r - l, MeasureSpecMode.Exactly);
+                var heightSpec = MeasureSpec.MakeMeasureSpec(b - t, MeasureSpecMode.Exactly);
 
-                nativeView.Measure(msw, msh);
+                nativeView.Measure(widthSpec, heightSpec);
                 nativeView.Layout(0, 0, r - l, b - t);
             }
         }

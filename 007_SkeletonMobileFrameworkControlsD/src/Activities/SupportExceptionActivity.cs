@@ -16,7 +16,7 @@ namespace Skeleton.Mobile.Framework.Controls.Droid.Activities
         /// Makes sure only the first unhandled exception is handled, even if both runtime hooks
         /// raise it.
         /// </summary>
-        private bool wasHandle;
+        private bool wasHandled;
         /// <summary>
         /// Tracks whether the handlers are attached so OnResume does not attach them twice.
         /// </summary>
@@ -56,9 +56,9 @@ namespace Skeleton.Mobile.Framework.Controls.Droid.Activities
 
         private void AppDomainException(object sender, UnhandledExceptionEventArgs e)
         {
-            if (!wasHandle)
+            if (!wasHandled)
             {
-                wasHandle = true;
+                wasHandled = true;
                 HandleException(e.ExceptionObject as Exception);
             }
         }
@@ -68,9 +68,9 @@ namespace Skeleton.Mobile.Framework.Controls.Droid.Activities
         /// </summary>
         void AndroidEnvironmentException(object sender, RaiseThrowableEventArgs e)
         {
-            if (!wasHandle)
+            if (!wasHandled)
             {
-                wasHandle = true;
+                wasHandled = true;
                 // Marks the throwable as handled so the runtime does not end the process before
                 // the log is written.
                 e.Handled = true;

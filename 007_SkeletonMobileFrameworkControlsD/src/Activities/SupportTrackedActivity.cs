@@ -15,7 +15,7 @@ namespace Skeleton.Mobile.Framework.Controls.Droid.Activities
         {
             base.OnCreate(savedInstanceState);
             // API 21 or higher is needed for the window to draw the system bar backgrounds.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 this.Window.AddFlags(Android.Views.WindowManagerFlags.DrawsSystemBarBackgrounds);
             }

@@ -23,9 +23,9 @@ namespace Skeleton.Mobile.Framework.Controls.Forms.Droid.Map.Clustering
 		private Android.Graphics.Color? clusterColor;
 		private float? zIndex;
 
-		public ClusterRenderer(Context p0, GoogleMap p1, ClusterManager p2, Dictionary<string, BitmapDescriptor> colors, Dictionary<string, Bitmap> bitmaps, Android.Graphics.Color? clusterColor = null, float? zIndex = null) : base(p0, p1, p2)
+		public ClusterRenderer(Context context, GoogleMap map, ClusterManager clusterManager, Dictionary<string, BitmapDescriptor> colors, Dictionary<string, Bitmap> bitmaps, Android.Graphics.Color? clusterColor = null, float? zIndex = null) : base(context, map, clusterManager)
 		{
-			this.context = p0;
+			this.context = context;
 			this.colors = colors;
 			this.bitmaps = bitmaps;
 			this.clusterColor = clusterColor;

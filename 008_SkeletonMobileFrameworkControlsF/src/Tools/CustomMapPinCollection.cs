@@ -249,14 +249,14 @@ namespace Skeleton.Mobile.Framework.Controls.Forms.Droid.Map.Tools
                     pin.PropertyChanged += Pin_PropertyChanged;
                     if (pin.IsClustered)
                     {
-                        ClusterItem ci = new ClusterItem(pin)
+                        ClusterItem clusterItem = new ClusterItem(pin)
                         {
                             Icon = await pin.GetBitmap(context, colors, bitmaps)
                         };
-                        nativeClusterItems.Add(ci);
+                        nativeClusterItems.Add(clusterItem);
                         // Before the map is ready, clusterManager is null and the item lives only
                         // in nativeClusterItems until OnMapReady.
-                        clusterManager?.AddItem(ci);
+                        clusterManager?.AddItem(clusterItem);
                     }
                     else
                     {

@@ -85,7 +85,7 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Background
         {
             // The Immutable flag is only added at API level 23 and above; older levels get OneShot
             // alone.
-            if ((int)Build.VERSION.SdkInt < 23)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.M)
             {
                 return PendingIntentFlags.OneShot;
             }

@@ -200,8 +200,7 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Data
             {
                 try
                 {
-                    float value = pref.GetFloat(key, defaultValue);
-                    return value;
+                    return pref.GetFloat(key, defaultValue);
                 }
                 catch (ArgumentException)
                 {

@@ -108,20 +108,20 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Tools
 				negativeButton?.Invoke(sender, EventArgs.Empty);
 			};
 
-            Context con = context;
+            Context dialogContext = context;
 
 			// An Application context cannot host a dialog window, so the tracked foreground
 			// activity is used when there is one.
 			if (context is Skeleton.Mobile.Framework.Device.Droid.Applications.ActivityTrackerApplication app)
 			{
-				Activity addContext = app.CurrentActivity;
-				if (addContext != null)
+				Activity currentActivity = app.CurrentActivity;
+				if (currentActivity != null)
 				{
-					con = addContext;
+					dialogContext = currentActivity;
 				}
 			}
 
-			AlertDialog.Builder builder = CreateBuilder(con);
+			AlertDialog.Builder builder = CreateBuilder(dialogContext);
 
 
             if (builder != null)
@@ -165,18 +165,18 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Tools
 				taskCompletionSource.SetResult(DialogResult.Cancel);
 			};
 
-            Context con = context;
+            Context dialogContext = context;
 
 			if (context is Skeleton.Mobile.Framework.Device.Droid.Applications.ActivityTrackerApplication app)
 			{
-				Activity addContext = app.CurrentActivity;
-				if (addContext != null)
+				Activity currentActivity = app.CurrentActivity;
+				if (currentActivity != null)
 				{
-					con = addContext;
+					dialogContext = currentActivity;
 				}
 			}
 
-			AlertDialog.Builder builder = CreateBuilder(con);
+			AlertDialog.Builder builder = CreateBuilder(dialogContext);
 
             if (builder != null)
             {
@@ -280,18 +280,18 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Tools
 
 			EntryDialogResult result = null;
 
-			Context con = context;
+			Context dialogContext = context;
 
 			if (context is Skeleton.Mobile.Framework.Device.Droid.Applications.ActivityTrackerApplication app)
 			{
-				Activity addContext = app.CurrentActivity;
-				if (addContext != null)
+				Activity currentActivity = app.CurrentActivity;
+				if (currentActivity != null)
 				{
-					con = addContext;
+					dialogContext = currentActivity;
 				}
 			}
 
-			AlertDialog.Builder builder = CreateBuilder(con);
+			AlertDialog.Builder builder = CreateBuilder(dialogContext);
 
             if (builder != null)
             {
@@ -337,8 +337,7 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Tools
 		/// </summary>
 		public async Task<DialogResult> ShowDialog(string title, string message, string positiveButtonText, string negativeButtonText, string cancelButtonText, Color? buttonTextColor = null, bool isSingleton = false)
 		{
-			var result = await ShowDialog(title, message, positiveButtonText, negativeButtonText, buttonTextColor, isSingleton);
-			return result;
+			return await ShowDialog(title, message, positiveButtonText, negativeButtonText, buttonTextColor, isSingleton);
 		}
 
         public void SetDialogButtonsTextColor(Color color)
@@ -377,18 +376,18 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Tools
 
             TaskCompletionSource<T> taskCompletionSource = new TaskCompletionSource<T>();
 
-            Context con = context;
+            Context dialogContext = context;
 
             if (context is Skeleton.Mobile.Framework.Device.Droid.Applications.ActivityTrackerApplication app)
             {
-                Activity addContext = app.CurrentActivity;
-                if (addContext != null)
+                Activity currentActivity = app.CurrentActivity;
+                if (currentActivity != null)
                 {
-                    con = addContext;
+                    dialogContext = currentActivity;
                 }
             }
 
-            AlertDialog.Builder builder = new AlertDialog.Builder(con);
+            AlertDialog.Builder builder = new AlertDialog.Builder(dialogContext);
             builder.SetTitle(title);
 
 			builder.SetNegativeButton(cancel, (sender, args) =>

@@ -43,9 +43,9 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Tools
         public override double GetTextWidth(string text, int fontSize, string fontName = "")
         {
             Rect bounds = new Rect();
-            TextView tView = new TextView(context);
-            tView.TextSize = fontSize;
-            Paint textPaint = tView.Paint;
+            TextView textView = new TextView(context);
+            textView.TextSize = fontSize;
+            Paint textPaint = textView.Paint;
             textPaint.GetTextBounds(text, 0, text.Length, bounds);
             return bounds.Width();
         }
@@ -53,9 +53,9 @@ namespace Skeleton.Mobile.Framework.Device.Droid.Tools
         public override double GetTextLineHeight(string text, int fontSize, string fontName = "")
         {
             Rect bounds = new Rect();
-            TextView tView = new TextView(context);
-            tView.TextSize = fontSize;
-            Paint textPaint = tView.Paint;
+            TextView textView = new TextView(context);
+            textView.TextSize = fontSize;
+            Paint textPaint = textView.Paint;
             textPaint.GetTextBounds(text, 0, text.Length, bounds);
             Paint.FontMetrics fontMetrics = textPaint.GetFontMetrics();
             // Height comes from font metrics alone, so the text content does not change the
