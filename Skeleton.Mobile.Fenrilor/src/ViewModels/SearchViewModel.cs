@@ -90,6 +90,17 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
         }
 
         /// <summary>
+        /// The user manager lives as long as the app, so the page follows login changes only while
+        /// it is shown; a search page that was left is not kept alive by them.
+        /// </summary>
+        internal void FollowLoginChanges(bool follow)
+        {
+            UserManager.Instance.LoginChanged -= UserManager_LoginChanged;
+            if (follow)
+                UserManager.Instance.LoginChanged += UserManager_LoginChanged;
+        }
+
+        /// <summary>
         /// Turns a null search text into empty, and an empty string matches every page, so the
         /// first load lists all of them.
         /// </summary>
@@ -98,8 +109,11 @@ namespace Skeleton.Mobile.Fenrilor.ViewModels
             if (SearchText == null)
                 SearchText = string.Empty;
 
-            // Matching ignores case, so "Jazz" finds "jazz night". allCustomMenuItems must be
-            // loaded before this runs.
+            // Text typed before the pages are loaded is searched when the load ends.
+            if (allCustomMenuItems == null)
+                return;
+
+            // Matching ignores case, so "Jazz" finds "jazz night".
             MenuItems = allCustomMenuItems.Where(x => x.PlainText.Contains(SearchText, StringComparison.OrdinalIgnoreCase)).ToList();
         }
 

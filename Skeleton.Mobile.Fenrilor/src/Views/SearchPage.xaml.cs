@@ -15,6 +15,18 @@ namespace Skeleton.Mobile.Fenrilor.Views
             BindingContext = new SearchViewModel();
         }
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            (BindingContext as SearchViewModel).FollowLoginChanges(true);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            (BindingContext as SearchViewModel).FollowLoginChanges(false);
+        }
+
         #region ABSTRACT IMPLEMENTATION
 
         public override async Task OnPageLoaded()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using Fenrilor.Tests.Server;
@@ -12,6 +13,7 @@ using Skeleton.Mobile.Fenrilor.Host;
 using Skeleton.Mobile.Fenrilor.Host.Phone;
 using Skeleton.Mobile.Fenrilor.Tools;
 using Skeleton.Mobile.Fenrilor.ViewModels.Abstract;
+using Skeleton.Mobile.Fenrilor.ViewModels.ItemViewModel;
 using Skeleton.Mobile.Fenrilor.ViewModels.Interfaces;
 using Skeleton.Mobile.Fenrilor.Views;
 using Skeleton.Mobile.Framework.Controls.Forms.ViewModels;
@@ -163,6 +165,30 @@ namespace Fenrilor.Tests.Jobs
                 await Until(() => Dialogs.Open.Count == 1);
                 Assert.Equal(("News", "This news item is no longer available."), (Dialogs.Open[0].Title, Dialogs.Open[0].Message));
                 Dialogs.Answer(0);
+            });
+        }
+
+        [Fact]
+        public Task SearchAppliesTextTypedBeforeTheLoadAndFollowsLoginChangesOnlyWhileShown()
+        {
+            return OnUi(async () =>
+            {
+                var page = new SearchPage();
+                object viewModel = page.BindingContext;
+                viewModel.GetType().GetProperty("SearchText").SetValue(viewModel, "box office");
+                int Followers() => ((Delegate)typeof(UserManager).GetField("LoginChanged", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(UserManager.Instance))?.GetInvocationList().Count(x => x.Target == viewModel) ?? 0;
+
+                page.SendAppearing();
+                IEnumerable<MenuItemViewModel> Found() => (IEnumerable<MenuItemViewModel>)viewModel.GetType().GetProperty("MenuItems").GetValue(viewModel);
+                await Until(() => Found() != null);
+                Assert.Equal(new[] { "Tickets and prices" }, Found().Select(x => x.Title));
+                Assert.Equal(1, Followers());
+                page.SendDisappearing();
+                Assert.Equal(0, Followers());
+                page.SendAppearing();
+                Assert.Equal(1, Followers());
+                page.SendDisappearing();
             });
         }
 
