@@ -66,8 +66,9 @@ namespace Skeleton.Mobile.Fenrilor.Models.ScheduleTable
             }
             else if (axisItem is DateAxisItem dateItem)
             {
-                // Only the day of the month is compared, so dates a month apart match.
-                belongs = dateItem.Start?.Day == StartTime.Day;
+                // Before HourMidnightShift the cell counts as the previous day; only the day of the
+                // month is compared, so dates a month apart match.
+                belongs = dateItem.Start?.Day == (StartTime.Hour < HourMidnightShift ? StartTime.AddDays(-1).Day : StartTime.Day);
             }
 
             return belongs;
