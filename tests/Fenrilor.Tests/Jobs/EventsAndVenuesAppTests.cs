@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using Fenrilor.Tests.App;
 using Xunit;
 
@@ -48,7 +49,10 @@ namespace Fenrilor.Tests.Jobs
         public void PublicEventsSearchCategoryFilterDetailAndFavourites()
         {
             string[] s = Screens("menu", "tap 5", "type 3 zzz", "type 3 talk", "type 3 ", "tap 2", "tap 3", "back", "back",
-                "tap 6", "tap 1", "tap 9", "back", "back", "tap 1");
+                "tap 6", "tap 1");
+            // The talk is today at 17:00; its detail offers more actions before it starts, so its chip's number moves.
+            string chip = Regex.Match(s[11], @"(\d+)\) \* Talk\n").Groups[1].Value;
+            string[] t = Screens("menu", "tap 5", "tap 6", "tap " + chip, "back", "back", "tap 1");
 
             Assert.Matches("(?s)== Events ==.*Opening Party.*Sound Design Workshop.*Talk with Eva Lind", s[2]);
             Assert.Contains("No events found.", s[3]);
@@ -59,9 +63,9 @@ namespace Fenrilor.Tests.Jobs
             Assert.DoesNotContain("Opening Party", s[7]);
             Assert.Matches("(?s)== Talk with Eva Lind ==.*17:00 - 18:00.*Small Hall.*Industry", s[10]);
             Assert.Contains("Toast: Added to favourites", s[11]);
-            Assert.Matches("(?s)== Events - Talk ==.*Sound Design Workshop", s[12]);
-            Assert.Matches("(?s)== Events - Favourites ==.*Talk with Eva Lind", s[15]);
-            Assert.DoesNotContain("Opening Party", s[15]);
+            Assert.Matches("(?s)== Events - Talk ==.*Sound Design Workshop", t[4]);
+            Assert.Matches("(?s)== Events - Favourites ==.*Talk with Eva Lind", t[7]);
+            Assert.DoesNotContain("Opening Party", t[7]);
         }
 
         [Fact]
